@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class CoinItemPurchase : MonoBehaviour
+{
+    void Start()
+    {
+        
+    }
+
+    void Update()
+    {
+        
+    }
+}

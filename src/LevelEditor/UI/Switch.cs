@@ -1,0 +1,74 @@
+using General.Extensions;
+using LevelEditor.Core.LevelObjects;
+using LevelEditor.Core.Serializable;
+using LevelEditor.Managers;
+using UnityEngine;
+
+namespace LevelEditor.UI
+{
+    /// <summary>
+    /// Builds a wall switch on the Left or Right anchor under the given parent. The prefab is
+    /// loaded once per Switch instance.
+    /// </summary>
+    public class Switch
+    {
+        private GameObject switchPrefab;
+
+        const float Z_VALUE = 0;
+
+
+        public Switch()
+        {
+            switchPrefab = Resources.Load<GameObject>("Prefabs/LevelEditorPrefabs/Switch");
+        }
+
+
+        public GameObject Create(Transform parent, int size, SwitchData data)
+        {
+            // data.R must be non-null with at least one entry: its first element is read before
+            // anything is instantiated.
+            Debug.Log(data.R[0].ToString());
+            SwitchSettings button = GameObject.Instantiate(switchPrefab).AddComponent<SwitchSettings>();
+            if (button)
+            {
+                button.tag = Tags.WallSwitch.ToString();
+
+                switch (data.Side)
+                {
+                    case WallElementSide.Left:
+                        // A negative x scale mirrors the Left switch. Any other Side leaves the
+                        // switch unparented at its prefab position.
+                        SetTransform(button.gameObject, parent.Find("Left"), -size, size);
+                        break;
+                    case WallElementSide.Right:
+                        SetTransform(button.gameObject, parent.Find("Right"), size, size);
+                        break;
+                }
+
+
+                button.Data.R = data.R;
+                button.Data.Side = data.Side;
+                button.Data.WId = data.WId;
+            }
+
+            return button.gameObject;
+
+        }
+
+        /// <summary>
+        /// Parenting to the anchor copies its position and rotation, with a local z of -5.
+        /// Reparenting to the level root then keeps that world pose and scale, because SetParent
+        /// keeps world space by default.
+        /// </summary>
+        private void SetTransform(GameObject go, Transform parent, int x, int y)
+        {
+            go.transform.localScale = new Vector2(x, y);
+
+            go.transform.SetParent(parent);
+            go.transform.localPosition = new Vector3(0,0,-5);
+            go.transform.localRotation = Quaternion.Euler(Vector3.zero);
+            go.transform.SetParent(Manager<LevelCreationManager>.Instance.LevelTransform);
+
+        }
+    }
+}

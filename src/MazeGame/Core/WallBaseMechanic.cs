@@ -1,0 +1,27 @@
+namespace MazeGame.Core
+{
+    using UnityEngine;
+    using MazeGame.Managers;
+    using MazeGame.Util;
+    using DG.Tweening;
+    using static MazeGame.General.Extensions;
+    using static MazeGame.Util.Extensions;
+    /// <summary>
+    /// Wall Base Mechanic
+    /// </summary>
+    public class WallBaseMechanic : MonoBehaviour
+    {
+        #region Public Properties
+        /// <summary>
+        /// Get or sets the id of the object.
+        /// </summary>
+        public string Id { get; set; }
+
+        /// <summary>
+        /// Get or sets the type of the object.
+        /// </summary>
+        public JointType Type { get; set; }
+        #endregion
+
+    }
+}

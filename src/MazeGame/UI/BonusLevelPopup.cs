@@ -1,0 +1,7 @@
+namespace MazeGame.UI
+{
+    public class BonusLevelPopup : PopupBase
+    {
+
+    }
+}
