@@ -87,7 +87,7 @@ public class AutomatedTesting : MonoBehaviour
 
 	private void OnScreenChange(ScreenInfo screen)
 	{
-		if (screen.Type == ScreenType.MainMenu)
+		if (screen.Type == ScreenType.LevelSelection)
 		{
 			// AUTOTEST MODUS ?
 			if (Manager<LevelManager>.Instance.CurrentActiveLevel != null)

@@ -2,7 +2,6 @@ using System;
 using Facebook.Unity;
 using System.Collections;
 using System.Collections.Generic;
-using MazeGame.Util.DataHolders;
 using MazeGame.Managers;
 using System.IO;
 using System.Runtime.Serialization;
@@ -88,7 +87,7 @@ public class FacebookManager : Manager<FacebookManager>
 
     private void OnScreenChange(ScreenInfo screen)
     {
-        if (screen.Type == ScreenType.Main)
+        if (screen.Type == ScreenType.LevelSelection)
         {
             StartCoroutine(CheckForFriendUpdate());
         }
@@ -366,7 +365,7 @@ public class FacebookManager : Manager<FacebookManager>
     {
         // Stops once the screen is no longer Main. OnScreenChange starts a fresh loop on each
         // return to Main, and queued entries wait until then.
-        while (MenuManager.Instance.GetCurrentScreenInfo().Type == ScreenType.Main)
+        while (MenuManager.Instance.GetCurrentScreenInfo().Type == ScreenType.LevelSelection)
         {
             while (_updatedFriends.Count > 0)
             {

@@ -47,7 +47,7 @@ public class WalkWayPickUp : MonoBehaviour
 		case Tags.Player:
 			// Disables the trigger first so a second contact cannot start another flight.
 			GetComponent<CircleCollider2D>().enabled = false;
-			Manager<LevelManager>.Instance.CurrentActiveLevel.Properties.Player.TweenToTargetPosition(transform.position, false);
+			Manager<LevelManager>.Instance.CurrentActiveLevel.Properties.Player.TweenToTargetPosition(transform.position, false, Vector2.zero);
 			AnimateWalkWay();
 			break;
 		}
@@ -88,7 +88,7 @@ public class WalkWayPickUp : MonoBehaviour
 		// tile. So the flight lasts 0.32 to 4 s; for example, 10 tiles gives 0.8 s.
 		var time = Mathf.Clamp(Vector3.Distance(targetPosition,transform.position) / Manager<LevelManager>.Instance.CurrentActiveLevel.Properties.TileSize,4,50) * TWEEN_MOVE_SPEED;
 
-		Manager<MazeGame.Managers.MenuManager>.Instance.GetScreen(ScreenType.InGame).GetComponent<GameScreen>().InventoryPickUpItems[0].GetComponent<WalkWayPickUpItem>().PickUpItem();
+		Manager<MazeGame.Managers.MenuManager>.Instance.GetScreen(ScreenType.InGame).GetComponent<GameScreen>().InventoryPickUpItems[0].GetComponent<WalkWayPickUpItem>().PickUpItem(1);
 		transform.DOBlendableMoveBy(new Vector3(relativeTargetDistance.x, relativeTargetDistance.y, 0), time).SetEase(Ease.Linear);
 		
 		// The sideways offset of 1/8 of the distance runs out and back over two yoyo halves of

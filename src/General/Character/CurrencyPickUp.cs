@@ -1,6 +1,5 @@
-using MazeGame.Core.Culture;
 using MazeGame.Managers;
-using UiAnimations;
+using static MazeGame.Managers.UiAnimations;
 using UnityEngine;
 
 namespace General.Character

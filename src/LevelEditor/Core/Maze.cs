@@ -71,7 +71,7 @@ namespace LevelEditor.Core
                 for (int column = 0; column < levelSettings.Columns; column++)
                 {
                     Floor floor = new Floor();
-                    floor.Create(column: column, row: row, objectSize: objectSize, startOffset: startOffset);
+                    floor.Create(column: column, row: row, size: objectSize, startOffset: startOffset);
                     // Yields one frame whenever row × column is a multiple of 250, for example row
                     // 10 and column 25. Cells in row 0 or column 0 never yield, so a single-row
                     // level is built in one frame.
@@ -97,12 +97,12 @@ namespace LevelEditor.Core
                     if (column < jointColumns && row < jointRows - 1)
                     {
                         Joint verticalJoint = new Joint();
-                        verticalJoint.Create(column: column, row: row, objectSize: objectSize, startOffset: startOffset, alignment: JointAlignment.Vertical);
+                        verticalJoint.Create(column: column, row: row, size: objectSize, startOffset: startOffset, _alignment: JointAlignment.Vertical);
                     }
                     if (column < jointColumns - 1 && row < jointRows)
                     {
                         Joint horizontalJoint = new Joint();
-                        horizontalJoint.Create(column: column, row: row, objectSize: objectSize, startOffset: startOffset, alignment: JointAlignment.Horizontal);
+                        horizontalJoint.Create(column: column, row: row, size: objectSize, startOffset: startOffset, _alignment: JointAlignment.Horizontal);
                     }
                     // Yields more often than GenerateFloors (every multiple of 100 instead of
                     // 250), because each lattice cell can create two joints.
@@ -130,40 +130,40 @@ namespace LevelEditor.Core
             Portal portal = new Portal();
             // Only the tile's x and y are passed on; the depth is left to Portal.Create.
             var tilePos = new Vector2(tile.transform.position.x, tile.transform.position.y);
-            portal.Create(tilePosXY: tilePos, objectSize: objectSize, data: data);
+            portal.Create(spawnPosition: tilePos, size: objectSize, data: data);
         }
         public void GenerateDirection(GameObject currentFloor, DirectionData data)
         {
             Direction direction = new Direction();
             var tilePos = new Vector2(currentFloor.transform.position.x, currentFloor.transform.position.y);
-            direction.Create(tilePosXY: tilePos, objectSize: objectSize, data: data);
+            direction.Create(spawnPosition: tilePos, size: objectSize, data: data);
         }
         public void GenerateRotator(GameObject currentFloor, RotatorData data)
         {
             Rotator rotator = new Rotator();
             var tilePos = new Vector2(currentFloor.transform.position.x, currentFloor.transform.position.y);
-            rotator.Create(tilePosXY: tilePos, objectSize: objectSize, data: data);
+            rotator.Create(spawnPosition: tilePos, size: objectSize, data: data);
         }
         public void GenerateTurret(GameObject currentWall, TurretData data)
         {
             Turret turret = new Turret();
-            turret.Create(wallTransform: currentWall.transform, objectSize: objectSize, data: data);
+            turret.Create(parent: currentWall.transform, size: objectSize, data: data);
         }
         public void GenerateKey(GameObject currentFloor, KeyData data)
         {
             Key key = new Key();
             var tilePos = new Vector2(currentFloor.transform.position.x, currentFloor.transform.position.y);
-            key.Create(tilePosXY: tilePos, objectSize: objectSize, data: data);
+            key.Create(spawnPosition: tilePos, size: objectSize, data: data);
         }
         public void GenerateSwitch(GameObject currentWall, SwitchData data)
         {
             Switch lever = new Switch();
-            lever.Create(wallTransform: currentWall.transform, objectSize: objectSize, data: data);
+            lever.Create(parent: currentWall.transform, size: objectSize, data: data);
         }
         public void GenerateButton(GameObject currentWall, ButtonData data)
         {
             Button button = new Button();
-            button.Create(wallTransform: currentWall.transform, objectSize: objectSize, data: data);
+            button.Create(parent: currentWall.transform, size: objectSize, data: data);
         }
         public void GeneratePressurePlateBox(GameObject currentFloor, PressurePlateBoxData data)
         {
@@ -192,19 +192,19 @@ namespace LevelEditor.Core
         {
             Spike spike = new Spike();
             var tilePos = new Vector2(currentFloor.transform.position.x, currentFloor.transform.position.y);
-            spike.Create(tilePosXY: tilePos, objectSize: objectSize, data: data);
+            spike.Create(spawnPosition: tilePos, size: objectSize, data: data);
         }
         public void GenerateEnemy(GameObject currentFloor, EnemyData data)
         {
             Enemy enemy = new Enemy();
             var tilePos = new Vector2(currentFloor.transform.position.x, currentFloor.transform.position.y);
-            enemy.Create(tilePosXY: tilePos, objectSize: objectSize, data: data);
+            enemy.Create(spawnPosition: tilePos, size: objectSize, data: data);
         }
         public void GenerateNumber(GameObject currentFloor, NumberData data)
         {
             Number number = new Number();
             var tilePos = new Vector2(currentFloor.transform.position.x, currentFloor.transform.position.y);
-            number.Create(tilePosXY: tilePos, objectSize: objectSize, data: data);
+            number.Create(spawnPosition: tilePos, size: objectSize, data: data);
         }
         public void GenerateSpawn(GameObject currentFloor)
         {
@@ -216,7 +216,7 @@ namespace LevelEditor.Core
             // The tile id has the form "column,row"; for example, column 3 and row 7 give "3,7".
             // Stop tiles, pacman keys and end tiles use the same format.
             string floorColumnRow = string.Format("{0},{1}", floorSettings.Column, floorSettings.Row);
-            spawn.Create(tilePosXY: tilePos, fullMatrixPos: floorColumnRow, objectSize: objectSize);
+            spawn.Create(spawnPosition: tilePos, id: floorColumnRow, size: objectSize);
 
         }
         public void GenerateStopTile(GameObject currentFloor)
@@ -286,12 +286,12 @@ namespace LevelEditor.Core
             End end = new End();
             var tilePos = new Vector2(currentFloor.transform.position.x, currentFloor.transform.position.y);
             string floorColumnRow = string.Format("{0},{1}", floorSettings.Column, floorSettings.Row);
-            end.Create(tilePosXY: tilePos, fullMatrixPos: floorColumnRow, objectSize: objectSize);
+            end.Create(spawnPosition: tilePos, id: floorColumnRow, size: objectSize);
         }
         public void GenerateDoor(GameObject currentWall, DoorData data)
         {
             Door door = new Door();
-            door.Create(pos: currentWall.transform.position, rotation: currentWall.transform.rotation, objectSize: objectSize, data: data);
+            door.Create(position: currentWall.transform.position, rotation: currentWall.transform.rotation, size: objectSize, data: data);
         }
         /// <summary>
         /// Returns the WallSettings from RotatorWall.Create so the caller can keep working with the
@@ -300,7 +300,7 @@ namespace LevelEditor.Core
         public WallSettings GenerateRotatorWall(GameObject currentWall, RotatorWallData data)
         {
             RotatorWall rotatorWall = new RotatorWall();
-            return rotatorWall.Create(pos: currentWall.transform.position, rotation: currentWall.transform.rotation, objectSize: objectSize, data: data);
+            return rotatorWall.Create(position: currentWall.transform.position, rotation: currentWall.transform.rotation, size: objectSize, data: data);
         }
         #endregion
         public void SetFloorType(GameObject currentFloor, FloorType newType)
@@ -333,7 +333,7 @@ namespace LevelEditor.Core
         {
             PickUp pickUp = new PickUp();
             var tilePos = new Vector2(currentFloor.transform.position.x, currentFloor.transform.position.y);
-            pickUp.Create(tilePosXY: tilePos, objectSize: objectSize, data: data);
+            pickUp.Create(spawnPosition: tilePos, size: objectSize, data: data);
         }
         public void SpawnJoint(GameObject currentJoint)
         {
@@ -358,13 +358,13 @@ namespace LevelEditor.Core
         /// </summary>
         public void Export()
         {
-            exporter.Export(settings: levelSettings, filename: filename);
+            exporter.Export(levelSettings: levelSettings, filename: filename);
         }
         public void ExportAs(string filename)
         {
             // The new name is stored, so later Export calls write to this file as well.
             this.filename = filename;
-            exporter.Export(settings: levelSettings, filename: filename);
+            exporter.Export(levelSettings: levelSettings, filename: filename);
         }
         #endregion
     }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using LevelEditor.Core;
 using LevelEditor.Core.LevelObjects;
 using LevelEditor.Util.Extensions;
-using LevelEditor.Util.Interfaces;
 using System.Collections;
 using General.Util;
 using TMPro;
@@ -16,6 +15,7 @@ using LevelEditor.UI.Panels;
 using LevelEditor.UI.PopUps;
 
 namespace LevelEditor.Managers {
+	using FloorElementType = LevelEditor.Util.Extensions.FloorElementType;
 	/// <summary>
 	/// Central input and placement controller for the editor; it owns the current Maze and forwards
 	/// spawn, delete and export calls to it, using CurrentFloor or CurrentWall as the target set by

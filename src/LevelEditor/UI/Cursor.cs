@@ -4,6 +4,7 @@ using LevelEditor.Core.LevelObjects;
 using LevelEditor.Managers;
 using LevelEditor.Util.Extensions;
 using UnityEngine;
+using LevelCreationState = LevelEditor.Util.Extensions.State;
 
 namespace LevelEditor.UI
 {
@@ -160,7 +161,7 @@ namespace LevelEditor.UI
         {
             if (tag == Tags.Joint)
             {
-                if (type == TargetType.Joint || type == TargetType.Both)
+                if (type == TargetType.Joints || type == TargetType.Both)
                 {
                     if (IsDeleting)
                     {

@@ -11,6 +11,6 @@ namespace LevelEditor.UI
     {
         public ToolType Type;
 
-        public Button GetButton;
+        public UnityEngine.UI.Button GetButton;
     }
 }

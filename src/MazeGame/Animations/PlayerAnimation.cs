@@ -1,8 +1,6 @@
 using DG.Tweening;
 using MazeGame.Core;
-using MazeGame.Control;
 using MazeGame.Managers;
-using MazeGame.Utility;
 using UnityEngine;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;

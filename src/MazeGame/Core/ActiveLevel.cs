@@ -2,13 +2,12 @@ using System.Collections.Generic;
 using DG.Tweening;
 using Firebase.Analytics;
 using General;
-using MazeGame.Controls;
 using MazeGame.Managers;
 using MazeGame.UI;
 using MazeGame.Util;
 using MazeGame.Util.Extensions;
 using UnityEngine;
-using static General.Extensions;
+using General.Extensions;
 using static MazeGame.Managers.MenuManager;
 using Tags = General.Extensions.Tags;
 

@@ -6,7 +6,7 @@ using MazeGame.Managers;
 using MazeGame.UI;
 using MazeGame.Util.Extensions;
 using UnityEngine;
-using static General.Extensions;
+using General.Extensions;
 
 namespace MazeGame.Core {
 	/// <summary>

@@ -5,7 +5,7 @@ using General.Util;
 using General.Extensions;
 using DG.Tweening;
 using UnityEngine;
-using static ActiveLevel;
+using static MazeGame.Core.ActiveLevel;
 
 namespace MazeGame.Core
 {

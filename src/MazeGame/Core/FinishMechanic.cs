@@ -2,7 +2,6 @@ using System.Collections;
 using DG.Tweening;
 using General.Extensions;
 using General.Util;
-using static General.Extensions.MDebug;
 using UnityEngine;
 using MazeGame.Managers;
 

@@ -1,7 +1,6 @@
 using DG.Tweening;
 using General.Extensions;
 using General.Util;
-using static ActiveLevel;
 using UnityEngine;
 
 namespace MazeGame.Core

@@ -1,4 +1,3 @@
-using General.Enum;
 using General.Extensions;
 using MazeGame.Managers;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using System.Collections;
 using DG.Tweening;
 using General.Util;
-using MazeGame.Entities;
 using MazeGame.Managers;
 using TMPro;
 using UnityEngine;

@@ -3,7 +3,7 @@ using MazeGame.Managers;
 using MazeGame.UI;
 using MazeGame.Util.Extensions;
 using UnityEngine;
-using static General.Extensions;
+using General.Extensions;
 
 namespace MazeGame.Core {
 	/// <summary>
@@ -37,7 +37,7 @@ namespace MazeGame.Core {
 			// The key leaves the world camera's view here, so its position is carried over through
 			// screen space onto the UI camera's plane, with z set to 0.
 			var pos = Camera.main.WorldToScreenPoint(transform.position);
-			var worldPos = GameObject.FindWithTag(Tags.UICAMERA.ToString()).GetComponent<Camera>().ScreenToWorldPoint(pos);
+			var worldPos = GameObject.FindWithTag("UICAMERA").GetComponent<Camera>().ScreenToWorldPoint(pos);
 			worldPos.z = 0;
 			transform.position = worldPos;
 

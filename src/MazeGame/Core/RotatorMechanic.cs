@@ -4,7 +4,6 @@ using UnityEngine;
 using MazeGame.Managers;
 using General.Extensions;
 using General.Util;
-using MazeGame.Data_Settings;
 
 namespace MazeGame.Core
 {

@@ -66,7 +66,7 @@ namespace MazeGame.Core
                     // If the state after playing is paused, only in the case of timedAutoSpikes, restart
                     if (_currentActiveLevel.PreviousGamePlayMode == ActiveLevel.GamePlayMode.PAUSED)
                     {
-                        if (_currentController == SpikeController.Auto)
+                        if (_currentController == SpikeController.Time)
                         {
                             RestartTimedAutoSpikes(); //restart coroutine here
                         }
@@ -135,7 +135,7 @@ namespace MazeGame.Core
         {
             switch (_currentController)
             {
-                case SpikeController.Auto:
+                case SpikeController.Time:
                     _timedToggleRoutine = StartCoroutine(TimedSpikeToggle());
                     break;
             }
@@ -177,7 +177,7 @@ namespace MazeGame.Core
 
             switch (_currentController)
             {
-                case SpikeController.Auto:
+                case SpikeController.Time:
                     _isActivated = true;
                     break;
             }
@@ -193,7 +193,7 @@ namespace MazeGame.Core
             _timerIsRunning = true;
             switch (_currentController)
             {
-                case SpikeController.Auto:
+                case SpikeController.Time:
                     _waitForToggleRoutine = StartCoroutine(ToggleSpikeAfter(time, false));
                     break;
 
@@ -246,7 +246,7 @@ namespace MazeGame.Core
 
             switch (_currentController)
             {
-                case SpikeController.Auto:
+                case SpikeController.Time:
                     // For Auto spikes the flag is flipped and the spike itself is left to the
                     // timed cycle.
                     _isActivated = !_isActivated; //Only toggle and let the coroutine manage the toggle

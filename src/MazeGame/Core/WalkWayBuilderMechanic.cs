@@ -7,6 +7,7 @@ namespace MazeGame.Core
     using System.Collections.Generic;
     using MazeGame.UI;
     using System.Collections;
+    using Extensions = MazeGame.Util.Extensions;
 
     /// <summary>
     /// Handles the Dynamic Joint logic.

@@ -4,8 +4,7 @@ namespace MazeGame.Core
     using MazeGame.Managers;
     using MazeGame.Util;
     using DG.Tweening;
-    using static MazeGame.General.Extensions;
-    using static MazeGame.Util.Extensions;
+    using General.Extensions;
     /// <summary>
     /// Wall Base Mechanic
     /// </summary>

@@ -6,7 +6,6 @@ namespace MazeGame.Core
     using System.Collections.Generic;
     using DG.Tweening;
     using UnityEngine.SocialPlatforms;
-    using static MazeGame.General.Extensions;
 
     /// <summary>
     /// The wall button type.

@@ -3,7 +3,6 @@ namespace MazeGame.Core
     using UnityEngine;
     using MazeGame.Managers;
     using MazeGame.Util;
-    using static MazeGame.Util.Extensions;
 
     /// <summary>
     /// Wall Base Mechanic

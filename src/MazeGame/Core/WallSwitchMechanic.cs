@@ -5,7 +5,6 @@ namespace MazeGame.Core
     using System.Collections.Generic;
     using UnityEngine;
 
-    using static MazeGame.General.Extensions;
 
     /// <summary>
     /// Wall switch

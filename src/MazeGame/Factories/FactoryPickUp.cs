@@ -5,6 +5,7 @@ using General.Xml;
 using MazeGame.Core;
 using MazeGame.Managers;
 using UnityEngine;
+using General.Character;
 
 namespace MazeGame.Factories
 {

@@ -27,7 +27,7 @@ namespace MazeGame.Factories
             GameObject go = null;
             // Small screens get the low-res prefab and all others the hi-res one; _playerPrefab is
             // never used here.
-            if (DeviceInfo.Size == ScreenSize.Small)
+            if (DeviceInfo.Size == DeviceInfo.ScreenSize.SMALL)
             {
 				go = Instantiate(_playerLowResPrefab);
             }

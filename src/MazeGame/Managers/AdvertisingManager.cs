@@ -1,10 +1,9 @@
-using MazeGame.General.Util;
+using General.Util;
 using MazeGame.Util;
 using MazeGame.Util.Configuration;
 using MazeGame.Util.Device;
 using MazeGame.Util.Extensions;
 using MazeGame.Util.Logging;
-using GalleVik.General.Singleton;
 using System;
 using System.Collections;
 using UnityEngine;
@@ -83,7 +82,7 @@ namespace MazeGame.Managers {
         }
 
         private void OnScreenChange(ScreenInfo screen) {
-            if (screen.Type == ScreenType.MainMenu && AppSettings.IsRunningAsBeta) {
+            if (screen.Type == ScreenType.LevelSelection && AppSettings.IsRunningAsBeta) {
                 EnableBannerIfWaitingForRightMoment();
             }
             WaitAddingBannerUntilSupportedMoment = screen.Type == ScreenType.InGame;

@@ -1,5 +1,4 @@
 using MazeGame.Util.Extensions;
-using GalleVik.General.Singleton;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,10 +1,6 @@
-using MazeGame.Data.Model.UserProfile;
-using MazeGame.Game.Save;
 using MazeGame.Util.Device;
 using MazeGame.Util.Extensions;
 using MazeGame.Util.Logging;
-using GalleVik.Firebase;
-using GalleVik.General.Singleton;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using System;
-using MazeGame.Settings;
 using UnityEngine;
 
 namespace MazeGame.Managers

@@ -190,7 +190,7 @@ namespace MazeGame.Managers
         {
             if (resolution == SpriteResolution.LOWRES)
             {
-                if (DeviceInfo.Size != DeviceSize.Small)
+                if (DeviceInfo.Size != DeviceInfo.ScreenSize.SMALL)
                 {
                     return _allSpritesLores.ContainsKey(spriteId) ? _allSpritesLores[spriteId] : null;
                 }

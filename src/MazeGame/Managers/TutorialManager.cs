@@ -1,5 +1,4 @@
 using MazeGame.Util.Extensions;
-using MazeGame.Util.Helpers;
 using MazeGame.Util.Logging;
 using TMPro;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using General.Managers;
 using General.Util;
 using MazeGame.Util.Logging;
 using UnityEngine;

@@ -63,7 +63,7 @@ namespace MazeGame.UI
                 Manager<LevelManager>.Instance.CurrentActiveLevel.OnMovesChanged -= UpdateMoves;
             }
 
-            if (screen.Type == ScreenType.MainMenu || screen.Type == ScreenType.EquipSkin)
+            if (screen.Type == ScreenType.LevelSelection || screen.Type == ScreenType.EquipSkin)
             {
                 Debug.Log("set false!");
                 gameObject.SetActive(false);

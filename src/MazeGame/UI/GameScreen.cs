@@ -11,6 +11,7 @@ using UnityEngine;
 using UnityEngine.Rendering;
 using UnityEngine.UI;
 using KeyColor = General.Extensions.KeyColor;
+using Extensions = MazeGame.Util.Extensions;
 
 namespace MazeGame.UI
 {
@@ -158,7 +159,7 @@ namespace MazeGame.UI
             // scale tweens, before the level restarts.
             DOTween.KillAll(false);
             // Test levels restart through their own path and log no analytics event.
-            if (Manager<LevelManager>.Instance.CurrentActiveLevel.CurrentPlayMode == ActiveLevel.LevelPlayMode.Test)
+            if (Manager<LevelManager>.Instance.CurrentActiveLevel.CurrentPlayMode == ActiveLevel.LevelPlayMode.TestLevel)
             {
                 Manager<LevelManager>.Instance.RestartTestLevel();
                 return;
@@ -285,7 +286,7 @@ namespace MazeGame.UI
             var playMode = newLevel.CurrentPlayMode;
             switch (playMode)
             {
-                case ActiveLevel.LevelPlayMode.Test:
+                case ActiveLevel.LevelPlayMode.TestLevel:
                 case ActiveLevel.LevelPlayMode.Normal:
                 case ActiveLevel.LevelPlayMode.Bonus:
                     break;

@@ -4,6 +4,7 @@ using MazeGame.Util.Extensions;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using Extensions = MazeGame.Util.Extensions;
 
 namespace MazeGame.UI
 {

@@ -335,7 +335,7 @@ namespace MazeGame.UI
 
             // The play mode is read after EndLevel, so CurrentActiveLevel must still be set at
             // this point.
-            if (Manager<LevelManager>.Instance.CurrentActiveLevel.CurrentPlayMode.Equals(ActiveLevel.LevelPlayMode.Test))
+            if (Manager<LevelManager>.Instance.CurrentActiveLevel.CurrentPlayMode.Equals(ActiveLevel.LevelPlayMode.TestLevel))
             {
                 Manager<MenuManager>.Instance.ShowScreen(ScreenType.TestLevelSelection);
             }
@@ -352,7 +352,7 @@ namespace MazeGame.UI
             Manager<MenuManager>.Instance.CloseAllPopupsInSequence();
             Manager<LevelManager>.Instance.ResumeLevel();
 
-            if (Manager<LevelManager>.Instance.CurrentActiveLevel.CurrentPlayMode.Equals(ActiveLevel.LevelPlayMode.Test))
+            if (Manager<LevelManager>.Instance.CurrentActiveLevel.CurrentPlayMode.Equals(ActiveLevel.LevelPlayMode.TestLevel))
             {
                 Manager<LevelManager>.Instance.RestartTestLevel();
             }

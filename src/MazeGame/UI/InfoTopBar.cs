@@ -349,7 +349,7 @@ namespace MazeGame.UI
         /// </summary>
         public void SetCurrencyAtTopBar(PlayerSettingsManager.IntSetting intSetting, int value)
         {
-            if (intSetting.Equals(PlayerSettingsManager.IntSetting.Currency))
+            if (intSetting.Equals(PlayerSettingsManager.IntSetting.Coins))
             {
                 _txtAmountCurrency.text = value.ToString();
             }

@@ -5,6 +5,7 @@ using UnityEngine.EventSystems;
 using MazeGame.Managers;
 using MazeGame.Core;
 using MazeGame.Util;
+using Extensions = MazeGame.Util.Extensions;
 
 namespace MazeGame.UI
 {

@@ -2,7 +2,6 @@ using Firebase.Analytics;
 using MazeGame.Core;
 using MazeGame.Managers;
 using MazeGame.Util;
-using MazeGame.Util.Constants;
 using MazeGame.Util.Logging;
 using System;
 using System.Collections;
@@ -10,6 +9,7 @@ using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using Extensions = MazeGame.Util.Extensions;
 
 namespace MazeGame.UI
 {
@@ -488,7 +488,7 @@ namespace MazeGame.UI
                     // Force the level to update
                     Manager<MenuManager>.Instance.LevelSelectionScreen.ForceUpdateLevelSelectionBonusLevels(
                     _currentLevel.CurrentLevelNr, Manager<LevelManager>.Instance.StartedBonusLevelNr, _currentLevel.CurrentBonusNr + 1,
-                    forceAnimation: false
+                    setPlayerOnLatestLevel: false
                     );
                 }
                 else // last bonuslevel completed go back to a popup
@@ -502,7 +502,7 @@ namespace MazeGame.UI
                 // Force the level selection to update
                 Manager<MenuManager>.Instance.LevelSelectionScreen.ForceUpdateLevelSelectionNormalLevels(
                     Manager<LevelManager>.Instance.StartedLevelNr, _currentLevel.CurrentLevelNr + 1,
-                    forceAnimation: false
+                    setPlayerOnLatestLevel: false
                     );
             }
 
@@ -559,7 +559,7 @@ namespace MazeGame.UI
                     // Force the level to update
                     Manager<MenuManager>.Instance.LevelSelectionScreen.ForceUpdateLevelSelectionBonusLevels(
                     _currentLevel.CurrentLevelNr, Manager<LevelManager>.Instance.StartedBonusLevelNr, _currentLevel.CurrentBonusNr + 1,
-                    forceAnimation: false
+                    setPlayerOnLatestLevel: false
                     );
                 }
                 else // last bonuslevel completed go back to a popup
@@ -573,7 +573,7 @@ namespace MazeGame.UI
                 // Force the level selection to update
                 Manager<MenuManager>.Instance.LevelSelectionScreen.ForceUpdateLevelSelectionNormalLevels(
                     Manager<LevelManager>.Instance.StartedLevelNr, _currentLevel.CurrentLevelNr + 1,
-                    forceAnimation: false
+                    setPlayerOnLatestLevel: false
                     );
             }
 

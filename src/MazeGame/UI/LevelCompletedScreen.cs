@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq.Expressions;
 using DG.Tweening;
-using MazeGame.Core.ActiveLevel;
+using static MazeGame.Core.ActiveLevel;
 using MazeGame.Managers;
 using TMPro;
 using UnityEngine;
@@ -381,7 +381,7 @@ namespace MazeGame.UI
         {
             yield return new WaitForSeconds(1f);
 
-            if (Manager<LevelManager>.Instance.CurrentActiveLevel.CurrentPlayMode == LevelPlayMode.Test)
+            if (Manager<LevelManager>.Instance.CurrentActiveLevel.CurrentPlayMode == LevelPlayMode.TestLevel)
             {
                 Manager<LevelManager>.Instance.StartNextTestLevel();
             }

@@ -310,7 +310,7 @@ namespace MazeGame.UI
             // The level was paused in OnEnable and has to be resumed before it restarts.
             Manager<LevelManager>.Instance.ResumeLevel();
             // Test levels have their own restart path and skip the normal failed-result handling.
-            if (Manager<LevelManager>.Instance.CurrentActiveLevel.CurrentPlayMode == ActiveLevel.LevelPlayMode.Test)
+            if (Manager<LevelManager>.Instance.CurrentActiveLevel.CurrentPlayMode == ActiveLevel.LevelPlayMode.TestLevel)
             {
                 Manager<LevelManager>.Instance.RestartTestLevel();
                 return;

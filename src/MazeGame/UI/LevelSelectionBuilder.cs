@@ -93,7 +93,7 @@ namespace MazeGame.UI
 						}
 						else if (indexOfLevel+1 == UserDataManager.MaximumUnlockedLevel)
 						{
-							normalLevelComponent.Unlock();
+							normalLevelComponent.Unlock(0);
 						}
 						else
 						{
@@ -205,7 +205,7 @@ namespace MazeGame.UI
 					{
 						var firstButton = levelButtons[currentLevelNrTrack - 1];
 						var secondButton = levelButtons[currentLevelNr - 1];
-						track.AnimateLinePathMask(0, firstButton, secondButton);
+						track.AnimateLinePathMask(0, firstButton, secondButton, false, true);
 					}
 					else
 					{
@@ -325,7 +325,7 @@ namespace MazeGame.UI
 						}
 						else if (!hasUnlocked)
 						{
-							LSbonusLevelButton.Unlock();
+							LSbonusLevelButton.Unlock(0);
 							hasUnlocked = true;
 						}
 					}
@@ -346,7 +346,7 @@ namespace MazeGame.UI
 						}
 						else if (!hasUnlocked)
 						{
-							LSbonusLevelButton.Unlock();
+							LSbonusLevelButton.Unlock(0);
 							hasUnlocked = true;
 						}
 					}

@@ -426,7 +426,7 @@ namespace MazeGame.UI
                                 // it.
                                 nextButton.GetComponent<LevelSelectionLevelButton>().IsActivated = true;
                                 lsButton.transform.parent.GetComponent<LevelSelectionPath>()
-                                    .AnimateLinePathMask(0.5f, lsButton.gameObject, nextButton, isNoteLevel);
+                                    .AnimateLinePathMask(0.5f, lsButton.gameObject, nextButton, isNoteLevel, false);
                             }
                             else
                             {
@@ -439,7 +439,7 @@ namespace MazeGame.UI
                                         _levelButtons[numberNormalLevel])
                                     .GetComponent<ChestItemLevelSelection>();
                                 lsButton.transform.parent.GetComponent<LevelSelectionPath>()
-                                    .AnimateLinePathMask(0.5f, lsButton.gameObject, chestLS, isNoteLevel);
+                                    .AnimateLinePathMask(0.5f, lsButton.gameObject, chestLS, isNoteLevel, false);
                             }
                         }
                         else
@@ -461,7 +461,7 @@ namespace MazeGame.UI
                                 GameObject nextButton = _levelButtons[numberNormalLevel];
                                 nextButton.GetComponent<LevelSelectionLevelButton>().IsActivated = true;
                                 lsButton.transform.parent.GetComponent<LevelSelectionPath>()
-                                    .AnimateLinePathMask(0.5f, lsButton.gameObject, nextButton, isNoteLevel);
+                                    .AnimateLinePathMask(0.5f, lsButton.gameObject, nextButton, isNoteLevel, false);
                             }
                             else
                             {
@@ -470,7 +470,7 @@ namespace MazeGame.UI
                                         _levelButtons[numberNormalLevel])
                                     .GetComponent<ChestItemLevelSelection>();
                                 lsButton.transform.parent.GetComponent<LevelSelectionPath>()
-                                    .AnimateLinePathMask(0.5f, lsButton.gameObject, chestLS, isNoteLevel);
+                                    .AnimateLinePathMask(0.5f, lsButton.gameObject, chestLS, isNoteLevel, false);
                             }
                         }
 
@@ -939,7 +939,7 @@ namespace MazeGame.UI
             // marked skipped, so the return to the map animates it as skipped.
             UserDataManager.MaximumUnlockedLevel++;
             Manager<LevelManager>.Instance.SetSkippedLevel(CurrentPlayerLevelButtonIndex + 1);
-            Manager<LevelManager>.Instance.GoBackToLevelSelectionFromLevel(-1, CurrentPlayerLevelButtonIndex + 1);
+            Manager<LevelManager>.Instance.GoBackToLevelSelectionFromLevel(-1, CurrentPlayerLevelButtonIndex + 1, false);
             AnalyticsHandler.NormalLevelStartedFirstTime(CurrentPlayerLevelButtonIndex + 1);
             AnalyticsHandler.LogDefaultActivityEvent(AnalyticsHandler.LogType.SkipLevel, "LevelSkipped",
                 (CurrentPlayerLevelButtonIndex + 1).ToString());

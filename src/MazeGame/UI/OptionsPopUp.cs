@@ -1,11 +1,12 @@
 using System;
 using DG.Tweening;
 using MazeGame.Util;
-using MazeGame.Core.ActiveLevel;
+using static MazeGame.Core.ActiveLevel;
 using MazeGame.Managers;
 using UnityEngine;
 using UnityEngine.UI;
 using Debug = UnityEngine.Debug;
+using Extensions = MazeGame.Util.Extensions;
 
 namespace MazeGame.UI
 {
@@ -234,7 +235,7 @@ namespace MazeGame.UI
             Manager<LevelManager>.Instance.ResumeLevel();
 
             // Test levels restart through their own path; all other modes record a Restart result.
-            if (Manager<LevelManager>.Instance.CurrentActiveLevel.CurrentPlayMode == LevelPlayMode.Test)
+            if (Manager<LevelManager>.Instance.CurrentActiveLevel.CurrentPlayMode == LevelPlayMode.TestLevel)
             {
                 Manager<LevelManager>.Instance.RestartTestLevel();
             }
@@ -256,7 +257,7 @@ namespace MazeGame.UI
             // here.
             Manager<LevelManager>.Instance.EndLevel(Extensions.ResultLevelEnded.Quit);
 
-            if (Manager<LevelManager>.Instance.CurrentActiveLevel.CurrentPlayMode == LevelPlayMode.Test)
+            if (Manager<LevelManager>.Instance.CurrentActiveLevel.CurrentPlayMode == LevelPlayMode.TestLevel)
             {
                 Manager<MenuManager>.Instance.ShowScreen(Extensions.ScreenType.TestLevelSelection);
             }

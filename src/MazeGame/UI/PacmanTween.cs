@@ -1,8 +1,9 @@
 using MazeGame.Managers;
 using UnityEngine;
 using DG.Tweening;
-using MazeGame.General.Util;
+using General.Util;
 using MazeGame.Util;
+using Extensions = MazeGame.Util.Extensions;
 
 namespace MazeGame.UI
 {

@@ -25,7 +25,7 @@ namespace MazeGame.UI
         public void BtnPrivacyPolicy()
         {
             Manager<AudioManager>.Instance.PlayEffect(
-                Manager<AudioManager>.Instance.sfxUiButtonClick, volume: 1f);
+                Manager<AudioManager>.Instance.sfxUiButtonClick, volumeBoost: 1f);
 
             StartCoroutine(ShowPrivacyPolicy());
         }
@@ -33,7 +33,7 @@ namespace MazeGame.UI
         public void BtnTermsOfService()
         {
             Manager<AudioManager>.Instance.PlayEffect(
-                Manager<AudioManager>.Instance.sfxUiButtonClick, volume: 1f);
+                Manager<AudioManager>.Instance.sfxUiButtonClick, volumeBoost: 1f);
 
             StartCoroutine(ShowTermsOfService());
         }
@@ -41,7 +41,7 @@ namespace MazeGame.UI
         public void BtnAcceptPolicies()
         {
             Manager<AudioManager>.Instance.PlayEffect(
-                Manager<AudioManager>.Instance.sfxUiButtonClick, volume: 1f);
+                Manager<AudioManager>.Instance.sfxUiButtonClick, volumeBoost: 1f);
 
             StartCoroutine(AcceptPolicies());
         }

@@ -8,6 +8,7 @@ using Object = UnityEngine.Object;
 using Debug = UnityEngine.Debug;
 using MazeGame.Managers;
 using MazeGame.Util;
+using Extensions = MazeGame.Util.Extensions;
 
 namespace MazeGame.UI
 {
@@ -36,7 +37,7 @@ namespace MazeGame.UI
         public void BtnSendFeedback()
         {
             Manager<AudioManager>.Instance.PlayEffect(
-                Manager<AudioManager>.Instance.sfxUiButtonClick, volume: 1f);
+                Manager<AudioManager>.Instance.sfxUiButtonClick, volumeBoost: 1f);
 
             TrySendFeedBack();
         }

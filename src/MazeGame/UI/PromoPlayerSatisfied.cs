@@ -2,6 +2,7 @@ using MazeGame.Managers;
 using MazeGame.Util;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
+using Extensions = MazeGame.Util.Extensions;
 
 namespace MazeGame.UI
 {

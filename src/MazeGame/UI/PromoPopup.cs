@@ -1,6 +1,7 @@
 using MazeGame.Managers;
 using MazeGame.Util;
 using UnityEngine;
+using Extensions = MazeGame.Util.Extensions;
 
 namespace MazeGame.UI
 {

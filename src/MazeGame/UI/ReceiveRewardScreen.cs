@@ -11,6 +11,7 @@ using General.Extensions;
 using General.Util;
 using MazeGame.Managers;
 using I2.Loc;
+using Extensions = MazeGame.Util.Extensions;
 
 namespace MazeGame.UI
 {

@@ -5,6 +5,7 @@ using MazeGame.Util;
 using UnityEngine;
 using UnityEngine.UI;
 using User = MazeGame.Managers.UserDataManager;
+using Extensions = MazeGame.Util.Extensions;
 
 namespace MazeGame.UI
 {
@@ -55,7 +56,7 @@ namespace MazeGame.UI
             // Kills all tweens, including the countdown, so its OnComplete cannot fail the level
             // after the restart.
             DOTween.KillAll();
-            if (Managers.Manager<Managers.LevelManager>.Instance.CurrentActiveLevel.CurrentPlayMode == Core.ActiveLevel.LevelPlayMode.Developer)
+            if (Managers.Manager<Managers.LevelManager>.Instance.CurrentActiveLevel.CurrentPlayMode == Core.ActiveLevel.LevelPlayMode.TestLevel)
             {
                 Managers.Manager<Managers.LevelManager>.Instance.RestartTestLevel();
             } else {

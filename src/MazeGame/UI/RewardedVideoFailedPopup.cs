@@ -1,6 +1,7 @@
 using MazeGame.Util;
 using UnityEngine;
 using UnityEngine.UI;
+using Extensions = MazeGame.Util.Extensions;
 
 namespace MazeGame.UI
 {

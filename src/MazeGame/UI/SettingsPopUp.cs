@@ -135,7 +135,7 @@ namespace MazeGame.UI
 
             // Test-mode levels return to the test level list; all others return to normal level
             // selection and refresh its buttons.
-            if (Manager<LevelManager>.Instance.CurrentActiveLevel.CurrentPlayMode == LevelManager.PlayMode.TEST)
+            if (Manager<LevelManager>.Instance.CurrentActiveLevel.CurrentPlayMode == Core.ActiveLevel.LevelPlayMode.TestLevel)
             {
                 Manager<MenuManager>.Instance.ShowScreen(ScreenType.TestLevelSelection);
             }

@@ -1,7 +1,6 @@
 using DG.Tweening;
 using I2.Loc;
 using MazeGame.Managers;
-using MazeGame.FirebaseAnalytics;
 using TMPro;
 using UnityEngine;
 

@@ -1,8 +1,6 @@
 using General.Util;
 using I2.Loc;
-using MazeGame.Audio;
 using MazeGame.Core;
-using MazeGame.FirebaseAnalytics;
 using MazeGame.Managers;
 using MazeGame.Util;
 using System.Collections.Generic;
@@ -10,6 +8,7 @@ using DG.Tweening;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using Extensions = MazeGame.Util.Extensions;
 
 namespace MazeGame.UI
 {

@@ -5,7 +5,6 @@ using DG.Tweening;
 using General.Extensions;
 using General.Util;
 using MazeGame.Core;
-using MazeGame.Core.Enums;
 using MazeGame.Managers;
 using MazeGame.Util;
 using MazeGame.Util.Extensions;
@@ -92,7 +91,7 @@ namespace MazeGame.UI
         {
             switch (_currentTutorialType)
             {
-                case TutorialType.Swipe:
+                case TutorialType.Move:
                     // Only a rightward swipe is ever checked here.
                     SwipeTutorialStep(SwipeDirection.RIGHT, Vector2.right);
                     break;
@@ -103,7 +102,7 @@ namespace MazeGame.UI
         {
             switch (_currentTutorialType)
             {
-                case TutorialType.Swipe:
+                case TutorialType.Move:
                     break;
                 case TutorialType.MoveBoxUndo:
                     ClickOnScreen();
@@ -201,7 +200,7 @@ namespace MazeGame.UI
 
             switch (_currentTutorialType)
             {
-                case TutorialType.Swipe:
+                case TutorialType.Move:
                 {
                     //find the next position to swipe towards
                     Vector3 startPos = Camera.main.WorldToScreenPoint(newPosition);

@@ -42,7 +42,7 @@ namespace LevelEditor.Core.LevelObjects
 		{
 			switch (Type)
 			{
-				case BoxType.PressurePlateBox:
+				case BoxType.Normal:
 					{
 						spriteRenderer.sprite = Manager<ResourcesManager>.Instance.BoxNormal;
 						break;

@@ -1,6 +1,5 @@
 using General.Extensions;
 using General.Util;
-using LevelEditor.Constants;
 using LevelEditor.Core.LevelObjects;
 using LevelEditor.Core.Serializable;
 using LevelEditor.Managers;
@@ -11,6 +10,7 @@ using UnityEngine.UI;
 
 namespace LevelEditor.UI.Panels
 {
+    using Button = UnityEngine.UI.Button;
     /// <summary>
     /// Panel for adding a direction tile or editing one. The confirm button is rewired to Confirm
     /// when adding, or to Save when editing.

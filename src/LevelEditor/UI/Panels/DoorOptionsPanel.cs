@@ -10,6 +10,7 @@ using UnityEngine.UI;
 
 namespace LevelEditor.UI.Panels
 {
+    using Button = UnityEngine.UI.Button;
     /// <summary>
     /// Panel for placing a door on a wall or editing an existing one. The confirm button is rewired
     /// to Confirm or Save to match.

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Text;
 using General.Util;
-using LevelEditor.Constants;
 using LevelEditor.Core.LevelObjects;
 using LevelEditor.Core.Serializable;
 using LevelEditor.Managers;
@@ -12,6 +11,7 @@ using UnityEngine.UI;
 
 namespace LevelEditor.UI.Panels
 {
+    using Button = UnityEngine.UI.Button;
     /// <summary>
     /// Panel for placing an enemy on a tile and setting its patrol path, speed, damage and looping.
     /// </summary>

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using General.Extensions;
 using General.Util;
-using LevelEditor.Constants;
 using LevelEditor.Core.LevelObjects;
 using LevelEditor.Core.Serializable;
 using LevelEditor.Managers;
@@ -12,6 +11,7 @@ using UnityEngine.UI;
 
 namespace LevelEditor.UI.Panels
 {
+    using Button = UnityEngine.UI.Button;
     /// <summary>
     /// Shared panel for buttons and switches. _isButton decides which data object the handlers
     /// write to, so it must be set before they run.

@@ -1,5 +1,4 @@
 using General.Extensions;
-using LevelEditor.Constants;
 using LevelEditor.Core.LevelObjects;
 using LevelEditor.Core.Serializable;
 using LevelEditor.Managers;
@@ -10,6 +9,7 @@ using UnityEngine.UI;
 
 namespace LevelEditor.UI.Panels
 {
+    using Button = UnityEngine.UI.Button;
     /// <summary>
     /// Panel for placing a key on a tile or editing an existing key's color. The confirm button is
     /// rewired to Confirm or Save to match.

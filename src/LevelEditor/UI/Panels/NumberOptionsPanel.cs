@@ -4,6 +4,7 @@ using UnityEngine.UI;
 
 namespace LevelEditor.UI.Panels
 {
+    using Button = UnityEngine.UI.Button;
 	using Core.LevelObjects;
 	using Core.Serializable;
 	using Managers;

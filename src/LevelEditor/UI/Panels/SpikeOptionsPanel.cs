@@ -10,6 +10,7 @@ using UnityEngine.UI;
 
 namespace LevelEditor.UI.Panels
 {
+    using Button = UnityEngine.UI.Button;
     /// <summary>
     /// Panel that collects spike settings into a SpikeData and either spawns a new spike or writes
     /// back to an existing one, depending on which listener the confirm button holds.

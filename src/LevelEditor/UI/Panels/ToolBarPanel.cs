@@ -4,6 +4,7 @@ using LevelEditor.Managers;
 
 namespace LevelEditor.UI.Panels
 {
+    using Button = UnityEngine.UI.Button;
     /// <summary>
     /// Toolbar that selects a tool type and a target type, by click or by keyboard.
     /// </summary>

@@ -8,6 +8,7 @@ using General.Extensions;
 
 namespace LevelEditor.UI.Panels
 {
+    using Button = UnityEngine.UI.Button;
     /// <summary>
     /// Panel that builds a TurretData and either spawns a new turret or saves edits to an existing
     /// one.

@@ -1,6 +1,5 @@
 using General.Extensions;
 using General.Util;
-using LevelEditor.Constants;
 using LevelEditor.Core.Serializable;
 using LevelEditor.Managers;
 using TMPro;

@@ -1,7 +1,6 @@
 using General.Extensions;
 using MazeGame.Managers;
 using MazeGame.Util.Extensions;
-using TelnoVo;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Purchasing;

@@ -976,7 +976,7 @@ namespace MazeGame.Util.Logging
             // Firebase wait.
             if (!PlayerPrefs.HasKey("InitialFirebasePropertiesSet"))
             {
-                string currentScenario = Manager<WorldLevelDefinitionManager>.Instance.CurrentScenario;
+                string currentScenario = Manager<WorldLevelDefinitionManager>.Instance.CurrentScenario.CurrentScenarioType.ToString();
 
                 FirebaseSetUserProperty("Scenario", GetCurrentScenarioForReporting);
                 // The day and hour are taken at the moment Firebase first comes up, which on the
