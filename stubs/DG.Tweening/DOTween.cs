@@ -221,10 +221,10 @@ namespace DG.Tweening
             _updating = true;
             try
             {
-                // A copy: tweens that callbacks create get their first step next frame.
+                // A copy: tweens created this frame (also by callbacks) get their first step next frame.
                 foreach (Tween t in _tweens.ToArray())
                 {
-                    if (!t.active || !t.isPlaying || t.sequenceParent != null)
+                    if (!t.active || !t.isPlaying || t.sequenceParent != null || t.createdFrame == UnityEngine.Time.frameCount)
                     {
                         continue;
                     }

@@ -28,6 +28,8 @@ namespace DG.Tweening
         internal float overshoot = 1.70158f;
         internal bool active = true, isPlaying = true, autoKill = true, delayComplete = true;
         internal bool startupDone, playedOnce, isComplete, creationLocked, failed;
+        // DOTween first updates a tween on the update cycle after the one it was created in.
+        internal readonly int createdFrame = UnityEngine.Time.frameCount;
         internal Sequence sequenceParent;
         internal TweenCallback onStart, onPlay, onUpdate, onStepComplete, onComplete, onKill;
 

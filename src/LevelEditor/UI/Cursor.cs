@@ -10,7 +10,7 @@ namespace LevelEditor.UI
 {
     /// <summary>
     /// Paints or erases floors and joints by moving a trigger collider over them, and only while
-    /// LevelCreationState is None. The cursor moves only while the left or right button is held.
+    /// LevelCreationState is UsingToolset. The cursor moves only while the left or right button is held.
     /// With LeftShift held, it slides along one axis.
     /// </summary>
     public class Cursor : MonoBehaviour
@@ -61,7 +61,7 @@ namespace LevelEditor.UI
 
         void Update()
         {
-            if (levelCreationManager.State == LevelCreationState.None)
+            if (levelCreationManager.State == LevelCreationState.UsingToolset)
             {
                 if (Input.GetMouseButton((int)MouseClick.LeftClick) || Input.GetMouseButton((int)MouseClick.RightClick))
                 {
@@ -127,7 +127,7 @@ namespace LevelEditor.UI
             ToolType toolType = Manager<LevelCreationManager>.Instance.ToolType;
             TargetType type = Manager<LevelCreationManager>.Instance.TargetType;
             Tags collidedObjectTag = Utility.ParseEnum<Tags>(collider.tag, Tags.None);
-            if (levelCreationManager.State == LevelCreationState.None)
+            if (levelCreationManager.State == LevelCreationState.UsingToolset)
             {
                 switch (toolType)
                 {

@@ -310,6 +310,8 @@ namespace MazeGame.Animations
                 _socketImage.transform.DOLocalMove(new Vector3(_defaultSocketPosition.x, offset, _defaultSocketPosition.z), ANIMATIONSPEED);
                 _eyeImage.transform.DOLocalMove(new Vector3(_defaultPupilPosition.x, offset, _defaultPupilPosition.z), ANIMATIONSPEED);
                 _playerScript.MovePlayer((int)newMove.x, (int)newMove.y, horizontal);
+                _currentDirection = newDirection;
+                return;
             }
             else
             {

@@ -1,0 +1,229 @@
+// Player: the Game scene's pop-ups (privacy policy, tutorial, start level in full; the others with their script and blank widgets).
+using System.Collections.Generic;
+using I2.Loc;
+using MazeGame.Managers;
+using MazeGame.UI;
+using MazeGame.Util.Extensions;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using B = Player.Build;
+
+namespace Player
+{
+    public static partial class GameScene
+    {
+        static void Popups(MenuManager menu, Transform c, LevelSelectionScreen levelSelection)
+        {
+            B.Set(menu, "_PrivacyPolicyPopUp", PrivacyPolicy(c));
+            B.Set(menu, "_tutorialPopUp", Tutorial(c));
+            B.Set(menu, "_startLevelPopUp", StartLevel(c));
+            B.Set(menu, "_playerImpactPopUp", Off(Fill("PlayerImpactPopUp", c, typeof(Image))));
+            B.Set(menu, "_testLevelPopUp", Popup<TestPopUp>("TestLevelPopUp", c));
+            B.Set(menu, "_testWorldPopUp", Popup<TestPopUp>("TestWorldPopUp", c));
+            B.Set(menu, "_settingsPopUp", Settings(c, levelSelection));
+            B.Set(menu, "_optionsPopUp", Popup<OptionsPopUp>("OptionsPopUp", c));
+            B.Set(menu, "_quitLevelPopUp", Popup<IngamePopUp>("QuitLevelPopUp", c));
+            B.Set(menu, "_restartLevelPopUp", Popup<IngamePopUp>("RestartLevelPopUp", c));
+            B.Set(menu, "_revivePopUp", Popup<RevivePopUp>("RevivePopUp", c));
+            B.Set(menu, "_rewardedVideo", Popup<IngamePopUp>("RewardedVideoPopUp", c));
+            B.Set(menu, "_watchSolution", Popup<CoinOrRewardPopup>("WatchSolutionPopUp", c));
+            B.Set(menu, "_skipLevel", Popup<CoinOrRewardPopup>("SkipLevelPopUp", c));
+            B.Set(menu, "_panicPopUp", Popup<IngamePopUp>("PanicPopUp", c));
+            B.Set(menu, "_shopPopUp", Shop(c));
+            B.Set(menu, "_extraBonusSkinsPopUp", Popup<MessagePopUp>("ExtraBonusSkinsPopUp", c));
+            B.Set(menu, "_RewardedVideoFailedPopUp", Popup<RewardedVideoFailedPopup>("RewardedVideoFailedPopUp", c));
+            B.Set(menu, "_RefillBatteryPopUp", Popup<IngamePopUp>("RefillBatteryPopUp", c));
+            B.Set(menu, "_UnlockedFirstBonusLevelPopup", Popup<BonusLevelPopup>("UnlockedFirstBonusLevelPopUp", c));
+            B.Set(menu, "_ErrorPopUp", Popup<MessagePopUp>("ErrorPopUp", c));
+            B.Set(menu, "_ErrorLoadingIAPPopUp", Popup<ErrorLoadingIAPPopUp>("ErrorLoadingIAPPopUp", c));
+            B.Set(menu, "_ContactUsPopup", Popup<PopContactUs>("ContactUsPopUp", c));
+            B.Set(menu, "_coinOrRewardPopUp", Popup<CoinOrRewardPopup>("CoinOrRewardPopUp", c));
+            B.Set(menu, "_startLevelBannerPopUp", Popup<StartLevelBannerPopUp>("StartLevelBannerPopUp", c));
+            B.Set(menu, "_levelCompletedPopUp", Popup<LevelCompletedPopup>("LevelCompletedPopUp", c));
+            B.Set(menu, "_solutionOptionsPopUp", Popup<HintOptionsPanel>("SolutionOptionsPopUp", c));
+            B.Set(menu, "_facebookPopUp", Popup<MessagePopUp>("FacebookPopUp", c));
+            GameObject auto = Popup<PopupAutoLevelStart>("AutoLevelTestPopUp", c);
+            B.Set(auto.GetComponent<PopupAutoLevelStart>(), "automatedTesting", Blanks(auto.AddComponent<AutomatedTesting>()));
+            B.Set(menu, "_autoLevelTestPopup", auto);
+            B.Set(menu, "_feedBackBannerBottom", Off(Fill("FeedBackBanner", c, typeof(FeedBackBanner))));
+            B.Set(menu, "_allPromoPopups", new List<MenuManager.PromoPopData>
+            {
+                Promo<PromoAskFeedBack>("PromoFeedBack", PromoPopupType.FeedBack, c),
+                Promo<PromoPopup>("PromoRateUs", PromoPopupType.RateUs, c),
+                Promo<PromoPlayerSatisfied>("PromoPlayerSatisfied", PromoPopupType.PlayerSatisfied, c)
+            });
+        }
+
+        // A pop-up that the jobs here do not open: its script with blank widgets.
+        static GameObject Popup<T>(string name, Transform parent) where T : Component
+        {
+            GameObject go = Off(Stretch(name, parent));
+            Blanks(go.AddComponent<T>());
+            return go;
+        }
+
+        static MenuManager.PromoPopData Promo<T>(string name, PromoPopupType type, Transform parent) where T : PromoPopup
+        {
+            GameObject go = Off(Stretch(name, parent));
+            T promo = go.AddComponent<T>();
+            B.Set(promo, "_promoType", type);
+            if (promo is PromoAskFeedBack)
+            {
+                GameObject input = Rect("InputFeedback", go.transform, 0, 0, 800, 300, typeof(TMP_InputField));
+                B.Set(promo, "_contentText", B.Text("Text", B.Ui("TextArea", input.transform).transform));
+            }
+            Blanks(promo);
+            return new MenuManager.PromoPopData { PromoType = type, PromoGameObject = go };
+        }
+
+        // The settings pop-up of the top bar menu: one button per handler (the beta ones hidden in release builds).
+        static GameObject Settings(Transform c, LevelSelectionScreen levelSelection)
+        {
+            GameObject go = Off(Stretch("SettingsPopUp", c));
+            SettingsPopUp p = go.AddComponent<SettingsPopUp>();
+            GameObject panel = Rect("pnlSettings", go.transform, 0, 0, 900, 1400, typeof(Image));
+            B.Set(p, "PanelToMove", panel);
+            B.Set(p, "_levelSelectionScreen", levelSelection);
+            B.Set(p, "_muteIcon", Button("BtnToggleSound", panel.transform, -250, 500, p.BtnToggleSound).GetComponent<Image>());
+            B.Set(p, "_soundMuted", Sprite("soundMuted"));
+            B.Set(p, "_soundUnMuted", Sprite("soundUnMuted"));
+            Button("BtnShop", panel.transform, 0, 500, p.BtnShop, "Shop");
+            Button("BtnCustomizeZalteVik", panel.transform, 250, 500, p.BtnCustomizeZalteVik, "Skins");
+            B.Set(p, "_rateUs", Button("BtnRateUs", panel.transform, -250, 300, p.BtnRateUs, "Rate us").gameObject);
+            B.Set(p, "_facebookButton", Button("BtnFacebook", panel.transform, 0, 300, p.BtnFacebook, "Facebook"));
+            Button("BtnRemoveAds", panel.transform, 250, 300, p.BtnRemoveAds, "Remove ads");
+            Button("BtnSupport", panel.transform, -250, 100, p.BtnSupport, "Contact us");
+            Button share = Button("BtnShareAppToFriends", panel.transform, 0, 100, p.BtnShareAppToFriends);
+            share.gameObject.AddComponent<TextMeshProUGUI>();
+            share.gameObject.AddComponent<Localize>();
+            B.Set(p, "_shareButton", share.transform);
+            B.Set(p, "_quitLevel", Button("BtnQuitLevel", panel.transform, 250, 100, p.BtnQuitLevel, "Quit level").gameObject);
+            Button("BtnClose", panel.transform, 400, 650, p.BtnClose);
+            GameObject beta = Rect("pnlBeta", panel.transform, 0, -300, 800, 300, typeof(DisableObjectWhenRunningAsRelease));
+            Button("BtnResetProgress", beta.transform, -200, 50, p.BtnResetProgress, "Reset progress");
+            Button("BtnUnlockAllLevels", beta.transform, 200, 50, p.BtnUnlockAllLevels, "Unlock all");
+            Button("BtnFailCurrentLevel", beta.transform, -200, -100, p.BtnFailCurrentLevel, "Fail level");
+            Button("BtnCompleteLevel", beta.transform, 200, -100, p.BtnCompleteLevel, "Complete level");
+            Blanks(p);
+            return go;
+        }
+
+        // The coin shop: a holder that the ShopItem buttons are made in, no-ads, restore, rewarded video.
+        static GameObject Shop(Transform c)
+        {
+            GameObject go = Off(Stretch("ShopPopUp", c));
+            ShopPopUp p = go.AddComponent<ShopPopUp>();
+            GameObject panel = Rect("pnlHolder", go.transform, 0, 0, 900, 1400, typeof(Image));
+            B.Set(p, "_pnlHolder", panel);
+            B.Set(p, "_shopItemPrefab", UiPrefabs.Get(UiPrefabs.Ui + "ShopItem"));
+            B.Set(p, "_buttonTransformHolder", Rect("pnlItems", panel.transform, 0, 200, 800, 600, typeof(VerticalLayoutGroup)).transform);
+            GameObject noAds = Button("BtnBuyNoAds", panel.transform, -200, -300, p.BtnBuyNoAds).gameObject;
+            B.Set(p, "_removeAdsButton", noAds);
+            B.Set(p, "_txtCostNoAds", Text("txtCostNoAds", noAds.transform, 0, -40));
+            B.Set(p, "_restoreButton", Button("BtnRestorePurchases", panel.transform, 200, -300, () => MazeGame.Managers.Manager<IAPurchaseManager>.Instance.RestorePurchases(), "Restore").gameObject);
+            B.Set(p, "_rewardedVideoButton", Button("BtnWatchRewardedVideo", panel.transform, 0, -450, p.BtnWatchRewardedVideo, "Watch video"));
+            Button("BtnClose", panel.transform, 400, 650, p.BtnClosePopUp);
+            Blanks(p);
+            return go;
+        }
+
+        static GameObject PrivacyPolicy(Transform c)
+        {
+            GameObject go = Off(Stretch("PrivacyPolicyPopUp", c));
+            PrivacyPolicyPopup p = go.AddComponent<PrivacyPolicyPopup>();
+            B.Set(p, "_backgroundContent", Stretch("pnlBackground", go.transform).transform);
+            B.Set(p, "_backgroundItemPrefab", UiPrefabs.Get(UiPrefabs.Ui + "BackgroundItem"));
+            GameObject panel = Rect("pnlPolicy", go.transform, 0, 0, 900, 900, typeof(Image));
+            Text("txtTitle", panel.transform, 0, 350, "Privacy policy");
+            Text("txtMessage", panel.transform, 0, 150, "Please read and accept our privacy policy and terms of service.");
+            Button("BtnPrivacyPolicy", panel.transform, -200, -100, p.BtnPrivacyPolicy, "Privacy policy");
+            Button("BtnTermsOfService", panel.transform, 200, -100, p.BtnTermsOfService, "Terms of service");
+            Button("BtnAcceptPolicies", panel.transform, 0, -300, p.BtnAcceptPolicies, "Accept");
+            return go;
+        }
+
+        static GameObject Tutorial(Transform c)
+        {
+            GameObject go = Off(Stretch("TutorialPopUp", c));
+            Tutorial t = go.AddComponent<Tutorial>();
+            // The whole pop-up takes the pointer-down event (its EventTrigger): tap PnlTutorial.
+            Button tap = B.Button("PnlTutorial", go.transform, t.EventTriggerTutorialPointerDown);
+            RectTransform tapRect = (RectTransform)tap.transform;
+            tapRect.anchorMin = Vector2.zero;
+            tapRect.anchorMax = new Vector2(1f, 1f);
+            tapRect.sizeDelta = Vector2.zero;
+            B.Set(t, "_pnlBoundariesRectTransform", Stretch("pnlBoundaries", go.transform));
+            GameObject clippyAndText = Rect("pnlClippyAndText", go.transform, 0, 500, 900, 400);
+            GameObject clippy = Rect("pnlClippy", clippyAndText.transform, -300, 0, 250, 250, typeof(Image));
+            GameObject text = Rect("pnlText", clippyAndText.transform, 120, 0, 600, 300, typeof(Image));
+            TextMeshProUGUI message = B.Text("txtMessage", text.transform);
+            B.Set(t, "_txtMessage", message);
+            B.Set(t, "_localize", message.gameObject.AddComponent<Localize>());
+            B.Set(t, "_pnlClippyAndText", clippyAndText);
+            B.Set(t, "_pnlClippyTransform", clippy);
+            B.Set(t, "_pnlText", text.transform);
+            B.Set(t, "_mouthSprites", new List<Sprite>(Sprites("mouth", 5)));
+            B.Set(t, "_mouthImage", Image("imgMouth", clippy.transform));
+            B.Set(t, "_eyeTransform", Image("imgEye", clippy.transform).transform);
+            GameObject hand = Off(Stretch("pnlHand", go.transform));
+            B.Set(t, "_dragHand", Rect("imgHand", hand.transform, 0, 0, 150, 150, typeof(Image), typeof(Animator)));
+            B.Set(t, "_animatorHand", hand.transform.GetChild(0).GetComponent<Animator>());
+            return go;
+        }
+
+        static GameObject StartLevel(Transform c)
+        {
+            GameObject go = Off(Stretch("StartLevelPopUp", c));
+            StartLevelPopup p = go.AddComponent<StartLevelPopup>();
+            GameObject normal = LevelLayout("pnlNormalLevel", go.transform, p);
+            GameObject mechanic = LevelLayout("pnlNewMechanicLevel", go.transform, p);
+            GameObject bonus = LevelLayout("pnlBonusLevel", go.transform, p);
+            B.Set(p, "_normalLevelPlaceHolder", normal);
+            B.Set(p, "_normalLevelNewMechanicPlaceHolder", mechanic);
+            B.Set(p, "_bonusLevelPlaceHolder", bonus);
+            B.Set(p, "_progressionBar", new[] { (RectTransform)Rect("imgProgressionBar", normal.transform, 0, 200, 600, 40, typeof(Image)).transform });
+
+            GameObject info = Rect("pnlTextInfoBox", mechanic.transform, 0, -150, 800, 300, typeof(Image));
+            GameObject newMechanic = Rect("pnlNewMechanic", info.transform, 0, 0, 800, 300);
+            B.Set(p, "_textMechanic", Text("txtMechanic", newMechanic.transform, 100, 0));
+            B.Set(p, "_iconMechanic", Rect("imgMechanic", newMechanic.transform, -250, 0, 100, 100, typeof(Image)));
+            GameObject quote = Rect("pnlInfoText", info.transform, 0, 0, 800, 300);
+            B.Set(p, "_titleInfoBox", Text("txtInfoTitle", quote.transform, 0, 100));
+            B.Set(p, "_textInfoBox", Text("txtInfo", quote.transform, 0, 0));
+            B.Set(p, "_textInfoBoxPanel", info);
+            B.Set(p, "_newMechanicBox", newMechanic);
+            B.Set(p, "_infoTextIncTitleBox", quote);
+            GameObject infoBonus = Rect("pnlTextInfoBoxBonus", bonus.transform, 0, -150, 800, 300, typeof(Image));
+            B.Set(p, "_titleInfoBoxBonus", Text("txtInfoTitle", infoBonus.transform, 0, 100));
+            B.Set(p, "_textInfoBoxBonus", Text("txtInfo", infoBonus.transform, 0, 0));
+            B.Set(p, "_textInfoBoxPanelBonus", infoBonus);
+            B.Set(p, "_mechanics", Mechanics<StartLevelPopup.MechanicConfig>((t, i) => new StartLevelPopup.MechanicConfig { mechanicType = t, mechanicIcon = i }));
+            return go;
+        }
+
+        // One of the three layouts: progress (child 0), title, the skin preview and the play, solution and skip buttons.
+        static GameObject LevelLayout(string name, Transform parent, StartLevelPopup p)
+        {
+            GameObject go = Off(Rect(name, parent, 0, 0, 900, 1100, typeof(Image)));
+            GameObject progress = Rect("pnlProgress", go.transform, 0, 260, 600, 60);
+            B.Text("txtProgress", progress.transform).gameObject.AddComponent<Localize>().enabled = false;
+            Text("txtTitle", go.transform, 0, 450);
+            GameObject skin = Rect("Zaltevik", go.transform, 0, 100, 200, 200);
+            StartLevelZaltevik z = skin.AddComponent<StartLevelZaltevik>();
+            Image b = Image("imgBase", skin.transform), s = Image("imgSocket", b.transform), e = Image("imgEye", s.transform);
+            B.Set(z, "_playerBaseImage", b);
+            B.Set(z, "_playerSocketImage", s);
+            B.Set(z, "_playerEyeImage", e);
+            GameObject buttons = Rect("pnlButtonHolder", go.transform, 0, -400, 800, 250);
+            Button("btnPlay", buttons.transform, 0, 60, p.BtnPlayLevel, "Play");
+            GameObject holder = Rect("holderSkipSolution", buttons.transform, 0, -70, 800, 100, typeof(ContentSizeFitter));
+            Button solution = Button("btnWatchSolution", holder.transform, -150, 0, p.BtnShowSolution);
+            Rect("imgIcon", solution.transform, 0, 0, 60, 60, typeof(Image)).transform.SetAsFirstSibling();
+            Button skip = Button("btnSkip", holder.transform, 150, 0, p.BtnSkipLevel, "Skip");
+            Text("txtCostSkip", Rect("iconCoin", skip.transform, 60, 0, 40, 40, typeof(Image)).transform, 0, 0);
+            Button("BtnClose", go.transform, 400, 500, p.BtnClosePopup);
+            return go;
+        }
+    }
+}
