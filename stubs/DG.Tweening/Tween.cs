@@ -329,7 +329,8 @@ namespace DG.Tweening
                     {
                         continue;
                     }
-                    t.GotoTime(Math.Min(to - item.start, item.end - item.start), isUpdate);
+                    // Past its end a child goes to exactly its full time: end - start can round just below it.
+                    t.GotoTime(to >= item.end ? t.duration * t.loops : to - item.start, isUpdate);
                 }
             }
             else
