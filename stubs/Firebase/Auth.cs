@@ -1,5 +1,6 @@
 // Stands in for Firebase Auth: a Facebook credential signs in the local Facebook user.
 using System;
+using System.Collections.Generic;
 using System.Threading.Tasks;
 
 namespace Firebase.Auth
@@ -30,9 +31,25 @@ namespace Firebase.Auth
 
     public class FirebaseAuth
     {
+        private static readonly List<Action> Replies = new List<Action>();
+
         static FirebaseAuth()
         {
-            UnityEngine.Host.PlayerLoop.Resetting += () => DefaultInstance = new FirebaseAuth();
+            UnityEngine.Host.PlayerLoop.Resetting += () =>
+            {
+                DefaultInstance = new FirebaseAuth();
+                Replies.Clear();
+            };
+            // The service answers on a later frame, as over the network: the caller's code after the call runs first.
+            UnityEngine.Host.PlayerLoop.EndOfFrame += () =>
+            {
+                Action[] due = Replies.ToArray();
+                Replies.Clear();
+                foreach (Action reply in due)
+                {
+                    reply();
+                }
+            };
         }
 
         public static FirebaseAuth DefaultInstance { get; private set; } = new FirebaseAuth();
@@ -44,22 +61,28 @@ namespace Firebase.Auth
         // Accepts the token of the Facebook user now logged in; any other token is refused, as the real service does.
         public Task<FirebaseUser> SignInWithCredentialAsync(Credential credential)
         {
+            var answer = new TaskCompletionSource<FirebaseUser>();
             var token = Facebook.Unity.AccessToken.CurrentAccessToken;
             var user = Facebook.Unity.LocalUser.Load();
             if (token == null || user == null || token.TokenString != credential.FacebookToken || token.UserId != user.Id)
             {
-                return Task.FromException<FirebaseUser>(new InvalidOperationException("The supplied auth credential is malformed or has expired."));
+                Replies.Add(() => answer.SetException(new InvalidOperationException("The supplied auth credential is malformed or has expired.")));
+                return answer.Task;
             }
-            string uid = "fb-" + user.Id;
-            if (CurrentUser == null || CurrentUser.UserId != uid)
+            Replies.Add(() =>
             {
-                CurrentUser = new FirebaseUser { UserId = uid, DisplayName = user.Name };
-                if (StateChanged != null)
+                string uid = "fb-" + user.Id;
+                if (CurrentUser == null || CurrentUser.UserId != uid)
                 {
-                    StateChanged(this, EventArgs.Empty);
+                    CurrentUser = new FirebaseUser { UserId = uid, DisplayName = user.Name };
+                    if (StateChanged != null)
+                    {
+                        StateChanged(this, EventArgs.Empty);
+                    }
                 }
-            }
-            return Task.FromResult(CurrentUser);
+                answer.SetResult(CurrentUser);
+            });
+            return answer.Task;
         }
     }
 }

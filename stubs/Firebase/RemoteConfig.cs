@@ -1,4 +1,4 @@
-// Stands in for Firebase Remote Config: a fetch reads the flat settings file Assets/Resources/RemoteConfig.json.
+// Stands in for Firebase Remote Config: a fetch reads the flat settings file Assets/Resources/RemoteConfig.json (or the file env MAZE_REMOTE_CONFIG names).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -108,7 +108,7 @@ namespace Firebase.RemoteConfig
         // The settings file is the server: present means a successful fetch of its values, missing means the fetch failed.
         public static Task FetchAsync(TimeSpan cacheExpiration)
         {
-            string path = Path.Combine(Directory.GetCurrentDirectory(), SettingsFile);
+            string path = Path.Combine(Directory.GetCurrentDirectory(), Environment.GetEnvironmentVariable("MAZE_REMOTE_CONFIG") ?? SettingsFile);
             if (!File.Exists(path))
             {
                 Info.LastFetchStatus = LastFetchStatus.Failure;

@@ -100,6 +100,13 @@ namespace Player
                     case "toggle":
                         Widget<Toggle>(a[1], t => t.isOn = !t.isOn);
                         break;
+                    case "pause":
+                    case "resume":
+                        PlayerLoop.SendApplicationMessage("OnApplicationPause", a[0] == "pause");
+                        break;
+                    case "notification":
+                        Notification(a.Length > 1 ? int.Parse(a[1]) : 0);
+                        break;
                     case "wait":
                         PlayerLoop.Run(F(a[1]));
                         return;
@@ -170,6 +177,22 @@ namespace Player
             {
                 Debug.LogException(e);
             }
+        }
+
+        // Lists the scheduled local notifications; with N, the app is opened from the Nth of them.
+        static void Notification(int n)
+        {
+            var scheduled = VoxelBusters.NativePlugins.NotificationService.ScheduledNotifications;
+            if (n < 1 || n > scheduled.Count)
+            {
+                for (int i = 0; i < scheduled.Count; i++)
+                {
+                    Console.WriteLine((i + 1) + ": " + scheduled[i].FireDate.ToString("yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture) + " " + scheduled[i].AlertBody);
+                }
+                return;
+            }
+            Console.WriteLine("opened from: " + scheduled[n - 1].AlertBody);
+            VoxelBusters.NativePlugins.NotificationService.Launch(scheduled[n - 1]);
         }
 
         static void Tap(string name)

@@ -82,6 +82,16 @@ namespace VoxelBusters.NativePlugins
             get { return Scheduled.AsReadOnly(); }
         }
 
+        // Host side: the user opens the app from a scheduled notification; it leaves the list and the app hears it launched with it.
+        public static void Launch(CrossPlatformNotification notification)
+        {
+            Scheduled.Remove(notification);
+            if (DidLaunchWithLocalNotificationEvent != null)
+            {
+                DidLaunchWithLocalNotificationEvent(notification);
+            }
+        }
+
         public void RegisterNotificationTypes(NotificationType _notificationTypes)
         {
             _enabledTypes = _notificationTypes;

@@ -1,4 +1,5 @@
 using DG.Tweening;
+using MazeGame.Animations;
 using MazeGame.Managers;
 using MazeGame.UI;
 using UnityEngine;
@@ -89,11 +90,19 @@ namespace MazeGame.Core
             }
 
             // Energy may reach zero; the level is lost only when a step or hit finds nothing
-            // left, so a level can still be finished with its last unit of energy.
+            // left, so a level can still be finished with its last unit of energy. The player
+            // then stops and spins, and the revive pop-up counts down to the failed screen.
             if (_currentEnergy <= 0)
             {
                 _isEmpty = true;
-                Manager<LevelManager>.Instance.CurrentActiveLevel.Properties.Player.RunsOutOfEnergy();
+                ActiveLevel level = Manager<LevelManager>.Instance.CurrentActiveLevel;
+                if (!level.LevelIsFinished)
+                {
+                    level.GameOver = true;
+                    level.Properties.Player.StopMoving(level.Properties.Player.transform.position);
+                    level.Properties.Player.MoveIsNotAllowed = true;
+                    level.Properties.Player.GetComponent<PlayerAnimation>().PlayReviveAnimation();
+                }
                 return;
             }
 

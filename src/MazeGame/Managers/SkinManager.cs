@@ -115,6 +115,7 @@ namespace MazeGame.Managers
         /// </summary>
         public void InitializeSkins()
         {
+            _allSkins = new Dictionary<string, SkinData>();
             _shopSkins = new Dictionary<string, SkinData>();
             _bonusSkins = new List<SkinData>();
 
@@ -122,8 +123,7 @@ namespace MazeGame.Managers
             var allSkinData = JsonUtility.FromJson<AllSkinData>(allSkinJson);
             foreach (var skin in allSkinData.AllSkins)
             {
-                // _allSkins is never reset here, so a second call throws on the duplicate id; an
-                // id repeated in the JSON throws as well.
+                // An id repeated in the JSON throws.
                 _allSkins.Add(skin.Id, skin);
                 // A bonus skin already unlocked is treated as a shop skin; only locked bonus skins
                 // stay in the random pool.

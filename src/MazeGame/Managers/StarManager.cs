@@ -80,9 +80,9 @@ namespace MazeGame.Managers
 
             foreach (KeyValuePair<string, int> item in UserDataManager.AmountStarsPerLevel)
             {
-                // Keys containing a dash are left out of the total, so only keys without one
-                // count.
-                if (!item.Key.Contains("-"))
+                // Keys are "world-level" or "world-level-bonus" (GetLevelKey): bonus levels are
+                // left out of the total.
+                if (item.Key.Split('-').Length <= 2)
                 {
                     allStars += item.Value;
                 }

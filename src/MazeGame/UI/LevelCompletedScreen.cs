@@ -300,6 +300,14 @@ namespace MazeGame.UI
                             }
                         }
                         _uiAnimations.AnimateStarsReceive(animatedStars, _endPositionStars);
+                        // The stars are kept when better than the stored ones, and the screen moves
+                        // on as the bonus path below does.
+                        int levelNr = Manager<LevelManager>.Instance.CurrentActiveLevel.CurrentLevelNr, bonusNr = Manager<LevelManager>.Instance.CurrentActiveLevel.CurrentBonusNr;
+                        if (Manager<StarManager>.Instance.GetStarAmountLevel(levelNr, bonusNr) < starAmount)
+                        {
+                            Manager<StarManager>.Instance.SetStarAmountLevel(levelNr, bonusNr, starAmount);
+                        }
+                        StartCoroutine(WaitToGoLevelSelection());
                     }
                 }));
             }
@@ -369,8 +377,7 @@ namespace MazeGame.UI
                                 Manager<EconomyManager>.Instance.IncreaseRoboCoins(coinMultiplier * 20, "Game", "BonusLevelCompleted");
                             }
 
-                            // Only the bonus path moves on from this screen by itself; with 0
-                            // stars no tween is added, so this is never reached.
+                            // With 0 stars no tween is added, so this is never reached.
                             StartCoroutine(WaitToGoLevelSelection());
                         }
                 }));

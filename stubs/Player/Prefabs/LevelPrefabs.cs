@@ -86,6 +86,9 @@ namespace Player
 
         static GameObject P(string name) => Resources.Load<GameObject>(Root + name);
 
+        // The floor tiles' layer, for what raycasts them from outside the level (the walkway item).
+        internal static LayerMask FloorMask => Mask(Floor);
+
         static void Reg(string name, Func<GameObject> build) => Prefabs.Register(Root + name, build);
 
         #region Building blocks
@@ -130,7 +133,8 @@ namespace Player
             return c;
         }
 
-        static Animator Anim(GameObject go, params string[] clips)
+        // An animator whose controller holds clips of these names (Utility.AnimationLength reads them).
+        internal static Animator Anim(GameObject go, params string[] clips)
         {
             Animator a = go.AddComponent<Animator>();
             a.runtimeAnimatorController = new RuntimeAnimatorController

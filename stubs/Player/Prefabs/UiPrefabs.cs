@@ -40,7 +40,7 @@ namespace Player
             Prefabs.Register(Map + "MechanicTooltip", Tooltip);
             Prefabs.Register(Map + "facebookFriend", FacebookFriend);
             Prefabs.Register(Ui + "BackgroundItem", () => Build.Ui("BackgroundItem", null, typeof(Image)));
-            Prefabs.Register(Ui + "Skin", Skin);
+            Prefabs.Register(Ui + "Skin", SkinPrefab);
             Prefabs.Register(Ui + "FlyingCoin", () => Build.Ui("FlyingCoin", null, typeof(Image)));
             Prefabs.Register(Ui + "AmountText", () => Build.Ui("AmountText", null, typeof(TextMeshProUGUI)));
             Prefabs.Register(Ui + "RewardCoinCard", () => RewardCard("RewardCoinCard"));
@@ -205,22 +205,6 @@ namespace Player
         {
             GameObject go = Build.Ui("facebookFriend");
             Build.Set(go.AddComponent<LevelSelectionFacebookFriendPanel>(), "_txtName", Build.Text("txtName", go.transform));
-            return go;
-        }
-
-        static GameObject Skin()
-        {
-            GameObject go = Build.Ui("Skin", null, typeof(Image), typeof(Button));
-            SkinPreview p = go.AddComponent<SkinPreview>();
-            Image b = Image("imgBase", go.transform), s = Image("imgSocket", b.transform), e = Image("imgEye", s.transform);
-            Build.Set(p, "_baseImage", b);
-            Build.Set(p, "_socketImage", s);
-            Build.Set(p, "_eyeImage", e);
-            Blanks(p);
-            foreach (string f in new[] { "_equipedBorderImage", "_equipedCheckmarkImage", "_selectedImage", "_lockedImage", "_bonusType" })
-            {
-                Inspector.Get<GameObject>(p, f).SetActive(false);
-            }
             return go;
         }
 

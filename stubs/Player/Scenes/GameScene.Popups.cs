@@ -19,40 +19,33 @@ namespace Player
             B.Set(menu, "_tutorialPopUp", Tutorial(c));
             B.Set(menu, "_startLevelPopUp", StartLevel(c));
             B.Set(menu, "_playerImpactPopUp", Off(Fill("PlayerImpactPopUp", c, typeof(Image))));
-            B.Set(menu, "_testLevelPopUp", Popup<TestPopUp>("TestLevelPopUp", c));
-            B.Set(menu, "_testWorldPopUp", Popup<TestPopUp>("TestWorldPopUp", c));
+            B.Set(menu, "_testLevelPopUp", TestPopup("TestLevelPopUp", c, false));
+            B.Set(menu, "_testWorldPopUp", TestPopup("TestWorldPopUp", c, true));
             B.Set(menu, "_settingsPopUp", Settings(c, levelSelection));
             B.Set(menu, "_optionsPopUp", Popup<OptionsPopUp>("OptionsPopUp", c));
             B.Set(menu, "_quitLevelPopUp", Popup<IngamePopUp>("QuitLevelPopUp", c));
             B.Set(menu, "_restartLevelPopUp", Popup<IngamePopUp>("RestartLevelPopUp", c));
-            B.Set(menu, "_revivePopUp", Popup<RevivePopUp>("RevivePopUp", c));
+            B.Set(menu, "_revivePopUp", Revive(c));
             B.Set(menu, "_rewardedVideo", Popup<IngamePopUp>("RewardedVideoPopUp", c));
-            B.Set(menu, "_watchSolution", Popup<CoinOrRewardPopup>("WatchSolutionPopUp", c));
-            B.Set(menu, "_skipLevel", Popup<CoinOrRewardPopup>("SkipLevelPopUp", c));
+            B.Set(menu, "_watchSolution", CoinOrReward("WatchSolutionPopUp", c, false));
+            B.Set(menu, "_skipLevel", CoinOrReward("SkipLevelPopUp", c, true));
             B.Set(menu, "_panicPopUp", Popup<IngamePopUp>("PanicPopUp", c));
-            B.Set(menu, "_shopPopUp", Shop(c));
+            B.Set(menu, "_shopPopUp", ShopPopup(c));
             B.Set(menu, "_extraBonusSkinsPopUp", Popup<MessagePopUp>("ExtraBonusSkinsPopUp", c));
-            B.Set(menu, "_RewardedVideoFailedPopUp", Popup<RewardedVideoFailedPopup>("RewardedVideoFailedPopUp", c));
+            B.Set(menu, "_RewardedVideoFailedPopUp", VideoFailed(c));
             B.Set(menu, "_RefillBatteryPopUp", Popup<IngamePopUp>("RefillBatteryPopUp", c));
             B.Set(menu, "_UnlockedFirstBonusLevelPopup", Popup<BonusLevelPopup>("UnlockedFirstBonusLevelPopUp", c));
             B.Set(menu, "_ErrorPopUp", Popup<MessagePopUp>("ErrorPopUp", c));
-            B.Set(menu, "_ErrorLoadingIAPPopUp", Popup<ErrorLoadingIAPPopUp>("ErrorLoadingIAPPopUp", c));
-            B.Set(menu, "_ContactUsPopup", Popup<PopContactUs>("ContactUsPopUp", c));
-            B.Set(menu, "_coinOrRewardPopUp", Popup<CoinOrRewardPopup>("CoinOrRewardPopUp", c));
+            B.Set(menu, "_ErrorLoadingIAPPopUp", ErrorLoadingIap(c));
+            B.Set(menu, "_ContactUsPopup", ContactUs(c));
+            B.Set(menu, "_coinOrRewardPopUp", CoinOrReward("CoinOrRewardPopUp", c, false));
             B.Set(menu, "_startLevelBannerPopUp", Popup<StartLevelBannerPopUp>("StartLevelBannerPopUp", c));
-            B.Set(menu, "_levelCompletedPopUp", Popup<LevelCompletedPopup>("LevelCompletedPopUp", c));
-            B.Set(menu, "_solutionOptionsPopUp", Popup<HintOptionsPanel>("SolutionOptionsPopUp", c));
-            B.Set(menu, "_facebookPopUp", Popup<MessagePopUp>("FacebookPopUp", c));
-            GameObject auto = Popup<PopupAutoLevelStart>("AutoLevelTestPopUp", c);
-            B.Set(auto.GetComponent<PopupAutoLevelStart>(), "automatedTesting", Blanks(auto.AddComponent<AutomatedTesting>()));
-            B.Set(menu, "_autoLevelTestPopup", auto);
-            B.Set(menu, "_feedBackBannerBottom", Off(Fill("FeedBackBanner", c, typeof(FeedBackBanner))));
-            B.Set(menu, "_allPromoPopups", new List<MenuManager.PromoPopData>
-            {
-                Promo<PromoAskFeedBack>("PromoFeedBack", PromoPopupType.FeedBack, c),
-                Promo<PromoPopup>("PromoRateUs", PromoPopupType.RateUs, c),
-                Promo<PromoPlayerSatisfied>("PromoPlayerSatisfied", PromoPopupType.PlayerSatisfied, c)
-            });
+            B.Set(menu, "_levelCompletedPopUp", LevelCompletedPopUp(c));
+            B.Set(menu, "_solutionOptionsPopUp", HintPanel("SolutionOptionsPopUp", c));
+            B.Set(menu, "_facebookPopUp", FacebookPopUp(c));
+            B.Set(menu, "_autoLevelTestPopup", AutoLevelTest(levelSelection.transform));
+            B.Set(menu, "_feedBackBannerBottom", FeedbackBanner(c));
+            B.Set(menu, "_allPromoPopups", Promos(c));
         }
 
         // A pop-up that the jobs here do not open: its script with blank widgets.
@@ -61,20 +54,6 @@ namespace Player
             GameObject go = Off(Stretch(name, parent));
             Blanks(go.AddComponent<T>());
             return go;
-        }
-
-        static MenuManager.PromoPopData Promo<T>(string name, PromoPopupType type, Transform parent) where T : PromoPopup
-        {
-            GameObject go = Off(Stretch(name, parent));
-            T promo = go.AddComponent<T>();
-            B.Set(promo, "_promoType", type);
-            if (promo is PromoAskFeedBack)
-            {
-                GameObject input = Rect("InputFeedback", go.transform, 0, 0, 800, 300, typeof(TMP_InputField));
-                B.Set(promo, "_contentText", B.Text("Text", B.Ui("TextArea", input.transform).transform));
-            }
-            Blanks(promo);
-            return new MenuManager.PromoPopData { PromoType = type, PromoGameObject = go };
         }
 
         // The settings pop-up of the top bar menu: one button per handler (the beta ones hidden in release builds).
@@ -105,25 +84,6 @@ namespace Player
             Button("BtnUnlockAllLevels", beta.transform, 200, 50, p.BtnUnlockAllLevels, "Unlock all");
             Button("BtnFailCurrentLevel", beta.transform, -200, -100, p.BtnFailCurrentLevel, "Fail level");
             Button("BtnCompleteLevel", beta.transform, 200, -100, p.BtnCompleteLevel, "Complete level");
-            Blanks(p);
-            return go;
-        }
-
-        // The coin shop: a holder that the ShopItem buttons are made in, no-ads, restore, rewarded video.
-        static GameObject Shop(Transform c)
-        {
-            GameObject go = Off(Stretch("ShopPopUp", c));
-            ShopPopUp p = go.AddComponent<ShopPopUp>();
-            GameObject panel = Rect("pnlHolder", go.transform, 0, 0, 900, 1400, typeof(Image));
-            B.Set(p, "_pnlHolder", panel);
-            B.Set(p, "_shopItemPrefab", UiPrefabs.Get(UiPrefabs.Ui + "ShopItem"));
-            B.Set(p, "_buttonTransformHolder", Rect("pnlItems", panel.transform, 0, 200, 800, 600, typeof(VerticalLayoutGroup)).transform);
-            GameObject noAds = Button("BtnBuyNoAds", panel.transform, -200, -300, p.BtnBuyNoAds).gameObject;
-            B.Set(p, "_removeAdsButton", noAds);
-            B.Set(p, "_txtCostNoAds", Text("txtCostNoAds", noAds.transform, 0, -40));
-            B.Set(p, "_restoreButton", Button("BtnRestorePurchases", panel.transform, 200, -300, () => MazeGame.Managers.Manager<IAPurchaseManager>.Instance.RestorePurchases(), "Restore").gameObject);
-            B.Set(p, "_rewardedVideoButton", Button("BtnWatchRewardedVideo", panel.transform, 0, -450, p.BtnWatchRewardedVideo, "Watch video"));
-            Button("BtnClose", panel.transform, 400, 650, p.BtnClosePopUp);
             Blanks(p);
             return go;
         }

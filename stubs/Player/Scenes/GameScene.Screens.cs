@@ -30,13 +30,13 @@ namespace Player
             GameObject levelSelection = LevelSelection(c);
             B.Set(menu, "_levelSelectionScreen", levelSelection);
             B.Set(menu, "_inGameScreen", Game(c, levels, layout, cameraControl));
-            B.Set(menu, "_shopScreen", ScreenOf<Shop>("ShopScreen", c));
+            B.Set(menu, "_shopScreen", ShopScreen(c));
             B.Set(menu, "_levelCompletedScreen", LevelCompleted(c));
-            B.Set(menu, "_levelFailedScreen", ScreenOf<LevelFailedScreen>("LevelFailedScreen", c));
-            B.Set(menu, "_testLevelSelectionScreen", ScreenOf<TestLevelSelectionScreen>("TestLevelSelectionScreen", c));
-            B.Set(menu, "_customizePlayerScreen", Customize(c));
+            B.Set(menu, "_levelFailedScreen", LevelFailed(c));
+            B.Set(menu, "_testLevelSelectionScreen", TestLevelSelection(c));
+            B.Set(menu, "_customizePlayerScreen", CustomizeScreen(c));
             B.Set(menu, "_receiveReward", ReceiveReward(c));
-            B.Set(menu, "_equipSkin", ScreenOf<EquipSkinScreen>("EquipSkinScreen", c));
+            B.Set(menu, "_equipSkin", EquipSkin(c));
 
             InfoTopBar top = TopBar(c);
             B.Set(menu, "_topBar", top);
@@ -50,13 +50,12 @@ namespace Player
             B.Set(ui, "_coinCounterText", Field(top, "_txtAmountCurrency"));
             B.Set(ui, "_amountTextPrefab", UiPrefabs.Get(UiPrefabs.Ui + "AmountText"));
             B.Set(menu, "_uiAnimations", ui);
+            B.Set(UnityEngine.Host.Inspector.Get<GameObject>(menu, "_levelCompletedScreen").GetComponent<LevelCompletedScreen>(), "_uiAnimations", ui);
 
             GameObject banner = Off(Rect("BannerOverlay", c, 0, -Screen.height / 2f + 75, Screen.width, 150, typeof(Image)));
             B.Set(ads, "blackOverlayBanner", banner);
 
-            DebugGameplayPanel debug = Off(Stretch("DebugGameplayPanel", c)).AddComponent<DebugGameplayPanel>();
-            B.Set(debug, "_battery", _hudBattery);
-            levels.DebugPanel = Blanks(debug);
+            BetaTools(menu, levels, levelSelection);
 
             Splash(c);
         }
@@ -69,60 +68,6 @@ namespace Player
             GameObject go = Off(Stretch(name, parent));
             T s = go.AddComponent<T>();
             B.Set(s, "_pnlBoundariesRectTransform", Stretch("pnlBoundaries", go.transform));
-            Blanks(s);
-            return go;
-        }
-
-        // The skins screen: the scroll list the Skin previews go in, the preview of the player, buy and equip.
-        static GameObject Customize(Transform c)
-        {
-            GameObject go = Off(Stretch("CustomizePlayerScreen", c));
-            CustomizePlayerScreen s = go.AddComponent<CustomizePlayerScreen>();
-            B.Set(s, "_pnlBoundariesRectTransform", Stretch("pnlBoundaries", go.transform));
-            GameObject view = Rect("ScrollSkins", go.transform, 0, -400, 1080, 400, typeof(ScrollRect), typeof(ContentSizeChanged));
-            GameObject content = Stretch("Content", view.transform);
-            view.GetComponent<ScrollRect>().content = (RectTransform)content.transform;
-            B.Set(s, "_scrollRect", view);
-            B.Set(s, "_content", content.transform);
-            GameObject player = Rect("Zaltevik", go.transform, 0, 300, 400, 400);
-            ZaltevikAnimation anim = player.AddComponent<ZaltevikAnimation>();
-            Image b = Image("imgBase", player.transform), socket = Image("imgSocket", b.transform), eye = Image("imgEye", socket.transform);
-            B.Set(anim, "_baseImage", b);
-            B.Set(anim, "_socketTransform", socket.transform);
-            B.Set(anim, "_eyeTransform", eye.transform);
-            B.Set(anim, "_transformToGoSocket", Rect("pnlSocketTarget", player.transform, 0, 20, 10, 10));
-            B.Set(anim, "_transformToGoEye", Rect("pnlEyeTarget", socket.transform, 0, 20, 10, 10));
-            B.Set(s, "_zaltevikAnimation", anim);
-            B.Set(s, "_playerBaseImage", b);
-            B.Set(s, "_playerSocketImage", socket);
-            B.Set(s, "_playerEyeImage", eye);
-            B.Set(s, "_titleName", Text("txtSkinName", go.transform, 0, 600));
-            B.Set(s, "_buySkinButton", Button("BtnBuySkin", go.transform, 0, -100, s.BtnBuySkin, "Buy"));
-            B.Set(s, "_equipSkinButton", Button("BtnEquipSkin", go.transform, 0, -100, s.BtnEquipSkin, "Equip"));
-            B.Set(s, "_equipedButton", Button("BtnEquiped", go.transform, 0, -100, null, "Equipped"));
-            Button("BtnShowExtraBonusSkinsPopUp", go.transform, 400, -100, s.BtnShowExtraBonusSkinsPopUp);
-            Blanks(s);
-            return go;
-        }
-
-        // Its Awake and Start read three star holders and six confetti cannons.
-        static GameObject LevelCompleted(Transform c)
-        {
-            GameObject go = Off(Stretch("LevelCompletedScreen", c));
-            LevelCompletedScreen s = go.AddComponent<LevelCompletedScreen>();
-            B.Set(s, "_pnlBoundariesRectTransform", Stretch("pnlBoundaries", go.transform));
-            GameObject[] stars = new GameObject[3];
-            for (int i = 0; i < 3; i++)
-            {
-                stars[i] = Rect("imgStar", Rect("pnlStar" + i, go.transform, -250 + 250 * i, 500, 200, 200).transform, 0, 0, 200, 200, typeof(Image));
-            }
-            B.Set(s, "_starIcons", stars);
-            var cannons = new System.Collections.Generic.List<ParticleSystem>();
-            for (int i = 0; i < 6; i++)
-            {
-                cannons.Add(Rect("Confetti" + i, go.transform, 0, -300 + 100 * i, 10, 10, typeof(ParticleSystem)).GetComponent<ParticleSystem>());
-            }
-            B.Set(s, "_confettiCannons", cannons);
             Blanks(s);
             return go;
         }
@@ -275,7 +220,8 @@ namespace Player
             Button("BtnOpenSkinShop", go.transform, -400, -860, s.BtnOpenSkinShop);
             GameObject login = Rect("pnlFacebookLogIn", go.transform, 0, -860, 300, 100);
             Button("BtnLoginFacebook", login.transform, 0, 0, () => MazeGame.Managers.Manager<FacebookManager>.Instance.BtnLoginFacebook());
-            GameObject logout = Off(Rect("pnlFacebookLogOut", go.transform, 0, -860, 300, 100));
+            // Nothing in the code switches the two panels, so both are shown.
+            GameObject logout = Rect("pnlFacebookLogOut", go.transform, 0, -760, 300, 100);
             Button("BtnLogoutFacebook", logout.transform, 0, 0, () => MazeGame.Managers.Manager<FacebookManager>.Instance.BtnLogoutFacebook());
             B.Set(s, "_facebookLogInPnl", login);
             B.Set(s, "_facebookLogOutPnl", logout);
@@ -347,37 +293,13 @@ namespace Player
             B.Set(s, "_zoomOutSprite", Sprite("zoomOut"));
             B.Set(s, "_zoomInSprite", Sprite("zoomIn"));
 
-            // The inventory bar: pacman coins, the four key colours, the walkway (bridge) item.
             GameObject bottom = Stretch("pnlBottom", go.transform, 0, 0, 0, Screen.height - 250);
             B.Set(s, "_bottomPanel", bottom);
-            GameObject inventory = Fill("pnlInventory", bottom.transform, typeof(HorizontalLayoutGroup));
-            B.Set(s, "_inventoryLayoutGroup", inventory.GetComponent<HorizontalLayoutGroup>());
-            GameObject pacman = Rect("InvPacmanKey", inventory.transform, -400, 0, 120, 120, typeof(Animator), typeof(PacmanCoinPickupAnimation));
-            Image("imgKey", pacman.transform);
-            B.Text("txtAmount", pacman.transform, "0");
-            B.Set(s, "_invPacmanKey", pacman);
-            GameObject[] keys = new GameObject[4];
-            for (int i = 0; i < keys.Length; i++)
-            {
-                keys[i] = Rect("InvKey" + i, inventory.transform, -250 + 130 * i, 0, 120, 120, typeof(Animator), typeof(KeyPickupAnimation));
-                Image("imgKey", keys[i].transform);
-                B.Text("txtAmount", B.Ui("pnlCounter", keys[i].transform).transform, "0");
-            }
-            B.Set(s, "_invKeys", keys);
-            GameObject walkway = Rect("InvWalkway", inventory.transform, 350, 0, 140, 140, typeof(Image), typeof(Button));
-            WalkWayPickUpItem item = walkway.AddComponent<WalkWayPickUpItem>();
-            Image("imgLocked", walkway.transform);
-            Image("imgItem", walkway.transform);
-            B.Text("txtAmount", B.Ui("pnlAmount", walkway.transform).transform, "0");
-            B.Set(item, "_selection", Off(Image("imgSelection", walkway.transform).gameObject));
-            B.Set(s, "_inventoryPickUpItems", new InventoryPickupItem[] { item });
-            B.Set(s, "_walkwayTransform", walkway);
+            Inventory(s, bottom.transform);
 
             B.Set(s, "_bonusLevelPanel", Rect("pnlBonusLevel", go.transform, 0, -700, 1080, 150, typeof(Image)));
             B.Set(s, "_bonusLevelPanelNoInventory", Rect("pnlBonusLevelNoInventory", go.transform, 0, -850, 1080, 150, typeof(Image)));
-            GameObject hint = Off(Stretch("pnlHint", go.transform));
-            Blanks(hint.AddComponent<HintOptionsPanel>());
-            B.Set(s, "_hintPanel", hint);
+            B.Set(s, "_hintPanel", HintPanel("pnlHint", go.transform));
             B.Set(s, "_togglePauseOverlay", Off(Fill("pnlTogglePause", go.transform, typeof(Image))));
             // Swipe tests of beta builds.
             GameObject tests = Rect("pnlTests", go.transform, 0, 600, 900, 100, typeof(DisableObjectWhenRunningAsRelease));

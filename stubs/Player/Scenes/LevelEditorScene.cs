@@ -1,6 +1,10 @@
 // Player: the level editor's scene "LevelEditor" built in code (camera, managers, screens, tool bar, pop-ups), as the Unity scene holds it.
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
 using General.Extensions;
+using LevelEditor.Core.LevelObjects;
 using LevelEditor.Managers;
 using LevelEditor.UI;
 using LevelEditor.UI.Panels;
@@ -96,6 +100,100 @@ namespace Player
             B.Button("BtnMenu", maze.transform, () => pm.GoToScreen(ScreenType.MainScreen));
             B.Set(pm, "_mazeOptions", maze);
             Panels(editor.transform, pm);
+        }
+
+        // What `look` prints of the open editor: screen, panel, pop-up and state; the shown fields and texts; the grid
+        // from the top row down (floors . ~ b d, # none; walls - | where joints are rivers; element letters) and the elements by cell.
+        public static void Look()
+        {
+            PanelManager pm = UnityEngine.Object.FindObjectOfType<PanelManager>();
+            if (pm == null)
+            {
+                return;
+            }
+            LevelCreationManager lcm = Manager<LevelCreationManager>.Instance;
+            Console.WriteLine($"editor: {pm.CurrentScreen}  panel: {pm.CurrentPanel}  popup: {pm.CurrentPopup}  state: {lcm.State}  tool: {lcm.ToolType} {lcm.TargetType}");
+            List<string> shown = new List<string>();
+            foreach (Component c in GameObject.Find("EditorCanvas").GetComponentsInChildren<Component>())
+            {
+                if (!c.gameObject.activeInHierarchy)
+                {
+                    continue;
+                }
+                if (c is TMP_InputField f)
+                {
+                    shown.Add(f.name + "=" + f.text);
+                }
+                else if (c is TMP_Dropdown d)
+                {
+                    shown.Add(d.name + "=" + d.options[d.value].text);
+                }
+                else if (c is Toggle t && c.GetComponent<TargetTypeToggle>() == null)
+                {
+                    shown.Add(t.name + "=" + (t.isOn ? "on" : "off"));
+                }
+                else if (c is TMP_Text x && x.GetComponentInParent<TMP_InputField>() == null && x.GetComponentInParent<TMP_Dropdown>() == null && !string.IsNullOrEmpty(x.text))
+                {
+                    shown.Add(x.text.Trim());
+                }
+            }
+            Console.WriteLine("editor texts: " + string.Join(" | ", shown));
+            if (pm.CurrentScreen == ScreenType.EditorScreen && lcm.LevelTransform.childCount > 0)
+            {
+                Grid(lcm);
+            }
+        }
+
+        static void Grid(LevelCreationManager lcm)
+        {
+            int columns = lcm.LevelSettings.Columns, rows = lcm.LevelSettings.Rows;
+            char[,] map = new char[columns * 2 + 1, rows * 2 + 1];
+            List<FloorSettings> floors = All<FloorSettings>(lcm);
+            List<JointSettings> joints = All<JointSettings>(lcm);
+            void PutJoint(JointSettings j, char c)
+            {
+                bool horizontal = j.Alignment == JointAlignment.Horizontal;
+                map[j.Column * 2 + (horizontal ? 1 : 0), j.Row * 2 + (horizontal ? 0 : 1)] = c == '-' && !horizontal ? '|' : c;
+            }
+            floors.ForEach(f => map[f.Column * 2 + 1, f.Row * 2 + 1] = f.IsActive ? ".~b#d"[(int)f.Type] : '#');
+            joints.ForEach(j => PutJoint(j, " -~=d "[(int)j.Type]));
+            List<string> elements = new List<string>();
+            foreach (Transform t in lcm.LevelTransform)
+            {
+                if (t.GetComponent<FloorSettings>() != null || t.GetComponent<JointSettings>() != null || floors.Count == 0)
+                {
+                    continue;
+                }
+                string tag = t.tag == "Player" ? "Spawn" : t.tag;
+                Vector2 p = t.position;
+                if (tag == "Door" || tag == "RotatorWall" || tag == "TurretWall" || tag == "ButtonWall" || tag == "WallSwitch")
+                {
+                    JointSettings j = joints.OrderBy(x => Vector2.Distance(x.transform.position, p)).First();
+                    PutJoint(j, tag[0]);
+                    elements.Add(tag + " " + j.Id);
+                }
+                else
+                {
+                    FloorSettings f = floors.OrderBy(x => Vector2.Distance(x.transform.position, p)).First();
+                    map[f.Column * 2 + 1, f.Row * 2 + 1] = tag[0];
+                    elements.Add(tag + " " + f.Id);
+                }
+            }
+            for (int y = rows * 2; y >= 0; y--)
+            {
+                StringBuilder line = new StringBuilder("  ");
+                for (int x = 0; x <= columns * 2; x++)
+                {
+                    line.Append(x % 2 == 0 && y % 2 == 0 ? '+' : map[x, y] == '\0' ? ' ' : map[x, y]);
+                }
+                Console.WriteLine(line);
+            }
+            Console.WriteLine("elements: " + string.Join(", ", elements));
+        }
+
+        static List<T> All<T>(LevelCreationManager lcm) where T : Component
+        {
+            return lcm.LevelTransform.Cast<Transform>().Select(t => t.GetComponent<T>()).Where(c => c != null).ToList();
         }
 
         static void OpenExport(ExportSettingsPopUp export, PanelManager pm, bool newName)

@@ -1,0 +1,91 @@
+using System;
+using General.Util;
+using MazeGame.Core;
+using MazeGame.Managers;
+using MazeGame.Util.Extensions;
+using Player;
+using Xunit;
+
+namespace Tests
+{
+    // Jobs 23–24: beta tools and test levels, auto-play; beta comes from the version the user starts with.
+    public class BetaTests : GameTest, IDisposable
+    {
+        static void Start(string version = "1.1")
+        {
+            Environment.SetEnvironmentVariable("MAZE_APP_VERSION", version);
+            AppSettings.SetCurrentBundleVersionCode();
+            ReturningUser();
+            Boot.Start();
+            Type("wait 3");
+        }
+
+        void IDisposable.Dispose()
+        {
+            Environment.SetEnvironmentVariable("MAZE_APP_VERSION", null);
+            AppSettings.SetCurrentBundleVersionCode();
+            System.IO.Directory.CreateDirectory(DataDir);
+            Dispose();
+        }
+
+        [Fact]
+        public void TheTestWorldListsItsLevelsAndPlaysThemInTurn()
+        {
+            Start();
+            Type("tap BtnTestWorld", "type InputWorld 1", "tap BtnShowWorldLevels");
+            Assert.Equal(ScreenType.TestLevelSelection, Screen);
+
+            Type("tap TestLevel1", "swipe right");
+            Assert.Equal("1-1", Level.LevelName);
+            Assert.Equal("ID: 1-1", Manager<LevelManager>.Instance.DebugPanel.numMovesOutput.text);
+
+            Type("tap BtnTopLeftMenu", "tap BtnCompleteLevel", "wait 3");
+            Assert.Equal("1-2", Level.LevelName);
+
+            Type("swipe right", "tap BtnTopLeftMenu", "tap BtnFailCurrentLevel");
+            Assert.Equal(ScreenType.LevelFailed, Screen);
+        }
+
+        [Fact]
+        public void AutoPlayStartsTheScenarioLevelsInTurn()
+        {
+            Start();
+            Type("tap BtnStartRecordingMode", "tap Btn2Stars", "tap BtnStartAutoPlay");
+            Assert.Equal("level1", Level.LevelName);
+            Assert.Equal(ActiveLevel.LevelPlayMode.AutoPlay2Stars, Level.CurrentPlayMode);
+
+            Type("swipe right", "tap BtnTopLeftMenu", "tap BtnCompleteLevel", "wait 3");
+            Assert.Equal("level2", Level.LevelName);
+            Assert.Equal(ActiveLevel.LevelPlayMode.AutoPlay2Stars, Level.CurrentPlayMode);
+        }
+
+        [Fact]
+        public void UnlockAllOpensEveryLevelAndResetProgressClearsThePlayerData()
+        {
+            Start();
+            Type("tap BtnTopLeftMenu", "tap BtnUnlockAllLevels", "tap BtnClose", "tap Level12");
+            Assert.True(Shows(PopUpType.StartLevel));
+
+            Type("tap BtnClose", "tap BtnTopLeftMenu", "tap BtnResetProgress");
+            Assert.Equal(1, UserDataManager.MaximumUnlockedLevel);
+            Assert.Equal(0, Manager<StarManager>.Instance.GetAllReceivedStars());
+        }
+
+        [Theory]
+        [InlineData("1.1", true)]
+        [InlineData("1.0", false)]
+        [InlineData("1.2.3", true)]
+        public void TheBetaToolsShowOnlyForAnOddVersionCode(string version, bool beta)
+        {
+            Start(version);
+            Type("tap BtnTestWorld");
+            Assert.Equal(beta, Shows(PopUpType.TestWorld));
+        }
+
+        [Fact]
+        public void TestLevelsFollowTheirNumbers()
+        {
+            Assert.Equal(new[] { "1-1", "1-2", "1-10" }, Utility.CustomSort(new[] { "1-10", "1-2", "1-1" }));
+        }
+    }
+}
