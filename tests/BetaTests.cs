@@ -9,7 +9,7 @@ using Xunit;
 namespace Tests
 {
     // Jobs 23–24: beta tools and test levels, auto-play; beta comes from the version the user starts with.
-    public class BetaTests : GameTest, IDisposable
+    public class BetaTests : GameTest
     {
         static void Start(string version = "1.1")
         {
@@ -18,14 +18,6 @@ namespace Tests
             ReturningUser();
             Boot.Start();
             Type("wait 3");
-        }
-
-        void IDisposable.Dispose()
-        {
-            Environment.SetEnvironmentVariable("MAZE_APP_VERSION", null);
-            AppSettings.SetCurrentBundleVersionCode();
-            System.IO.Directory.CreateDirectory(DataDir);
-            Dispose();
         }
 
         [Fact]

@@ -25,6 +25,8 @@ namespace Tests
             }
             Directory.SetCurrentDirectory(dir);
             Environment.SetEnvironmentVariable("MAZE_DATA_DIR", DataDir);
+            Environment.SetEnvironmentVariable("MAZE_APP_VERSION", null);
+            AppSettings.SetCurrentBundleVersionCode();
             PlayerLoop.Reset();
         }
 
@@ -59,7 +61,10 @@ namespace Tests
         public void Dispose()
         {
             PlayerLoop.Reset();
-            Directory.Delete(DataDir, true);
+            if (Directory.Exists(DataDir))
+            {
+                Directory.Delete(DataDir, true);
+            }
         }
     }
 }

@@ -112,6 +112,7 @@ namespace Player
                         return;
                     case "look":
                         Look();
+                        LevelEditorScene.Look();
                         return;
                     case "quit":
                         PlayerLoop.SendApplicationMessage("OnApplicationQuit", true);
