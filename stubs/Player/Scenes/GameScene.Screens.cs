@@ -62,16 +62,6 @@ namespace Player
 
         static Component Field(Component c, string field) => UnityEngine.Host.Inspector.Get<Component>(c, field);
 
-        // A screen that the jobs here only show or pass: its script with blank widgets.
-        static GameObject ScreenOf<T>(string name, Transform parent) where T : ScreenBase
-        {
-            GameObject go = Off(Stretch(name, parent));
-            T s = go.AddComponent<T>();
-            B.Set(s, "_pnlBoundariesRectTransform", Stretch("pnlBoundaries", go.transform));
-            Blanks(s);
-            return go;
-        }
-
         static InfoTopBar TopBar(Transform c)
         {
             GameObject go = Stretch("TopBar", c, 0, Screen.height - 150, 0, 0);
