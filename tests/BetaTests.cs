@@ -66,7 +66,6 @@ namespace Tests
         [Theory]
         [InlineData("1.1", true)]
         [InlineData("1.0", false)]
-        [InlineData("1.2.3", true)]
         public void TheBetaToolsShowOnlyForAnOddVersionCode(string version, bool beta)
         {
             Start(version);

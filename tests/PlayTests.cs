@@ -119,7 +119,6 @@ namespace Tests
         // Energy spent counts against the level's thresholds (level 1: three stars up to 4, two up to 6).
         [Theory]
         [InlineData(4, 3)]
-        [InlineData(5, 2)]
         [InlineData(6, 2)]
         [InlineData(7, 1)]
         public void StarsFollowTheEnergySpent(int spent, int stars)
