@@ -198,13 +198,16 @@ namespace Player
 
         static void Tap(string name)
         {
-            Button b = Tappable().FirstOrDefault(x => string.Equals(NameOf(x), name, StringComparison.OrdinalIgnoreCase));
-            if (b == null)
+            List<Button> tappable = Tappable();
+            List<string> names = Names(tappable);
+            int i = names.FindIndex(x => string.Equals(x, name, StringComparison.OrdinalIgnoreCase));
+            if (i < 0)
             {
                 Console.WriteLine("no button " + name);
                 return;
             }
-            Console.WriteLine("tapped " + NameOf(b));
+            Button b = tappable[i];
+            Console.WriteLine("tapped " + names[i]);
             // The finger lands on the button's centre (UI world units are screen pixels).
             Device.MousePosition = b.transform.position;
             try
@@ -227,6 +230,19 @@ namespace Player
                 all = popups.SelectMany(p => p.GetComponentsInChildren<Button>()).Where(b => b.interactable);
             }
             return all.ToList();
+        }
+
+        // The names a user taps: a name that stands more than once gets #2, #3, ... after its first.
+        static List<string> Names(List<Button> buttons)
+        {
+            List<string> names = new List<string>();
+            foreach (Button b in buttons)
+            {
+                string name = NameOf(b);
+                int seen = names.Count(x => x == name || x.StartsWith(name + "#"));
+                names.Add(seen == 0 ? name : name + "#" + (seen + 1));
+            }
+            return names;
         }
 
         // Level map buttons are named by the level they start; the others by their object.
@@ -295,9 +311,12 @@ namespace Player
             IEnumerable<string> texts = shown.SelectMany(g => g.GetComponentsInChildren<TMP_Text>()).Select(t => (t.text ?? "").Trim()).Where(t => t.Length > 0);
             Console.WriteLine("texts: " + string.Join(" | ", texts));
             StringBuilder buttons = new StringBuilder();
-            foreach (Button b in Tappable())
+            List<Button> tappable = Tappable();
+            List<string> names = Names(tappable);
+            for (int i = 0; i < tappable.Count; i++)
             {
-                buttons.Append(buttons.Length > 0 ? " " : "").Append(NameOf(b));
+                Button b = tappable[i];
+                buttons.Append(buttons.Length > 0 ? " " : "").Append(names[i]);
                 LevelSelectionLevelButton level = b.GetComponent<LevelSelectionLevelButton>();
                 Image image = level != null ? Inspector.Get<Image>(level, "_buttonImage") : null;
                 if (image != null && image.gameObject.activeInHierarchy && image.sprite != null)
