@@ -483,6 +483,7 @@ namespace MazeGame.Managers
 
         public void ActivateFeedBackBanner()
         {
+            _feedBackBannerBottom.SetActive(true);
         }
 
         public void GoBackInScreenFlow()

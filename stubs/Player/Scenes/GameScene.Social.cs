@@ -37,7 +37,7 @@ namespace Player
             return go;
         }
 
-        // Hidden until something activates it (MenuManager.ActivateFeedBackBanner does nothing).
+        // Hidden until MenuManager.ActivateFeedBackBanner shows it on a returning start.
         static GameObject FeedbackBanner(Transform c)
         {
             GameObject go = Off(Rect("FeedBackBanner", c, 0, -Screen.height / 2f + 250, Screen.width, 120, typeof(Image)));
