@@ -123,6 +123,13 @@ namespace MazeGame.UI
         public void Start()
         {
             Manager<LevelManager>.Instance.OnReturnToLevelSelectionFromEndLevel += UpdateLevelSelectionAfterFinishLevel;
+            Manager<FacebookManager>.Instance.OnFacebookLoggedInEvent += ToggleFacebookLogIn;
+        }
+
+        private void ToggleFacebookLogIn(bool loggedIn)
+        {
+            _facebookLogInPnl.SetActive(!loggedIn);
+            _facebookLogOutPnl.SetActive(loggedIn);
         }
 
         public void OnEnable()

@@ -210,8 +210,7 @@ namespace Player
             Button("BtnOpenSkinShop", go.transform, -400, -860, s.BtnOpenSkinShop);
             GameObject login = Rect("pnlFacebookLogIn", go.transform, 0, -860, 300, 100);
             Button("BtnLoginFacebook", login.transform, 0, 0, () => MazeGame.Managers.Manager<FacebookManager>.Instance.BtnLoginFacebook());
-            // Nothing in the code switches the two panels, so both are shown.
-            GameObject logout = Rect("pnlFacebookLogOut", go.transform, 0, -760, 300, 100);
+            GameObject logout = Off(Rect("pnlFacebookLogOut", go.transform, 0, -760, 300, 100));
             Button("BtnLogoutFacebook", logout.transform, 0, 0, () => MazeGame.Managers.Manager<FacebookManager>.Instance.BtnLogoutFacebook());
             B.Set(s, "_facebookLogInPnl", login);
             B.Set(s, "_facebookLogOutPnl", logout);
