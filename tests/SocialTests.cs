@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using MazeGame.Managers;
 using MazeGame.UI;
 using MazeGame.Util.Extensions;
@@ -180,6 +181,19 @@ namespace Tests
             Assert.Contains("[GameAnalytics] progression Complete 1 score=3", printed);
             Assert.Contains("[Analytics] FirstLevelCompleted", printed);
             Assert.Contains("[Facebook] AppEvent fb_mobile_level_achieved", printed);
+        }
+
+        [Fact]
+        public void ReplayingALevelReportsItsFirstCompletionOnceAndItsStartsAndCompletionsWhenTheNextStarts()
+        {
+            ReturningUser();
+            Boot.Start();
+            Type("wait 3");
+
+            string[] win1 = { "tap Level1", "tap btnPlay", "wait 1", "swipe right", "wait 4" };
+            string printed = Printed(win1.Concat(win1).Append("tap Level2").Append("tap btnPlay").ToArray());
+            Assert.Single(Regex.Matches(printed, @"\[Analytics\] FirstLevelCompleted "));
+            Assert.Matches(@"\[Analytics\] FinalLevelCompleted .*LevelNr=L1 .*LevelStartedAmount=2 .*LevelCompletedAmount=2", printed);
         }
 
         [Fact]

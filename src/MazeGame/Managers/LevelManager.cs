@@ -162,7 +162,7 @@ namespace MazeGame.Managers
                 Manager<WorldLevelDefinitionManager>.Instance.GetRegionOfLevel(levelName));
             CurrentActiveLevel.CurrentPlayMode = levelPlayMode;
             CurrentActiveLevel.LevelName = levelName;
-            IncreaseAttempt(levelName);
+            IncreaseAttempt(CurrentActiveLevel.CurrentLevelNr.ToString());
             CurrentActiveLevelIsRestarted = false;
 
             // Beta builds send no start analytics.
@@ -235,7 +235,7 @@ namespace MazeGame.Managers
 
             }
 
-            IncreaseAttempt(levelName);
+            IncreaseAttempt(CurrentActiveLevel.CurrentLevelNr.ToString());
             CurrentActiveLevelIsRestarted = fromRestart;
 
             if (!UserDataManager.IsOnBoardingStepFinished("F"))
@@ -688,8 +688,8 @@ namespace MazeGame.Managers
         }
 
         /// <summary>
-        /// Counts starts per level name, beginning at 1. It creates the store if it does not exist
-        /// yet.
+        /// Counts starts per level number, beginning at 1. It creates the store if it does not
+        /// exist yet.
         /// </summary>
         private void IncreaseAttempt(string levelName)
         {
@@ -740,7 +740,7 @@ namespace MazeGame.Managers
             return 0;
         }
         /// <summary>
-        /// Counts completions per level name. The store dictionary is changed in place.
+        /// Counts completions per level number.
         /// </summary>
         public void IncreaseCompleteLevelAmount(string levelName)
         {
@@ -761,6 +761,8 @@ namespace MazeGame.Managers
             {
                 attempts.Add(levelName, 1);
             }
+
+            UserDataManager.CompletesPerLevel = attempts;
         }
 
         public void SetCompletedBonusLevel(string levelId)
@@ -822,10 +824,11 @@ namespace MazeGame.Managers
                 return;
 
             items.Add(levelId, starAmount);
+            UserDataManager.LevelAlreadyCompleted = items;
         }
 
         /// <summary>
-        /// Returns -1 when nothing is stored. The star amount is read from AmountStarsPerLevel.
+        /// Returns -1 when nothing is stored.
         /// </summary>
         public int GetLevelAlreadyCompleted(string levelId)
         {
@@ -835,8 +838,8 @@ namespace MazeGame.Managers
                 return -1;
             }
 
-            if (UserDataManager.AmountStarsPerLevel.ContainsKey(levelId))
-                return UserDataManager.AmountStarsPerLevel[levelId];
+            if (UserDataManager.LevelAlreadyCompleted.ContainsKey(levelId))
+                return UserDataManager.LevelAlreadyCompleted[levelId];
 
             return -1;
         }
