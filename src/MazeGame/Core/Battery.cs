@@ -49,7 +49,7 @@ namespace MazeGame.Core
         private int _currentStars;
         private bool _isEmpty;
 
-        private float EnergyPercentage => _totalEnergy > 0 ? _currentEnergy / _totalEnergy : 0;
+        public float EnergyPercentage => _totalEnergy > 0 ? _currentEnergy / _totalEnergy : 0;
 
         #region Public methods
         public void StartNewLevel(float total, float threeStar, float twoStar)

@@ -131,6 +131,11 @@ namespace MazeGame.UI
             Invoke("HideEnergyEvent", 5f);
         }
 
+        private void HideEnergyEvent()
+        {
+            energyEventOutput.text = "";
+        }
+
         public string ConstructEnergyEventsOutput()
         {
             string events = "";

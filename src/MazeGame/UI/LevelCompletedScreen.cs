@@ -157,6 +157,12 @@ namespace MazeGame.UI
                     _starIcons[i].transform.localScale = Vector3.zero;
                 }
             }
+
+            if (AppSettings.IsRunningAsBeta)
+            {
+                var level = Manager<LevelManager>.Instance.CurrentActiveLevel;
+                SetDebugPanelInformation(level.MovesUsed, level.TimeUsed, level.HudBattery.EnergyPercentage * 100, level.Properties.TotalEnergy);
+            }
         }
 
         private void ShowCurrentPlayer()
