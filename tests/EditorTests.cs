@@ -100,6 +100,17 @@ namespace Tests
         }
 
         [Fact]
+        public void ANewEnemyStartsFromFreshDataAndNotThePathOfTheOneBefore()
+        {
+            OpenEditor();
+            Type(Placing);
+            Type("click 540 752", "select DdFloorElement 8", "tap EnemyConfirm");
+
+            string[] enemies = All<EnemySettings>().Select(e => e.Data.TId + ":" + e.Data.Ns).OrderBy(x => x).ToArray();
+            Assert.Equal(new[] { "0,3:0,3-0,4", "2,1:" }, enemies);
+        }
+
+        [Fact]
         public void ExportWritesTheLevelThatTheTestPopupPlaysToItsFinish()
         {
             OpenEditor();

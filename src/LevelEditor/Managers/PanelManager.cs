@@ -260,13 +260,13 @@ namespace LevelEditor.Managers
                 case FloorElementType.Battery:
                     GoToPanel(PanelType.PickUpOptions);
                     var pickUpPanel = _pickUpOptions.GetComponent<PickUpOptionsPanel>();
+                    pickUpPanel.SetTileId(floor.Id);
                     if (type == FloorElementType.Battery)
                     {
                         // A battery is a pick-up of type Battery; the dropdown follows the enum order.
                         pickUpPanel.TypeDropdown.value = (int)General.Extensions.PickUpType.Battery;
                         pickUpPanel.SetType();
                     }
-                    pickUpPanel.SetTileId(floor.Id);
                     break;
                 case FloorElementType.Spike:
                     GoToPanel(PanelType.SpikeOptions);

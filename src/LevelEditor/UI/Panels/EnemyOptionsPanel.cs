@@ -53,6 +53,12 @@ namespace LevelEditor.UI.Panels
         public void SetTileId(string id)
         {
             TileIdText.text = id;
+            // Fresh data for every new enemy, as the inputs show it, so the path of a previous or
+            // edited enemy never leaks into this one.
+            Data = new EnemyData();
+            SetDamage();
+            SetEnemySpeed();
+            SetLoop();
 
             ConfirmButton.onClick.RemoveAllListeners();
             ConfirmButton.onClick.AddListener(() =>

@@ -36,6 +36,8 @@ namespace LevelEditor.UI.Panels
 		public void SetTileId(string id)
 		{
 			TileIdText.text = id;
+			Data = new MoveBoxData();
+			SetType();
 			
 			ConfirmButton.onClick.RemoveAllListeners();
 			ConfirmButton.onClick.AddListener(() => Confirm());

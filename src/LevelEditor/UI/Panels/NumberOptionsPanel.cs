@@ -45,6 +45,8 @@ namespace LevelEditor.UI.Panels
 		public void SetTileId(string id)
 		{
 			TileIdText.text = id;
+			Data = new NumberData();
+			SetNumber();
 			
 			ConfirmButton.onClick.RemoveAllListeners();
 			ConfirmButton.onClick.AddListener(() => Confirm());

@@ -43,6 +43,9 @@ namespace LevelEditor.UI.Panels
 		public void SetTileId(string id)
 		{
 			TileIdText.text = id;
+			Data = new PickUpData();
+			SetType();
+			SetAmount();
 			
 			ConfirmButton.onClick.RemoveAllListeners();
 			ConfirmButton.onClick.AddListener(() => Confirm());
