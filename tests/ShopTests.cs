@@ -89,6 +89,31 @@ namespace Tests
             Assert.Equal(500, Coins);
         }
 
+        // Each video's handler removes itself once it has paid, so a later video elsewhere pays only its own reward.
+        [Fact]
+        public void EachVideoPaysOnlyItsOwnReward()
+        {
+            ReturningUser();
+            Boot.Start();
+            Type("wait 3", "tap Level1", "tap btnSkip", "tap BtnWatchVideo");
+            Assert.Equal(2, UserDataManager.MaximumUnlockedLevel);
+
+            NextVideo();
+            Type("tap BtnOpenShop", "tap BtnWatchRewardedVideo");
+            Assert.Equal(350, Coins);
+            Assert.Equal(2, UserDataManager.MaximumUnlockedLevel);
+
+            NextVideo();
+            Type("tap BtnBuyMore", "tap BtnWatchAdBatteries");
+            Assert.Equal(350, Coins);
+            Assert.Equal(6, UserDataManager.BatteryAmount);
+
+            NextVideo();
+            Type("tap BtnTopLeftBack", "tap BtnOpenShop", "tap BtnWatchRewardedVideo");
+            Assert.Equal(500, Coins);
+            Assert.Equal(6, UserDataManager.BatteryAmount);
+        }
+
         [Fact]
         public void TheStoreRefusesCoinPacksABundleAndNoAdsAndNothingChanges()
         {
@@ -169,6 +194,13 @@ namespace Tests
             Type("wait 3", "tap Chest1-4-1", "wait 3", "tap BtnEquipSkin");
             Assert.Equal(ScreenType.EquipSkin, Screen);
             Assert.Equal("GOLDEN", UserDataManager.CurrentEquipedSkin);
+        }
+
+        // The clock passes the remote settings' cooldown and the next video loads.
+        static void NextVideo()
+        {
+            UserDataManager.LastTimeRewardedVideo = DateTime.Now.AddSeconds(-RemoteSettings.Settings.min_sec_between_rewarded_video - 1).ToBinary().ToString();
+            Type("wait 30");
         }
 
         static void Restart()

@@ -505,8 +505,11 @@ namespace MazeGame.Managers
                 rewardData = Manager<WorldLevelDefinitionManager>.Instance.GetRewardData(CurrentWorldNr,
                     CurrentActiveLevel.CurrentLevelNr, CurrentActiveLevel.CurrentBonusNr);
                 // A chest is granted once per level key. After it is recorded, later completions
-                // of the same level fall through to the plain completion screen.
-                if (GetReceivedBonusLevelChest(levelKey))
+                // of the same level fall through to the plain completion screen. The world's last
+                // level and a track's last bonus level give theirs through the chest on the map.
+                if (GetReceivedBonusLevelChest(levelKey) || (CurrentActiveLevel.CurrentBonusNr > 0
+                    ? Manager<WorldLevelDefinitionManager>.Instance.GetLevelDefinitionData(CurrentWorldNr, CurrentActiveLevel.CurrentLevelNr).BonusLevels.Count == CurrentActiveLevel.CurrentBonusNr
+                    : Manager<WorldLevelDefinitionManager>.Instance.IsLastLevelOfWorld(CurrentWorldNr, CurrentActiveLevel.CurrentLevelNr)))
                 {
                     rewardData = null;
                 }

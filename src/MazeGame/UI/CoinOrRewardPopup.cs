@@ -124,7 +124,9 @@ namespace MazeGame.UI
                 }
                 else
                 {
-                    // Assumes the current screen has a LevelSelectionScreen component.
+                    // Goes to level selection first, as the video path does, since the popup may be
+                    // open over the failed screen.
+                    MenuManager.Instance.ShowScreen(ScreenType.LevelSelection);
                     MenuManager.Instance.GetCurrentScreenInfo().Screen.GetComponent<LevelSelectionScreen>().UpdateAfterSkipLevel();
                     MenuManager.Instance.CloseAllPopupsInSequence();
                 }
@@ -190,12 +192,15 @@ namespace MazeGame.UI
         }
 
         /// <summary>
-        /// Handlers stay attached after completion and are reset on the next ShowRewardedVideo
-        /// call.
+        /// Handlers are removed on completion too, so a later video elsewhere does not skip or
+        /// show a hint again.
         /// </summary>
         private void CompleteRewardVideo()
         {
             Debug.Log("Completed Rewarded Video.");
+            AdvertisingManager.Instance.OnRewardedVideoCompleted -= CompleteRewardVideo;
+            AdvertisingManager.Instance.OnRewardedVideoError -= ErrorRewardVideo;
+            AdvertisingManager.Instance.OnRewardedVideoHidden -= CancelRewardVideo;
 
             switch (currentReward)
             {

@@ -123,9 +123,8 @@ namespace MazeGame.UI
                     _currentLevel.CurrentLevelNr).BonusLevels.Count == _currentLevel.CurrentBonusNr)
                 {
                     string key = Manager<LevelManager>.Instance.GetLevelKey(_currentLevel.CurrentLevelNr, _currentLevel.CurrentBonusNr, true);
-                    // The chest is only marked when the level manager reports it may be opened for
-                    // this bonus key.
-                    if (Manager<LevelManager>.Instance.CanOpenBonusLevelChest(key))
+                    // The chest is only marked while its reward has not been received.
+                    if (!Manager<LevelManager>.Instance.GetReceivedBonusLevelChest(key))
                     {
                         Manager<LevelManager>.Instance.SetCanOpenBonusLevelChest(key);
                     }

@@ -83,6 +83,7 @@ namespace MazeGame.UI
             }
             _pupilWaitForScale = StartCoroutine(WaitForPupilScale(_waitScaleTimeEye));
             SetTextCosts();
+            DisableOrEnableCostSolution();
             // Skip is offered only on the highest unlocked level; the fit mode changes so the
             // button row resizes for one fewer button.
             if (Manager<LevelManager>.Instance.CurrentActiveLevel.CurrentLevelNr != UserDataManager.MaximumUnlockedLevel)

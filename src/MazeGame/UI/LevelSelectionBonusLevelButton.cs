@@ -43,8 +43,8 @@ namespace MazeGame.UI
         }
 
         /// <summary>
-        /// Unlike the level overload, this one neither registers the chest as animating nor unlocks
-        /// anything.
+        /// Unlike the level overload, this one does not register the chest as animating; the chest
+        /// becomes openable once the mask has grown to it.
         /// </summary>
         public void AnimatePath(float animationTime, ChestItemLevelSelection bonusChest)
         {
@@ -54,6 +54,7 @@ namespace MazeGame.UI
             _maskPathLine.DOSizeDelta(pathSize, animationTime).OnComplete(() =>
             {
                 _dottedLine.gameObject.SetActive(false);
+                bonusChest.PlayAnimationReadyToBeOpened();
             });
         }
     }

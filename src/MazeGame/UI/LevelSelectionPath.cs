@@ -81,8 +81,8 @@ namespace MazeGame.UI
         }
 
         /// <summary>
-        /// Same reveal for a chest target; the chest is not unlocked here and stays in the
-        /// animating list.
+        /// Same reveal for a chest target; when the line reaches it, a chest whose reward was not
+        /// received yet becomes openable.
         /// </summary>
         public void AnimateLinePathMask(float animationTime, GameObject currentLevelObject, ChestItemLevelSelection chest, bool targetIsAnotherTrack, bool fromStart)
         {
@@ -103,6 +103,10 @@ namespace MazeGame.UI
             _linePathMask.enabled = true;
             Manager<MenuManager>.Instance.AnimatingLevelSelectionItems.Add(chest.gameObject);
             maskedLinePathRectTransform.DOSizeDelta(newPathSize, animationTime).OnComplete(() => {
+                if (!Manager<LevelManager>.Instance.GetReceivedBonusLevelChest(chest.ChestId))
+                {
+                    chest.PlayAnimationReadyToBeOpened();
+                }
                 if (targetIsAnotherTrack)
                 {
                     EnableOnlyLinePath();

@@ -77,8 +77,7 @@ namespace MazeGame.UI
 
         public void CollectReward()
         {
-            // Only coin rewards are granted and saved here; a battery reward is removed without
-            // granting or saving.
+            // A divider holds either coins or batteries; either one is granted and saved here.
             if (_coinAmount > 0)
             {
                 int coinAnimationAmount = _coinAmount;
@@ -87,6 +86,11 @@ namespace MazeGame.UI
                 UiAnimations.instance.AnimateReceiveItemVertical(_rewardHolder.transform.position, Mathf.Clamp(coinAnimationAmount, 1, 30), UiAnimations.RewardItem.Coins, _coinAmount, true);
                 EconomyManager.Instance.IncreaseRoboCoins(_coinAmount, "LevelSelection", "NextRegionBonus");
 
+                SavePickupToUserData();
+            }
+            else if (_batteryAmount > 0)
+            {
+                EconomyManager.Instance.IncreaseBatteries(_batteryAmount);
                 SavePickupToUserData();
             }
 

@@ -812,9 +812,11 @@ namespace MazeGame.UI
             }
             else if (currentLevel - 1 != CurrentPlayerLevelButtonIndex && bonusLevel != -1)
             {
+                // From the start location (index -1) the avatar sets off along the path from the
+                // first level.
                 _playerObject.GetComponent<PlayerLevelSelectionAnimation>().MoveToBonusLevelFromLevel(
                     currentLevel - 1,
-                    CurrentPlayerLevelButtonIndex, _levelButtons, bonusLevel - 1);
+                    Mathf.Max(CurrentPlayerLevelButtonIndex, 0), _levelButtons, bonusLevel - 1);
             }
             else if (currentLevel - 1 == CurrentPlayerLevelButtonIndex && bonusLevel != -1 && _lastBonusLevel != bonusLevel)
             {

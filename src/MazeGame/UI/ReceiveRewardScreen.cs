@@ -79,8 +79,8 @@ namespace MazeGame.UI
         public void SetTextElements()
         {
             // Region is zero-based and the text uses one-based ordinals. For example, Region 0 is
-            // shown as the first region.
-            _textSubHeader.text = string.Format(LocalizationManager.GetTranslation("txtFoundTreasureChest"), TranslationHelper.TranslationOfOrdinalNumber(Manager<LevelManager>.Instance.CurrentActiveLevel.Region +1));
+            // shown as the first region; a chest opened before any level is played shows the first.
+            _textSubHeader.text = string.Format(LocalizationManager.GetTranslation("txtFoundTreasureChest"), TranslationHelper.TranslationOfOrdinalNumber((Manager<LevelManager>.Instance.CurrentActiveLevel?.Region ?? 0) +1));
         }
 
 
@@ -338,7 +338,8 @@ namespace MazeGame.UI
                 FastForwardAnimation();
                 return;
             }
-            Manager.Instance.ShowScreen(Extensions.ScreenType.LevelCompleted);
+            // With no level played in this start, there is no completed level to show.
+            Manager.Instance.ShowScreen(Manager<LevelManager>.Instance.CurrentActiveLevel == null ? Extensions.ScreenType.LevelSelection : Extensions.ScreenType.LevelCompleted);
         }
 
         private void ReceiveAndSetupBonusSkinItem(GameObject bonusSkin)

@@ -335,7 +335,7 @@ namespace MazeGame.UI
 
         private void BuyNoAds()
         {
-            Manager<PlayerSettingsManager>.Instance.SetBool(PlayerSettingsManager.BoolSetting.Monetization_PurchasedNoAds, true);
+            Manager<EconomyManager>.Instance.BuyNonConsumableItem(IAPurchaseManager.NonConsumableProducts.noads);
         }
 
         /// <summary>

@@ -155,6 +155,7 @@ namespace MazeGame.UI
 
         private void WatchAdCoinCompleted()
         {
+            Manager<AdvertisingManager>.Instance.OnRewardedVideoCompleted -= WatchAdCoinCompleted;
             AnalyticsHandler.LogDefaultActivityEvent(AnalyticsHandler.LogType.AdRewardedShown, "ShopPopup", "1");
             // Coins are granted on completion regardless of the animation, which is only visual.
             Manager<EconomyManager>.Instance.IncreaseRoboCoins(150, "Video", "RewardedVideo");

@@ -107,6 +107,7 @@ namespace MazeGame.UI.Shop
                     GameObject CoinCo = GetChildWithTag(_coinObjects[iCounterCoin].transform, TAG_COST_AMOUNT);
                     GameObject CoinRe =
                         GetChildWithTag(_coinObjects[iCounterCoin].transform, TAG_RECEIVE_AMOUNT);
+                    CoinCo.GetComponent<TextMeshProUGUI>().text = Manager<IAPurchaseManager>.Instance.GetStoreItemPrice(item.consumableProduct);
                     CoinRe.GetComponent<TextMeshProUGUI>().text = "+" + item.amountRocoin;
                     // Listeners are cleared first because this runs on every enable and would
                     // otherwise stack purchases per click.
@@ -121,6 +122,7 @@ namespace MazeGame.UI.Shop
                         GetChildWithTag(_batterieObjects[iCounterBattery].transform, TAG_COST_AMOUNT);
                     GameObject BatteryRe = GetChildWithTag(_batterieObjects[iCounterBattery].transform,
                         TAG_RECEIVE_AMOUNT);
+                    BatteryCo.GetComponent<TextMeshProUGUI>().text = Manager<IAPurchaseManager>.Instance.GetStoreItemPrice(item.consumableProduct);
                     BatteryRe.GetComponent<TextMeshProUGUI>().text = "+" + item.amountBatteries;
                     _batterieObjects[iCounterBattery].GetComponent<Button>().onClick.RemoveAllListeners();
                     _batterieObjects[iCounterBattery].GetComponent<Button>().onClick
@@ -134,6 +136,7 @@ namespace MazeGame.UI.Shop
                     GameObject ComboCo = GetChildWithTag(_comboObjects[0].transform, TAG_COST_AMOUNT);
                     GameObject[] ComboRe = GetAllChildrenWithTag(_comboObjects[0].transform, TAG_RECEIVE_AMOUNT)
                         .ToArray();
+                    ComboCo.GetComponent<TextMeshProUGUI>().text = Manager<IAPurchaseManager>.Instance.GetStoreItemPrice(item.consumableProduct);
                     // The bundle button needs at least two receive-tagged children: the first for
                     // batteries, the second for coins, in hierarchy order.
                     ComboRe[0].GetComponent<TextMeshProUGUI>().text =
@@ -271,6 +274,7 @@ namespace MazeGame.UI.Shop
         /// </summary>
         private void WatchAdBatteriesCompleted()
         {
+            Manager<AdvertisingManager>.Instance.OnRewardedVideoCompleted -= WatchAdBatteriesCompleted;
             BuyItemAnalytics(UserDataManager.RocoinAmount, UserDataManager.BatteryAmount, 0, 1, 0, true);
 
             Manager<EconomyManager>.Instance.IncreaseBatteries(1);
@@ -288,6 +292,7 @@ namespace MazeGame.UI.Shop
         /// </summary>
         private void WatchAdCoinCompleted()
         {
+            Manager<AdvertisingManager>.Instance.OnRewardedVideoCompleted -= WatchAdCoinCompleted;
             BuyItemAnalytics(UserDataManager.RocoinAmount, UserDataManager.BatteryAmount, 150, 0, 0, true);
             Manager<EconomyManager>.Instance.IncreaseRoboCoins(150, "Video", "RewardedVideo");
 
