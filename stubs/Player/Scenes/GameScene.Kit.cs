@@ -97,6 +97,20 @@ namespace Player
             return go;
         }
 
+        // ScreenBase.Initialize lifts a screen's pnlBoundaries above the banner: what the screen shows goes under it,
+        // as built beside it (a full-screen background stays behind the banner).
+        public static void Bound(MazeGame.UI.ScreenBase screen)
+        {
+            Transform bounds = screen.transform.Find("pnlBoundaries");
+            foreach (Transform t in screen.transform)
+            {
+                if (t != bounds && !t.name.Contains("Background"))
+                {
+                    t.SetParent(bounds, false);
+                }
+            }
+        }
+
         // Gives each serialized widget or art field that no link set a blank object of its type under the
         // component's object (Unity widget types only; game scripts stay unset), and empty arrays and lists.
         public static T Blanks<T>(T c) where T : Component

@@ -1,4 +1,4 @@
-// Player: the Game scene's pop-ups (privacy policy, tutorial, start level in full; the others with their script and blank widgets).
+// Player: the Game scene's pop-ups (privacy policy, tutorial, start level, panic and error in full; the others with their script and blank widgets).
 using System.Collections.Generic;
 using I2.Loc;
 using MazeGame.Managers;
@@ -29,13 +29,13 @@ namespace Player
             B.Set(menu, "_rewardedVideo", Popup<IngamePopUp>("RewardedVideoPopUp", c));
             B.Set(menu, "_watchSolution", CoinOrReward("WatchSolutionPopUp", c, false));
             B.Set(menu, "_skipLevel", CoinOrReward("SkipLevelPopUp", c, true));
-            B.Set(menu, "_panicPopUp", Popup<IngamePopUp>("PanicPopUp", c));
+            B.Set(menu, "_panicPopUp", Panic(c));
             B.Set(menu, "_shopPopUp", ShopPopup(c));
             B.Set(menu, "_extraBonusSkinsPopUp", Popup<MessagePopUp>("ExtraBonusSkinsPopUp", c));
             B.Set(menu, "_RewardedVideoFailedPopUp", VideoFailed(c));
             B.Set(menu, "_RefillBatteryPopUp", Popup<IngamePopUp>("RefillBatteryPopUp", c));
             B.Set(menu, "_UnlockedFirstBonusLevelPopup", Popup<BonusLevelPopup>("UnlockedFirstBonusLevelPopUp", c));
-            B.Set(menu, "_ErrorPopUp", Popup<MessagePopUp>("ErrorPopUp", c));
+            B.Set(menu, "_ErrorPopUp", Error(c));
             B.Set(menu, "_ErrorLoadingIAPPopUp", ErrorLoadingIap(c));
             B.Set(menu, "_ContactUsPopup", ContactUs(c));
             B.Set(menu, "_coinOrRewardPopUp", CoinOrReward("CoinOrRewardPopUp", c, false));
@@ -138,7 +138,7 @@ namespace Player
             StartLevelPopup p = go.AddComponent<StartLevelPopup>();
             GameObject normal = LevelLayout("pnlNormalLevel", go.transform, p);
             GameObject mechanic = LevelLayout("pnlNewMechanicLevel", go.transform, p);
-            GameObject bonus = LevelLayout("pnlBonusLevel", go.transform, p);
+            GameObject bonus = LevelLayout("pnlBonusLevel", go.transform, p, false);
             B.Set(p, "_normalLevelPlaceHolder", normal);
             B.Set(p, "_normalLevelNewMechanicPlaceHolder", mechanic);
             B.Set(p, "_bonusLevelPlaceHolder", bonus);
@@ -162,8 +162,9 @@ namespace Player
             return go;
         }
 
-        // One of the three layouts: progress (child 0), title, the skin preview and the play, solution and skip buttons.
-        static GameObject LevelLayout(string name, Transform parent, StartLevelPopup p)
+        // One of the three layouts: progress (child 0), title, the skin preview and the play, solution and skip buttons
+        // (the bonus layout has no skip: the code sets it up for normal levels only).
+        static GameObject LevelLayout(string name, Transform parent, StartLevelPopup p, bool withSkip = true)
         {
             GameObject go = Off(Rect(name, parent, 0, 0, 900, 1100, typeof(Image)));
             GameObject progress = Rect("pnlProgress", go.transform, 0, 260, 600, 60);
@@ -180,9 +181,47 @@ namespace Player
             GameObject holder = Rect("holderSkipSolution", buttons.transform, 0, -70, 800, 100, typeof(ContentSizeFitter));
             Button solution = Button("btnWatchSolution", holder.transform, -150, 0, p.BtnShowSolution);
             Rect("imgIcon", solution.transform, 0, 0, 60, 60, typeof(Image)).transform.SetAsFirstSibling();
-            Button skip = Button("btnSkip", holder.transform, 150, 0, p.BtnSkipLevel, "Skip");
-            Text("txtCostSkip", Rect("iconCoin", skip.transform, 60, 0, 40, 40, typeof(Image)).transform, 0, 0);
+            if (withSkip)
+            {
+                Button skip = Button("btnSkip", holder.transform, 150, 0, p.BtnSkipLevel, "Skip");
+                Text("txtCostSkip", Rect("iconCoin", skip.transform, 60, 0, 40, 40, typeof(Image)).transform, 0, 0);
+            }
             Button("BtnClose", go.transform, 400, 500, p.BtnClosePopup);
+            return go;
+        }
+
+        // The in-level help: restart, back to the map, the solution (its cost beside it until paid) and skip (its
+        // cost; only on the highest unlocked level), or cancel.
+        static GameObject Panic(Transform c)
+        {
+            GameObject go = Off(Stretch("PanicPopUp", c));
+            IngamePopUp p = go.AddComponent<IngamePopUp>();
+            GameObject panel = Rect("pnlPanic", go.transform, 0, 0, 900, 900, typeof(Image));
+            B.Set(p, "PanelToMove", panel);
+            Text("txtTitle", panel.transform, 0, 350, "Stuck?");
+            Button("BtnRestartLevel", panel.transform, -200, 150, p.BtnRestartLevel, "Restart");
+            Button("BtnLevelSelection", panel.transform, 200, 150, p.BtnLevelSelectionAction, "Levels");
+            Button solution = Button("BtnWatchVideoHint", panel.transform, -200, -50, p.BtnWatchVideoHint, "Solution");
+            B.Set(p, "_textCoinCostSolution", Text("txtCostSolution", Rect("iconCoin", solution.transform, 60, 0, 40, 40, typeof(Image)).transform, 0, 0));
+            Button skip = Button("BtnPopupSkipLevel", panel.transform, 200, -50, p.BtnPopupSkipLevel, "Skip");
+            B.Set(p, "_textCoinCostSkip", Text("txtCostSkip", Rect("iconCoin", skip.transform, 60, 0, 40, 40, typeof(Image)).transform, 0, 0));
+            B.Set(p, "_skipButton", skip);
+            Button("BtnCancel", panel.transform, 400, 400, p.BtnCancelAction);
+            return go;
+        }
+
+        // The message pop-up of errors and notices: MessagePopUp.SetMessage gives its title and message their terms; OK closes it.
+        static GameObject Error(Transform c)
+        {
+            GameObject go = Off(Stretch("ErrorPopUp", c));
+            MessagePopUp p = go.AddComponent<MessagePopUp>();
+            GameObject panel = Rect("pnlMessage", go.transform, 0, 0, 900, 700, typeof(Image));
+            TextMeshProUGUI title = Text("txtTitle", panel.transform, 0, 250), message = Text("txtMessage", panel.transform, 0, 50);
+            B.Set(p, "_titleText", title);
+            B.Set(p, "_errorText", message);
+            B.Set(p, "_localizeTitle", title.gameObject.AddComponent<Localize>());
+            B.Set(p, "_localizeMessage", message.gameObject.AddComponent<Localize>());
+            Button("BtnClose", panel.transform, 0, -250, p.BtnClosePopUp, "OK");
             return go;
         }
     }

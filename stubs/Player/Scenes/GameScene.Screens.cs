@@ -56,6 +56,10 @@ namespace Player
             B.Set(ads, "blackOverlayBanner", banner);
 
             BetaTools(menu, levels, levelSelection);
+            foreach (ScreenBase screen in c.GetComponentsInChildren<ScreenBase>(true))
+            {
+                Bound(screen);
+            }
 
             Splash(c);
         }
