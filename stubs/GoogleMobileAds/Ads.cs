@@ -1,4 +1,5 @@
 // Stands in for Google Mobile Ads: ads load at once; Show raises what the real service raises and prints a line.
+// With the device offline (Host.Device.Online), a load fails a frame later with the SDK's network error and no ad is ready to show.
 using System;
 
 namespace GoogleMobileAds.Api
@@ -39,6 +40,25 @@ namespace GoogleMobileAds.Api
         public double Amount { get; set; }
     }
 
+    // The device's network as the SDK sees it.
+    static class Network
+    {
+        public static bool Online => UnityEngine.Application.internetReachability != UnityEngine.NetworkReachability.NotReachable;
+
+        // Offline, the load fails: its event comes at the next frame, as the SDK's callbacks do.
+        public static bool LoadFails(object ad, Func<EventHandler<AdFailedToLoadEventArgs>> failed)
+        {
+            if (Online)
+            {
+                return false;
+            }
+            Console.WriteLine("[Ads] load failed: Network Error");
+            System.Threading.Tasks.Task.Factory.StartNew(() => failed()?.Invoke(ad, new AdFailedToLoadEventArgs { Message = "Network Error" }),
+                System.Threading.CancellationToken.None, System.Threading.Tasks.TaskCreationOptions.None, UnityEngine.Host.MainThread.Instance);
+            return true;
+        }
+    }
+
     public static class MobileAds
     {
         public static void Initialize(string appId)
@@ -67,6 +87,10 @@ namespace GoogleMobileAds.Api
         // A loaded banner shows unless hidden, as the real view does.
         public void LoadAd(AdRequest request)
         {
+            if (Network.LoadFails(this, () => OnAdFailedToLoad))
+            {
+                return;
+            }
             _loaded = true;
             Console.WriteLine("[Ads] banner loaded " + _adUnitId + (_shown ? " (shown)" : ""));
             if (OnAdLoaded != null)
@@ -125,6 +149,10 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request)
         {
+            if (Network.LoadFails(this, () => OnAdFailedToLoad))
+            {
+                return;
+            }
             _loaded = true;
             if (OnAdLoaded != null)
             {
@@ -134,7 +162,7 @@ namespace GoogleMobileAds.Api
 
         public bool IsLoaded()
         {
-            return _loaded;
+            return _loaded && Network.Online;
         }
 
         public string MediationAdapterClassName()
@@ -145,7 +173,7 @@ namespace GoogleMobileAds.Api
         // An interstitial is shown once: opening, then closed when the user dismisses it.
         public void Show()
         {
-            if (!_loaded)
+            if (!IsLoaded())
             {
                 return;
             }
@@ -193,6 +221,10 @@ namespace GoogleMobileAds.Api
         public void LoadAd(AdRequest request, string adUnitId)
         {
             _adUnitId = adUnitId;
+            if (Network.LoadFails(this, () => OnAdFailedToLoad))
+            {
+                return;
+            }
             _loaded = true;
             if (OnAdLoaded != null)
             {
@@ -202,7 +234,7 @@ namespace GoogleMobileAds.Api
 
         public bool IsLoaded()
         {
-            return _loaded;
+            return _loaded && Network.Online;
         }
 
         public string MediationAdapterClassName()
@@ -213,7 +245,7 @@ namespace GoogleMobileAds.Api
         // The video plays to the end: opening, started, rewarded, closed; it must be loaded again after.
         public void Show()
         {
-            if (!_loaded)
+            if (!IsLoaded())
             {
                 return;
             }

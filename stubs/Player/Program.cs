@@ -77,19 +77,30 @@ namespace Player
                         Tap(string.Join(" ", a.Skip(1)));
                         break;
                     case "click":
+                    case "rclick":
                         Vector2 p = new Vector2(F(a[1]), F(a[2]));
+                        int button = MouseButton(a[0]);
                         Device.MousePosition = p;
-                        Device.SetMouseButton(0, true);
+                        Device.SetMouseButton(button, true);
                         PlayerLoop.Frame();
-                        Device.SetMouseButton(0, false);
+                        Device.SetMouseButton(button, false);
                         PlayerLoop.Frame();
                         break;
                     case "drag":
-                        Drag(new Vector2(F(a[1]), F(a[2])), new Vector2(F(a[3]), F(a[4])));
+                    case "rdrag":
+                        Drag(new Vector2(F(a[1]), F(a[2])), new Vector2(F(a[3]), F(a[4])), MouseButton(a[0]));
                         break;
                     case "key":
                         Device.PressKey(Enum.Parse<KeyCode>(a[1], true));
                         PlayerLoop.Frame();
+                        break;
+                    case "hold":
+                    case "release":
+                        Device.HoldKey(Enum.Parse<KeyCode>(a[1], true), a[0].ToLowerInvariant() == "hold");
+                        PlayerLoop.Frame();
+                        break;
+                    case "network":
+                        Device.Online = OnOff(a[1]);
                         break;
                     case "type":
                         Widget<TMP_InputField>(a[1], f => { f.text = string.Join(" ", a.Skip(2)); f.onEndEdit.Invoke(f.text); });
@@ -132,6 +143,19 @@ namespace Player
 
         static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
 
+        // The left button, or the right one for rclick and rdrag.
+        static int MouseButton(string command) => command.StartsWith("r", StringComparison.OrdinalIgnoreCase) ? 1 : 0;
+
+        static bool OnOff(string s)
+        {
+            switch (s.ToLowerInvariant())
+            {
+                case "on": return true;
+                case "off": return false;
+            }
+            throw new ArgumentException(s);
+        }
+
         static Vector2 Direction(string dir)
         {
             switch (dir.ToLowerInvariant())
@@ -145,10 +169,10 @@ namespace Player
         }
 
         // Mouse down at from, moved over a few frames, released at to.
-        static void Drag(Vector2 from, Vector2 to)
+        static void Drag(Vector2 from, Vector2 to, int button = 0)
         {
             Device.MousePosition = from;
-            Device.SetMouseButton(0, true);
+            Device.SetMouseButton(button, true);
             PlayerLoop.Frame();
             // A step every 20 pixels or so, so a long drag passes over every cell on its way.
             int steps = Math.Max(6, (int)((to - from).magnitude / 20f));
@@ -157,7 +181,7 @@ namespace Player
                 Device.MousePosition = from + (to - from) * (i / (float)steps);
                 PlayerLoop.Frame();
             }
-            Device.SetMouseButton(0, false);
+            Device.SetMouseButton(button, false);
             PlayerLoop.Frame();
         }
 

@@ -34,6 +34,8 @@ namespace UnityEngine
     public static class Application
     {
         internal static bool focused = true;
+        // Set by the host (Device.Online): the device has no network.
+        internal static bool offline;
 
         // MAZE_DATA_DIR points it elsewhere, so tests and runs don't share it.
         public static string persistentDataPath
@@ -56,7 +58,7 @@ namespace UnityEngine
         public static string version => Environment.GetEnvironmentVariable("MAZE_APP_VERSION") ?? "1.0";
         public static string identifier => "com.mazegame.app";
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-        public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
+        public static NetworkReachability internetReachability => offline ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
         public static bool isFocused => focused;
         public static int targetFrameRate { get; set; } = -1;
 
@@ -71,6 +73,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             focused = true;
+            offline = false;
             targetFrameRate = -1;
         }
     }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Input and KeyCode, fed by the host through UnityEngine.Host.Device.
+// Stand-in for UnityEngine.Input and KeyCode, fed by the host through UnityEngine.Host.Device (which also switches the device's network).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -22,7 +22,7 @@ namespace UnityEngine
     public static class Input
     {
         internal static readonly bool[] held = new bool[3], down = new bool[3], up = new bool[3];
-        internal static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
+        internal static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>(), keysHeld = new HashSet<KeyCode>();
         internal static Vector3 mouse;
 
         static Input()
@@ -39,6 +39,7 @@ namespace UnityEngine
                 System.Array.Clear(down);
                 System.Array.Clear(up);
                 keysDown.Clear();
+                keysHeld.Clear();
                 mouse = Vector3.zero;
             };
         }
@@ -47,8 +48,8 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) => held[button];
         public static bool GetMouseButtonDown(int button) => down[button];
         public static bool GetMouseButtonUp(int button) => up[button];
-        // Keys come as presses of one frame, so a key is held during the frame it went down.
-        public static bool GetKey(KeyCode key) => keysDown.Contains(key);
+        // A pressed key is held during the frame it went down; a held one until it is released.
+        public static bool GetKey(KeyCode key) => keysDown.Contains(key) || keysHeld.Contains(key);
         public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key);
     }
 }
@@ -73,5 +74,25 @@ namespace UnityEngine.Host
         }
 
         public static void PressKey(KeyCode key) => Input.keysDown.Add(key);
+
+        // A key held down (it goes down in this frame) until released.
+        public static void HoldKey(KeyCode key, bool isDown)
+        {
+            if (!isDown)
+            {
+                Input.keysHeld.Remove(key);
+            }
+            else if (Input.keysHeld.Add(key))
+            {
+                Input.keysDown.Add(key);
+            }
+        }
+
+        // The device's network: while off, Application.internetReachability says so and ads and WWW fail.
+        public static bool Online
+        {
+            get => !Application.offline;
+            set => Application.offline = !value;
+        }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Random: a xorshift128 generator with a fixed start seed, so runs repeat.
+// Stand-in for UnityEngine.Random: a xorshift128 generator with a fixed start seed (0, or the one MAZE_SEED names), so runs repeat.
 namespace UnityEngine
 {
     public static class Random
@@ -7,9 +7,11 @@ namespace UnityEngine
 
         static Random()
         {
-            InitState(0);
-            Host.PlayerLoop.Resetting += () => InitState(0);
+            InitState(StartSeed);
+            Host.PlayerLoop.Resetting += () => InitState(StartSeed);
         }
+
+        private static int StartSeed => int.TryParse(System.Environment.GetEnvironmentVariable("MAZE_SEED"), out int seed) ? seed : 0;
 
         public static void InitState(int seed)
         {

@@ -1,4 +1,4 @@
-// Stands in for UnityEngine.WWW: a real HTTP GET in the background; yielding it waits until it is done.
+// Stands in for UnityEngine.WWW: a real HTTP GET in the background (none while the device is offline); yielding it waits until it is done.
 using System;
 using System.Net.Http;
 using System.Text;
@@ -40,6 +40,12 @@ namespace UnityEngine
 
         private async Task<byte[]> Get(string address)
         {
+            // With the device offline (Host.Device.Online) no request goes out.
+            if (Application.internetReachability == NetworkReachability.NotReachable)
+            {
+                _error = "Cannot resolve destination host";
+                return new byte[0];
+            }
             try
             {
                 using (var response = await Client.GetAsync(address).ConfigureAwait(false))
