@@ -116,6 +116,41 @@ namespace Tests
             Assert.Equal(22f, Energy);
         }
 
+        // Level 4's energy runs out on the ninth swipe; the revive pop-up counts down.
+        static void RunOutOfEnergy()
+        {
+            Play(4);
+            Type("swipe right", "swipe left", "swipe right", "swipe left", "swipe right", "swipe left", "swipe right", "swipe left", "swipe right");
+        }
+
+        [Fact]
+        public void ABatteryRevivesThePlayerWhereItStandsAndTheLevelGoesOn()
+        {
+            RunOutOfEnergy();
+            Vector3 stoppedAt = PlayerAt;
+            Type("tap BtnReviveBattery", "wait 5");
+            Assert.Equal(4, UserDataManager.BatteryAmount);
+            Assert.Equal(ScreenType.InGame, Screen);
+            // Refilled, less one for the tile it stands on, entered again as the collider comes back.
+            Assert.Equal(21f, Energy);
+            Assert.Equal(stoppedAt, PlayerAt);
+
+            Type("swipe right", "swipe right", "swipe up", "wait 3");
+            Assert.Equal(ResultLevelEnded.Won, Level.LevelEndResult);
+        }
+
+        [Fact]
+        public void WithoutABatteryTheShopOpensAndAfterItTheCountdownFailsTheLevel()
+        {
+            UserDataManager.BatteryAmount = 0;
+            RunOutOfEnergy();
+            Type("tap BtnReviveBattery", "wait 5");
+            Assert.True(Shows(PopUpType.Shop));
+
+            Type("tap BtnClose", "wait 5");
+            Assert.Equal(ScreenType.LevelFailed, Screen);
+        }
+
         // Energy spent counts against the level's thresholds (level 1: three stars up to 4, two up to 6).
         [Theory]
         [InlineData(4, 3)]

@@ -136,6 +136,15 @@ namespace MazeGame.Core
         }
 
         /// <summary>
+        /// Fills the battery up again after a revive, so the level goes on.
+        /// </summary>
+        public void RefillBattery()
+        {
+            _isEmpty = false;
+            SetEnergy(_totalEnergy, TUTORIALFILLTIME);
+        }
+
+        /// <summary>
         /// Shows an empty meter without changing the energy, ahead of AnimateTutorialBattery.
         /// </summary>
         public void AnimateToEmpty()

@@ -38,11 +38,76 @@ namespace MazeGame.UI
         public void BtnReviveBattery()
         {
             Managers.Manager<Managers.AudioManager>.Instance.PlayEffect(Managers.Manager<Managers.AudioManager>.Instance.sfxUiButtonClick);
+            if (Managers.Manager<Managers.EconomyManager>.Instance.HasEnoughBatteries(1))
+            {
+                Managers.Manager<Managers.EconomyManager>.Instance.DecreaseBatteries(1);
+                Revive(Extensions.ReviveBy.Battery);
+            }
+            else
+            {
+                // Without a battery the shop opens over the paused countdown; closing the shop
+                // shows this popup again, whose OnEnable restarts the countdown.
+                PauseCountDown();
+                Managers.Manager<Managers.MenuManager>.Instance.ShowPopUp(Extensions.PopUpType.Shop, true);
+                Managers.Manager<Managers.MenuManager>.Instance.GetCurrentPopUp().GetComponent<ShopPopUp>().ShowPopUp(ShopPopUp.PurchaseType.NONE);
+            }
         }
 
         public void BtnReviveVideo()
         {
             Managers.Manager<Managers.AudioManager>.Instance.PlayEffect(Managers.Manager<Managers.AudioManager>.Instance.sfxUiButtonClick);
+            PauseCountDown();
+            // Removing the handlers first keeps each one attached at most once.
+            Managers.Manager<Managers.AdvertisingManager>.Instance.OnRewardedVideoCompleted -= CompleteRewardVideo;
+            Managers.Manager<Managers.AdvertisingManager>.Instance.OnRewardedVideoError -= ErrorRewardVideo;
+            Managers.Manager<Managers.AdvertisingManager>.Instance.OnRewardedVideoCompleted += CompleteRewardVideo;
+            Managers.Manager<Managers.AdvertisingManager>.Instance.OnRewardedVideoError += ErrorRewardVideo;
+            if (!Managers.Manager<Managers.AdvertisingManager>.Instance.TryShowRewardedVideo())
+            {
+                ErrorRewardVideo();
+                return;
+            }
+            // A video closed without its reward restarts the countdown.
+            StartCoroutine(WaitCheckRevive());
+        }
+
+        private void CompleteRewardVideo()
+        {
+            Managers.Manager<Managers.AdvertisingManager>.Instance.OnRewardedVideoCompleted -= CompleteRewardVideo;
+            Managers.Manager<Managers.AdvertisingManager>.Instance.OnRewardedVideoError -= ErrorRewardVideo;
+            Revive(Extensions.ReviveBy.RewardedVideo);
+        }
+
+        /// <summary>
+        /// The countdown goes on behind the failed popup and fails the level unless the player
+        /// gives up first.
+        /// </summary>
+        private void ErrorRewardVideo()
+        {
+            Managers.Manager<Managers.AdvertisingManager>.Instance.OnRewardedVideoCompleted -= CompleteRewardVideo;
+            Managers.Manager<Managers.AdvertisingManager>.Instance.OnRewardedVideoError -= ErrorRewardVideo;
+            Managers.Manager<Managers.MenuManager>.Instance.ShowPopUp(Extensions.PopUpType.RewardedVideoFailed, true);
+            Managers.Manager<Managers.MenuManager>.Instance.GetCurrentPopUp().GetComponent<RewardedVideoFailedPopup>().CurrentRewardType = RewardedVideoFailedPopup.RewardType.Revive;
+            ResumeCountDown();
+        }
+
+        /// <summary>
+        /// Closes the popup and lets the player go on from where it stands with a full battery.
+        /// </summary>
+        private void Revive(Extensions.ReviveBy reviveBy)
+        {
+            _isrevived = true;
+            _countDownFill.DOKill();
+            if (reviveBy == Extensions.ReviveBy.RewardedVideo)
+            {
+                Util.Logging.AnalyticsHandler.LogDefaultActivityEvent(Util.Logging.AnalyticsHandler.LogType.AdRewardedShown, "Revive", "1");
+            }
+            Managers.Manager<Managers.MenuManager>.Instance.CloseAllPopupsInSequence();
+            Core.ActiveLevel level = Managers.Manager<Managers.LevelManager>.Instance.CurrentActiveLevel;
+            level.GameOver = false;
+            level.HudBattery.RefillBattery();
+            level.Properties.Player.EnableCollider();
+            level.Properties.Player.MoveIsNotAllowed = false;
         }
 
         public void BtnRestartLevel()
