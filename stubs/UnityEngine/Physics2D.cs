@@ -152,7 +152,7 @@ namespace UnityEngine
                     hits.Add(new RaycastHit2D { collider = s.col, point = origin + d * t, normal = normal, distance = t });
                 }
             }
-            // At the same distance (a point inside several colliders) the lowest z comes first, as Unity's 2D point queries give it.
+            // At the same distance (a point inside several colliders) the one in front, with the lowest z, comes first.
             hits.Sort((a, b) => a.distance != b.distance ? a.distance.CompareTo(b.distance) : a.collider.transform.position.z.CompareTo(b.collider.transform.position.z));
             return hits.ToArray();
         }
