@@ -111,6 +111,19 @@ namespace Tests
         }
 
         [Fact]
+        public void AnEditedEnemysPathStartsFromItsOwnTileNotTheLastClickedOne()
+        {
+            OpenEditor();
+            Type("type NewRows 5", "tap NewCreate", "key T",
+                "click 540 960", "select DdFloorElement 8", "tap EnemySetPath", "click 332 960", "tap EnemySetPath", "tap EnemyConfirm",
+                "click 748 752", "select DdFloorElement 1",
+                "hold LeftControl", "rclick 540 960", "release LeftControl",
+                "tap EnemySetPath", "click 332 960", "click 332 1168", "tap EnemySetPath", "tap EnemyConfirm");
+
+            Assert.Equal("2,2-1,2-1,3", All<EnemySettings>().Single().Data.Ns);
+        }
+
+        [Fact]
         public void ExportWritesTheLevelThatTheTestPopupPlaysToItsFinish()
         {
             OpenEditor();

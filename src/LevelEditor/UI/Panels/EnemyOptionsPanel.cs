@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using General.Util;
 using LevelEditor.Core.LevelObjects;
@@ -150,6 +151,8 @@ namespace LevelEditor.UI.Panels
             // Data is held by reference, so handler edits write into the passed object.
             Data = data;
             enemy = settings;
+            // Set Path starts from CurrentFloor, so it becomes the enemy's own tile.
+            levelCreationManager.CurrentFloor = FindObjectsOfType<FloorSettings>().First(floor => floor.Id == data.TId);
 
             IsLoopingToggle.isOn = data.IsLooping;
             DamageInput.text = data.Damage.ToString();
