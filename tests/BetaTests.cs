@@ -2,6 +2,7 @@ using System;
 using General.Util;
 using MazeGame.Core;
 using MazeGame.Managers;
+using MazeGame.UI;
 using MazeGame.Util.Extensions;
 using Player;
 using Xunit;
@@ -61,6 +62,17 @@ namespace Tests
             Type("tap BtnClose", "tap BtnTopLeftMenu", "tap BtnResetProgress");
             Assert.Equal(1, UserDataManager.MaximumUnlockedLevel);
             Assert.Equal(0, Manager<StarManager>.Instance.GetAllReceivedStars());
+        }
+
+        [Fact]
+        public void TheMapShownAgainAfterResetProgressIsTheMapOfANewStart()
+        {
+            Start();
+            int dividers = UnityEngine.Object.FindObjectsOfType<LevelSelectionRegionDivider>().Length;
+            Type("tap BtnTopLeftMenu", "tap BtnResetProgress", "tap BtnClose");
+            Type("tap BtnTestWorld", "type InputWorld 1", "tap BtnShowWorldLevels", "tap BtnTopLeftBack", "tap Level1");
+            Assert.True(Shows(PopUpType.StartLevel));
+            Assert.Equal(dividers, UnityEngine.Object.FindObjectsOfType<LevelSelectionRegionDivider>().Length);
         }
 
         [Theory]

@@ -120,6 +120,8 @@ namespace MazeGame.Managers
 
         public GameObject PreviousPopUp => _previousPopUp;
 
+        public ScreenInfo PreviousScreen => _previousScreen;
+
         public LevelSelectionScreen LevelSelectionScreen => _levelSelectionScreen.GetComponent<LevelSelectionScreen>();
 
         public bool PopupSequenceContainsPopup => _popupOpenedSequence.Count > 0;

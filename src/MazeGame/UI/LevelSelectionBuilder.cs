@@ -9,8 +9,7 @@ namespace MazeGame.UI
 {
 	/// <summary>
 	/// Builds the level map of one world: tracks of normal level buttons, a closing chest, bonus
-	/// side tracks, mechanic tooltips and region bands. Build appends to _indexOfLevelsOfEachRegion
-	/// and never clears it, so a second Build on the same instance adds duplicate region starts.
+	/// side tracks, mechanic tooltips and region bands. Each Build records the region starts anew.
 	/// </summary>
 	public class LevelSelectionBuilder : MonoBehaviour
 	{
@@ -43,6 +42,7 @@ namespace MazeGame.UI
 		public List<GameObject> Build(int currentWorld, LevelSelectionScreen levelSelection)
 		{
 			_regionBuilder.Initialize();
+			_indexOfLevelsOfEachRegion.Clear();
 
 			List<GameObject> levelButtonObjects = new List<GameObject>();
 			int regionCounter = -1;

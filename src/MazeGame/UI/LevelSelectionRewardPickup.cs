@@ -25,6 +25,7 @@ namespace MazeGame.UI
             }
             _rewardData = pickupReward;
             _id = id;
+            SpawnReward();
         }
 
         void SpawnReward()

@@ -153,6 +153,17 @@ namespace MazeGame.UI
             if (_levelButtons.Count == 0)
             {
                 _levelButtons = _levelSelectionBuilder.Build(_currentWorld, this);
+                // The tracks with the barrier after them, and the region bands behind them, are
+                // kept so that ClearLevelSelection destroys them with the buttons.
+                foreach (Transform item in _levelButtons[0].transform.parent.parent)
+                {
+                    _itemsToDestroy.Add(item.gameObject);
+                }
+
+                foreach (Transform region in _backgroundScrollRectContent)
+                {
+                    _itemsToDestroy.Add(region.gameObject);
+                }
             }
 
 

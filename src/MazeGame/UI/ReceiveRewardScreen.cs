@@ -338,8 +338,9 @@ namespace MazeGame.UI
                 FastForwardAnimation();
                 return;
             }
-            // With no level played in this start, there is no completed level to show.
-            Manager.Instance.ShowScreen(Manager<LevelManager>.Instance.CurrentActiveLevel == null ? Extensions.ScreenType.LevelSelection : Extensions.ScreenType.LevelCompleted);
+            // A chest opened on the map goes back to the map; one shown right after a completed
+            // level goes on to its completed screen.
+            Manager.Instance.ShowScreen(Manager.Instance.PreviousScreen.Type == Extensions.ScreenType.LevelSelection ? Extensions.ScreenType.LevelSelection : Extensions.ScreenType.LevelCompleted);
         }
 
         private void ReceiveAndSetupBonusSkinItem(GameObject bonusSkin)
