@@ -218,6 +218,7 @@ public class AdmobManager : MonoBehaviour
         // Reloads only after 30 seconds, compared with 10 after a failed load.
         LoadRewardedVideo(30);
         ShowBanner();
+        if (OnRewardedAdHidden != null) OnRewardedAdHidden();
         StartCoroutine(WaitForFocussedAfterVideoClosed(true));
     }
 

@@ -114,6 +114,27 @@ namespace Tests
             Assert.Equal(6, UserDataManager.BatteryAmount);
         }
 
+        // A video that cannot start takes its handler off again, so a later video does not pay its reward.
+        [Fact]
+        public void AnUnplayedVideosRewardIsNotPaidByALaterOne()
+        {
+            ReturningUser();
+            Boot.Start();
+            // The second coin video of the Shop screen has no ad loaded yet.
+            Type("wait 3", "tap BtnOpenShop", "tap BtnBuyMore", "tap BtnWatchAdRocoin", "tap BtnWatchAdRocoin");
+            NextVideo();
+            Type("tap BtnTopLeftBack", "tap BtnOpenShop", "tap BtnWatchRewardedVideo");
+            Assert.Equal(500, Coins);
+
+            // The shop pop-up's video offline: "No internet".
+            NextVideo();
+            Type("tap BtnClose", "tap BtnOpenShop", "network off", "tap BtnWatchRewardedVideo", "network on", "tap BtnClose");
+            NextVideo();
+            Type("tap BtnBuyMore", "tap BtnWatchAdBatteries");
+            Assert.Equal(500, Coins);
+            Assert.Equal(6, UserDataManager.BatteryAmount);
+        }
+
         [Fact]
         public void TheStoreRefusesCoinPacksABundleAndNoAdsAndNothingChanges()
         {

@@ -78,6 +78,7 @@ namespace MazeGame.UI
                 case RewardType.Coins:
                     break;
                 case RewardType.Revive:
+                    Managers.Manager<Managers.MenuManager>.Instance.GetPopUp(Extensions.PopUpType.Revive).GetComponent<RevivePopUp>().BtnReviveVideo();
                     break;
                 case RewardType.Refill:
                     break;

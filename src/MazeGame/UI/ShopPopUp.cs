@@ -129,6 +129,9 @@ namespace MazeGame.UI
 
             if (Manager<AdvertisingManager>.Instance.TryShowRewardedVideo() == false)
             {
+                // Nothing plays, so the handlers just added are removed again.
+                Manager<AdvertisingManager>.Instance.OnRewardedVideoCompleted -= WatchAdCoinCompleted;
+                Manager<AdvertisingManager>.Instance.OnRewardedVideoHidden -= AdClosed;
                 Manager<MenuManager>.Instance.ShowPopUp(PopUpType.Error);
                 if (Application.internetReachability == NetworkReachability.NotReachable)
                 {

@@ -242,6 +242,12 @@ namespace MazeGame.UI.Shop
             Manager<AdvertisingManager>.Instance.OnRewardedVideoHidden +=
                 AdClosed;
 
+            // With no video loaded nothing plays, so the handlers just added are removed again.
+            if (!Manager<AdvertisingManager>.Instance.isRewardeVideoAvailable())
+            {
+                Manager<AdvertisingManager>.Instance.OnRewardedVideoCompleted -= WatchAdBatteriesCompleted;
+                Manager<AdvertisingManager>.Instance.OnRewardedVideoHidden -= AdClosed;
+            }
             Manager<AdvertisingManager>.Instance.ShowRewardedVideo();
         }
 
@@ -266,6 +272,12 @@ namespace MazeGame.UI.Shop
             Manager<AdvertisingManager>.Instance.OnRewardedVideoHidden +=
                 AdClosed;
 
+            // With no video loaded nothing plays, so the handlers just added are removed again.
+            if (!Manager<AdvertisingManager>.Instance.isRewardeVideoAvailable())
+            {
+                Manager<AdvertisingManager>.Instance.OnRewardedVideoCompleted -= WatchAdCoinCompleted;
+                Manager<AdvertisingManager>.Instance.OnRewardedVideoHidden -= AdClosed;
+            }
             Manager<AdvertisingManager>.Instance.ShowRewardedVideo();
         }
 
