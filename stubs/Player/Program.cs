@@ -332,6 +332,11 @@ namespace Player
                 shown.Add(menu.TopBar.gameObject);
             }
             shown.AddRange(popups);
+            // The flying coins and amounts of a reward animation, while one plays.
+            if (UiAnimations.instance != null)
+            {
+                shown.Add(UiAnimations.instance.gameObject);
+            }
             IEnumerable<string> texts = shown.SelectMany(g => g.GetComponentsInChildren<TMP_Text>()).Select(t => (t.text ?? "").Trim()).Where(t => t.Length > 0);
             Console.WriteLine("texts: " + string.Join(" | ", texts));
             StringBuilder buttons = new StringBuilder();
