@@ -212,9 +212,15 @@ namespace Tests
             UserDataManager.CompletedBonusLevels = new List<string> { "1-4-1" };
             UserDataManager.CanOpenBonusLevelChests = new List<string> { "1-4-1" };
             Boot.Start();
-            Type("wait 3", "tap Chest1-4-1", "wait 3", "tap BtnEquipSkin");
+            Type("wait 3");
+            int coins = Coins;
+            Type("tap Chest1-4-1", "wait 3", "tap BtnEquipSkin");
             Assert.Equal(ScreenType.EquipSkin, Screen);
             Assert.Equal("GOLDEN", UserDataManager.CurrentEquipedSkin);
+            // The skin screen goes back to the map the chest was opened on.
+            Type("tap BtnContinue");
+            Assert.Equal(ScreenType.LevelSelection, Screen);
+            Assert.Equal(coins + 100, Coins);
         }
 
         // The clock passes the remote settings' cooldown and the next video loads.

@@ -181,8 +181,8 @@ namespace MazeGame.UI
 				case ScreenType.CustomizePlayer:
 					Manager<MenuManager>.Instance.ShowScreen(ScreenType.CustomizePlayer);
 					break;
-				// Coming from a reward returns to the level-completed screen, not to the reward
-				// screen.
+				// Coming from a reward shown after a completed level returns to the level-completed
+				// screen, not to the reward screen; a chest opened on the map hands LevelSelection.
 				case ScreenType.ReceiveReward:
 					Manager<MenuManager>.Instance.ShowScreen(ScreenType.LevelCompleted);
 					break;

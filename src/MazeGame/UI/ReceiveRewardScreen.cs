@@ -257,8 +257,10 @@ namespace MazeGame.UI
         private void SetNewSkin(string skinId)
         {
             Manager<AudioManager>.Instance.PlayEffect(Manager<AudioManager>.Instance.sfxUiButtonClick);
+            // A chest opened on the map hands the map on, so the skin screen goes back there.
+            var fromScreen = Manager.Instance.PreviousScreen.Type == Extensions.ScreenType.LevelSelection ? Extensions.ScreenType.LevelSelection : Extensions.ScreenType.ReceiveReward;
             Manager.Instance.ShowScreen(Extensions.ScreenType.EquipSkin);
-            Manager.Instance.GetCurrentScreenInfo().Screen.GetComponent<EquipSkinScreen>().SetDefaultInformation(Extensions.ScreenType.ReceiveReward, skinId);
+            Manager.Instance.GetCurrentScreenInfo().Screen.GetComponent<EquipSkinScreen>().SetDefaultInformation(fromScreen, skinId);
         }
         
         /// <summary>
