@@ -418,7 +418,7 @@ public class AdmobManager : MonoBehaviour
         Debug.Log("BANNER: SHOW TRY");
         // BannerPresent stays false until a banner has loaded, so showing before that does
         // nothing.
-        if (_bannerView == null || _permanentBannerHide || !BannerPresent)
+        if (_bannerView == null || _permanentBannerHide || _bannerPaused || !BannerPresent)
             return;
 
         Debug.Log("BANNER SHOW SUCCEEDED");
@@ -465,8 +465,8 @@ public class AdmobManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Reloads after a delay; the banner is then shown again unless it was disabled permanently or
-    /// has never loaded.
+    /// Reloads after a delay; the banner is then shown again unless it was disabled permanently,
+    /// is paused, or no banner that fits has loaded.
     /// </summary>
     private IEnumerator LoadNewBannerDeferred(float timeDeferred)
     {
@@ -498,6 +498,7 @@ public class AdmobManager : MonoBehaviour
         {
             Debug.Log(string.Format("BANNER TOO LARGE  {0}//{1}", GetBannerHeightByCalulating(), BannerHeight));
             _bannerLoaded = false;
+            BannerPresent = false;
             HideBanner();
             StartCoroutine(LoadNewBannerDeferred(5));
         }
