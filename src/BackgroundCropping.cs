@@ -38,12 +38,12 @@ public class BackgroundCropping : MonoBehaviour
         var rectTransform = (RectTransform)transform;
 
         // E.g. target height 2000 with a 1080x1920 texture (ratio 0.5625) gives a width of about
-        // 3556.
+        // 1125.
         if (imageHeight < height)
 		{
 			Debug.Log("1");
 			rectTransform.sizeDelta =
-			  new Vector2(height / imageAspectRatio, height);
+			  new Vector2(height * imageAspectRatio, height);
 
 		}
 		else
