@@ -1,3 +1,4 @@
+using System.Collections;
 using MazeGame.Managers;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -49,7 +50,12 @@ public class BetaManager : MonoBehaviour
 
 
         // Open Level Editor
-        SceneManager.LoadScene("LevelEditor", LoadSceneMode.Additive);
+        StartCoroutine(LoadLevelEditor());
+    }
+
+    private IEnumerator LoadLevelEditor()
+    {
+        yield return SceneManager.LoadSceneAsync("LevelEditor", LoadSceneMode.Additive);
         SceneManager.SetActiveScene(SceneManager.GetSceneByName("LevelEditor"));
     }
 }
