@@ -246,8 +246,9 @@ namespace LevelEditor.Managers {
 					// appear more than once in a path.
 					if (floors.Count > 0) {
 						if (floors[floors.Count - 1] == floor) {
-							floors.Remove(floor);
-							floor.DeSelect();
+							floors.RemoveAt(floors.Count - 1);
+							if (!floors.Contains(floor))
+								floor.DeSelect();
 						} else {
 							floors.Add(floor);
 							floor.Select();
@@ -453,6 +454,7 @@ namespace LevelEditor.Managers {
 				case Tags.IceFloor:
 				case Tags.Joint:
 				case Tags.BreakableFloor:
+				case Tags.DrainFloor:
 					break;
 				case Tags.Player:
 					// The player collider sits on a child object, so its parent is destroyed to
