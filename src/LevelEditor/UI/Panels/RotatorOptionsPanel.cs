@@ -79,37 +79,49 @@ namespace LevelEditor.UI.Panels
 				direction = new Vector2(0, 1);
 				
 				JointSettings wallJoint = GetJoint(direction);
-				RotatorWallData rotatorWall = new RotatorWallData();
-				rotatorWall.WId = wallJoint.Id;
-				levelCreationManager.CurrentWall = wallJoint;
-				levelCreationManager.SpawnRotatorWall(rotatorWall);
+				if (wallJoint != null)
+				{
+					RotatorWallData rotatorWall = new RotatorWallData();
+					rotatorWall.WId = wallJoint.Id;
+					levelCreationManager.CurrentWall = wallJoint;
+					levelCreationManager.SpawnRotatorWall(rotatorWall);
+				}
 			}
 			if (hasRightWall) {
 				direction = new Vector2(1, 0);
 				JointSettings wallJoint = GetJoint(direction);
-				RotatorWallData rotatorWall = new RotatorWallData();
-				rotatorWall.WId = wallJoint.Id;
-				levelCreationManager.CurrentWall = wallJoint;
-				levelCreationManager.SpawnRotatorWall(rotatorWall);
+				if (wallJoint != null)
+				{
+					RotatorWallData rotatorWall = new RotatorWallData();
+					rotatorWall.WId = wallJoint.Id;
+					levelCreationManager.CurrentWall = wallJoint;
+					levelCreationManager.SpawnRotatorWall(rotatorWall);
+				}
 			}
 			if (hasBottomWall)
 			{
 				direction = new Vector2(0, -1);
 				JointSettings wallJoint = GetJoint(direction);
-				RotatorWallData rotatorWall = new RotatorWallData();
-				rotatorWall.WId                  = wallJoint.Id;
-				levelCreationManager.CurrentWall = wallJoint;
-				levelCreationManager.SpawnRotatorWall(rotatorWall);
+				if (wallJoint != null)
+				{
+					RotatorWallData rotatorWall = new RotatorWallData();
+					rotatorWall.WId                  = wallJoint.Id;
+					levelCreationManager.CurrentWall = wallJoint;
+					levelCreationManager.SpawnRotatorWall(rotatorWall);
+				}
 			}
 			if (hasLeftWall)
 			{
 				direction = new Vector2(-1, 0);
 
 				JointSettings   wallJoint   = GetJoint(direction);
-				RotatorWallData rotatorWall = new RotatorWallData();
-				rotatorWall.WId = wallJoint.Id;
-				levelCreationManager.CurrentWall = wallJoint;
-				levelCreationManager.SpawnRotatorWall(rotatorWall);
+				if (wallJoint != null)
+				{
+					RotatorWallData rotatorWall = new RotatorWallData();
+					rotatorWall.WId = wallJoint.Id;
+					levelCreationManager.CurrentWall = wallJoint;
+					levelCreationManager.SpawnRotatorWall(rotatorWall);
+				}
 			}
 			
 			levelCreationManager.SpawnRotator(rotator);
@@ -127,8 +139,8 @@ namespace LevelEditor.UI.Panels
 				levelCreationManager.GetTileSize(),
 				(int)levelCreationManager.Blockable);
 
-			// If nothing is hit, hit.collider is null and this throws.
-			if (hit.collider.tag == Tags.Joint.ToString())
+			// If nothing is hit, hit.collider is null and null is returned.
+			if (hit.collider != null && hit.collider.tag == Tags.Joint.ToString())
 				return hit.collider.gameObject.GetComponent<JointSettings>();
 
 			return null;
