@@ -111,6 +111,15 @@ namespace Tests
         }
 
         [Fact]
+        public void ASwitchConfirmedWithoutLinkedObjectsIsPlaced()
+        {
+            OpenEditor();
+            Type("type NewRows 5", "tap NewCreate", "key T", "click 540 856", "select DdWallElement 0", "tap InteractableConfirm");
+
+            Assert.Equal("J02020", All<SwitchSettings>().Single().Data.WId);
+        }
+
+        [Fact]
         public void AnEditedEnemysPathStartsFromItsOwnTileNotTheLastClickedOne()
         {
             OpenEditor();

@@ -1,3 +1,4 @@
+using System.Linq;
 using General.Extensions;
 using LevelEditor.Core.LevelObjects;
 using LevelEditor.Core.Serializable;
@@ -25,9 +26,9 @@ namespace LevelEditor.UI
 
         public GameObject Create(Transform parent, int size, SwitchData data)
         {
-            // data.R must be non-null with at least one entry: its first element is read before
+            // data.R may be null or empty: its first element is logged only when present, before
             // anything is instantiated.
-            Debug.Log(data.R[0].ToString());
+            if (data.R != null && data.R.Any()) Debug.Log(data.R[0].ToString());
             SwitchSettings button = GameObject.Instantiate(switchPrefab).AddComponent<SwitchSettings>();
             if (button)
             {
