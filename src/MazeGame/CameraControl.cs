@@ -385,8 +385,8 @@ namespace MazeGame
 
 		public bool IsCameraPositionDefaultPosition()
 		{
-			// This target leaves out _offsetY, unlike FollowPlayer.
-			float targetY = Mathf.Clamp(_playerTransform.position.y, _minY, _maxY);
+			// This target includes _offsetY, like FollowPlayer.
+			float targetY = Mathf.Clamp(_playerTransform.position.y + _offsetY, _minY, _maxY);
 			if (_zoomingTowardsPlayer)
 			{
 				return true;
