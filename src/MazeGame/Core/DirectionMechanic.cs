@@ -172,11 +172,14 @@ namespace MazeGame.Core
             // of from the last accepted direction.
             _currentDirection = _newDirection;
 
-            // A blocked direction recurses into the next quarter turn; with all four directions
-            // blocked this never ends.
+            // A blocked direction recurses into the next quarter turn; once all four directions
+            // have been found blocked the recursion stops and the queued rotations are dropped.
             if (!IsMovePossible(newRotation))
             {
-                RotateAround();
+                if (_newRotations.Count < 4)
+                    RotateAround();
+                else
+                    _newRotations.Clear();
                 return;
             }
 
