@@ -99,8 +99,8 @@ namespace MazeGame.Core
             {
                 Vector3 releasePos = Input.mousePosition;
                 // A release counts as a tap only if the pointer moved less than a tile size in
-                // screen pixels.
-                if (Vector2.Distance(releasePos, _clickPosition) < _tileSize) // if not to far away from clicked position
+                // world units.
+                if (Vector2.Distance(Camera.main.ScreenToWorldPoint(releasePos), Camera.main.ScreenToWorldPoint(_clickPosition)) < _tileSize) // if not to far away from clicked position
                 {
                     releasePos = new Vector3(releasePos.x, releasePos.y, 0);
                     releasePos = Camera.main.ScreenToWorldPoint(releasePos);
@@ -221,7 +221,7 @@ namespace MazeGame.Core
                         LevelManager.Instance.CurrentActiveLevel.Properties.Player.MovePlayerInDirection(-getDirectionTowardsPlayer()));
                     
                     
-                    // Unlike InteractWithObject, this path records the door as open.
+                    // This path records the door as open.
                     _isDoorClosed = false;
 
                 }
@@ -306,6 +306,7 @@ namespace MazeGame.Core
                 
                 _colliderBox.enabled = false;
                 _doorLaser.DOScaleX(0f, DOORANIMATIONTIME);
+                _isDoorClosed = false;
 
                 return true;
             }
