@@ -567,7 +567,14 @@ namespace MazeGame.Core
 
                         if (_currentNode == _nodes.Count - 1)
                         {
-                            _targetNode = _currentNode - 1;
+                            if (_step < 0)
+                            {
+                                _targetNode = 0;
+                            }
+                            else
+                            {
+                                _targetNode = _currentNode - 1;
+                            }
                         }
                         SwitchStep();
                         return false;
