@@ -121,9 +121,9 @@ namespace MazeGame.Core
 
                 if (Input.GetMouseButtonUp(0))
                 {
-                    // A release within half a tile (in screen units) of the press is a tap and
+                    // A release within half a tile (in world units) of the press is a tap and
                     // triggers undo. A larger movement is treated as a drag and ignored.
-                    if (Vector3.Distance(_startClickPosition, Input.mousePosition) <= _tileSize/2)
+                    if (Vector3.Distance(Camera.main.ScreenToWorldPoint(_startClickPosition), Camera.main.ScreenToWorldPoint(Input.mousePosition)) <= _tileSize/2)
                     {
                         CallEventUndo();
                     }
@@ -256,7 +256,11 @@ namespace MazeGame.Core
                 // If both land on ice and the box's tile has no direction tile, the push simply
                 // repeats. The early return keeps the player locked while they keep sliding
                 // together.
-                if (newBoxFloor.IsFloorType == Extensions.FloorType.Ice && newPlayerFloor.IsFloorType == Extensions.FloorType.Ice)
+                if (this == null)
+                {
+                    // The box was destroyed during the push, so only the player is released below.
+                }
+                else if (newBoxFloor.IsFloorType == Extensions.FloorType.Ice && newPlayerFloor.IsFloorType == Extensions.FloorType.Ice)
                 {
                     if (newBoxFloor.GetDirectionFloorOnMe() == null)
                     {
@@ -327,6 +331,10 @@ namespace MazeGame.Core
                     else
                         ResetUndoButton();
 
+                    _currentPlayer.StopMoving();
+                    _currentPlayer.LastMoveWasPushMoveBox = false;
+                    _currentPlayer.MoveIsNotAllowed = false;
+                    MovedFromPlayer = false;
                     _currentPlayer.IsMoving = false;
                     return;
                 }
