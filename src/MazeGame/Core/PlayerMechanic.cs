@@ -702,10 +702,9 @@ namespace MazeGame.Core
 
             IsMoving = true;
 
-            // The cast to int applies to the distance before the division, so a distance of 1.9
-            // with _tileSize 1 truncates to 1 and the move takes one MovementSpeed instead of 1.9
-            // of them.
-            var travelTime = (int)Vector3.Distance(CurrentTile.transform.position, _newPosition) / _tileSize * MovementSpeed;
+            // Travel time follows the distance in tiles, so a distance of 1.9 with _tileSize 1
+            // takes 1.9 times MovementSpeed.
+            var travelTime = Vector3.Distance(CurrentTile.transform.position, _newPosition) / _tileSize * MovementSpeed;
 
             var direction = (_newPosition - transform.position);
 
