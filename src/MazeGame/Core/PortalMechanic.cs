@@ -302,10 +302,13 @@ namespace MazeGame.Core
             {
                 StopCoroutine(_disableHighLightWait);
             }
+            else
+            {
+                DecreaseSortingOrder();
+            }
 
             _disableHighLightWait = null;
 
-            DecreaseSortingOrder();
             _imgHighlight.DOKill(false);
             _imgHighlight.DOFade(0, 0f);
         }
