@@ -94,11 +94,11 @@ namespace MazeGame.Core
             GetComponent<SpriteRenderer>().sprite = _activatedSprite;
             foreach (var linkedObj in _linkedObjects)
             {
-                // A destroyed linked object stops the whole loop, so pieces later in the list are
-                // not triggered.
+                // A destroyed linked object is skipped, so pieces later in the list are still
+                // triggered.
                 if (linkedObj.Equals(null))
                 {
-                    return;
+                    continue;
                 }
                 linkedObj.ExecuteMechanic(false, 0f);
             }
@@ -116,7 +116,7 @@ namespace MazeGame.Core
             {
                 if (linkedObj.Equals(null))
                 {
-                    return;
+                    continue;
                 }
 
                 linkedObj.ExecuteMechanic(false, 0f);
