@@ -145,7 +145,7 @@ namespace MazeGame.Core
                     transform.position = collider.gameObject.transform.position;
                     _newDirection = collider.gameObject.GetComponent<DirectionMechanic>().MoveTowardsDirection;
                     GoNewDirection();
-                    break;
+                    return;
                 case Tags.SpikeFloor: Destroy(gameObject); break;
                 case Tags.BreakableJoint: 
                     if (collider.gameObject.layer == LayerMask.NameToLayer(Layermasks.Blockable.ToString()))
@@ -154,8 +154,8 @@ namespace MazeGame.Core
                     }
                     break;
             }
-            // Every path ends here, so the projectile is destroyed even after turning on a
-            // direction floor.
+            // Every path except turning on a direction floor ends here, so the projectile is
+            // destroyed.
             Destroy(gameObject);
         }
 
