@@ -391,7 +391,7 @@ namespace MazeGame.Core
             {
                 // A running countdown from SetTimer holds the spike in its current state, so the
                 // loop only waits out another phase instead of toggling.
-                if (!_timerIsRunning)
+                if (!_timerIsRunning && _isActivated)
                     ToggleSpike(false);
                 switch (_currentState)
                 {
