@@ -105,12 +105,11 @@ namespace MazeGame.Core
                                 if (_hits[0].collider.gameObject.CompareTag(General.Extensions.Tags.Joint.ToString()) || _hits[1].collider.gameObject.CompareTag(General.Extensions.Tags.Joint.ToString()))
                                 {
                                     //But the Wall has to be a Rotator or Pushable block
-                                    if (_hits[0].collider.gameObject.CompareTag(General.Extensions.Tags.RotatorWall.ToString()) || _hits[1].collider.gameObject.CompareTag(General.Extensions.Tags.RotatorWall.ToString()) || _hits[1].collider.gameObject.CompareTag(General.Extensions.Tags.MoveBox.ToString()) || _hits[1].collider.gameObject.CompareTag(General.Extensions.Tags.MoveBox.ToString()))
+                                    if (_hits[0].collider.gameObject.CompareTag(General.Extensions.Tags.RotatorWall.ToString()) || _hits[1].collider.gameObject.CompareTag(General.Extensions.Tags.RotatorWall.ToString()) || _hits[0].collider.gameObject.CompareTag(General.Extensions.Tags.MoveBox.ToString()) || _hits[1].collider.gameObject.CompareTag(General.Extensions.Tags.MoveBox.ToString()))
                                     {
                                         this._wasBuildSuccesful = true;
-                                        // The first hit is passed as the joint even when the joint
-                                        // is the second hit.
-                                        BuildWalkOver(_hits[0].collider.gameObject, this._directions[i]);
+                                        // Whichever hit is the joint is passed as the joint.
+                                        BuildWalkOver(_hits[0].collider.gameObject.CompareTag(General.Extensions.Tags.Joint.ToString()) ? _hits[0].collider.gameObject : _hits[1].collider.gameObject, this._directions[i]);
                                     }
                                 }
                             }
