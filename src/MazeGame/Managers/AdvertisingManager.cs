@@ -202,8 +202,8 @@ namespace MazeGame.Managers {
                 // Convert binary string to datetime
                 DateTime dtLast = DateTime.FromBinary(Convert.ToInt64(UserDataManager.LastTimeRewardedVideo));
 
-                // Substract to get an interval, based on time not date
-                TimeSpan ts = DateTime.Now.TimeOfDay.Subtract(dtLast.TimeOfDay);
+                // Substract to get an interval, based on full date and time
+                TimeSpan ts = DateTime.Now.Subtract(dtLast);
 
                 Debug.Log("Time diff: " + ts.TotalSeconds);
                 // With a limit of 300, watches at 10:00:00 and 10:04:00 give 240 seconds and are
