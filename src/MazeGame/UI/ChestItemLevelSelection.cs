@@ -78,7 +78,7 @@ namespace MazeGame.UI
         /// </summary>
         private void OnEnable ()
         {
-            if ( Manager<LevelManager>.Instance.CanOpenBonusLevelChest( _chestId ) )
+            if ( Manager<LevelManager>.Instance.CanOpenBonusLevelChest( _chestId ) && !Manager<LevelManager>.Instance.GetReceivedBonusLevelChest( _chestId ) )
             {
                 CanBeOpened = true;
                 _transformGlow.gameObject.SetActive( true );
