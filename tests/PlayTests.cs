@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Globalization;
 using MazeGame;
 using MazeGame.Core;
@@ -79,6 +80,19 @@ namespace Tests
             Type("tap BtnRestart");
             Assert.NotEqual(moved, PlayerAt);
             Assert.Equal(30f, Energy);
+        }
+
+        [Fact]
+        public void ABonusLevelRestartedFromTheHelpPopUpIsStillABonusLevel()
+        {
+            ReturningUser(13);
+            UserDataManager.AmountStarsPerLevel = new Dictionary<string, int> { { "1-1", 3 }, { "1-2", 3 } };
+            Boot.Start();
+            Type("wait 6", "tap Bonus4-1", "wait 5", "tap btnPlay", "wait 2", "tap BtnPanic", "tap BtnRestartLevel", "wait 3");
+            Assert.Equal(ActiveLevel.LevelPlayMode.Bonus, Level.CurrentPlayMode);
+
+            Type("swipe up", "swipe right", "wait 8");
+            Assert.Contains("1-4-1", UserDataManager.CanOpenBonusLevelChests);
         }
 
         [Fact]

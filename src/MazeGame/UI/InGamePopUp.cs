@@ -68,9 +68,9 @@ namespace MazeGame.UI
                 Manager<LevelManager>.Instance.CurrentActiveLevel.PauseTheGame(true);
             }
 
-            // Skip is offered only on the furthest unlocked level in normal play; this reads
-            // CurrentActiveLevel without the null check used just above.
-            if (Manager<LevelManager>.Instance.CurrentActiveLevel.CurrentLevelNr == UserDataManager.MaximumUnlockedLevel && Manager<LevelManager>.Instance.CurrentActiveLevel.CurrentPlayMode == ActiveLevel.LevelPlayMode.Normal)
+            // Skip is offered only on the furthest unlocked level in normal play, and only while a
+            // level is active.
+            if (Manager<LevelManager>.Instance.CurrentActiveLevel != null && Manager<LevelManager>.Instance.CurrentActiveLevel.CurrentLevelNr == UserDataManager.MaximumUnlockedLevel && Manager<LevelManager>.Instance.CurrentActiveLevel.CurrentPlayMode == ActiveLevel.LevelPlayMode.Normal)
             {
                 EnableSkipButtons();
             }
@@ -96,7 +96,7 @@ namespace MazeGame.UI
 
                 // The solution price is hidden once the hint for this level and bonus was used,
                 // since viewing it again costs nothing.
-                if (Manager<HintManager>.Instance.IsHintAlreadyUsed(Manager<LevelManager>.Instance.CurrentActiveLevel.CurrentLevelNr, Manager<LevelManager>.Instance.CurrentActiveLevel.CurrentBonusNr))
+                if (Manager<LevelManager>.Instance.CurrentActiveLevel != null && Manager<HintManager>.Instance.IsHintAlreadyUsed(Manager<LevelManager>.Instance.CurrentActiveLevel.CurrentLevelNr, Manager<LevelManager>.Instance.CurrentActiveLevel.CurrentBonusNr))
                 {
                     _textCoinCostSolution.transform.parent.gameObject.SetActive(false);
                 }
@@ -358,7 +358,7 @@ namespace MazeGame.UI
             }
             else
             {
-                Manager<LevelManager>.Instance.RestartLevel(ResultLevelEnded.Restart, ActiveLevel.LevelPlayMode.Normal);
+                Manager<LevelManager>.Instance.RestartLevel(ResultLevelEnded.Restart, Manager<LevelManager>.Instance.CurrentActiveLevel.CurrentBonusNr > 0 ? ActiveLevel.LevelPlayMode.Bonus : ActiveLevel.LevelPlayMode.Normal);
             }
         }
 
