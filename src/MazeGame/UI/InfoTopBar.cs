@@ -275,11 +275,16 @@ namespace MazeGame.UI
                     break;
             }
 
-            // An empty title hides the whole title holder; nothing here turns it back on, so
-            // showing a title again relies on the holder being enabled elsewhere.
+            // An empty title hides the whole title holder; any other title is written into it
+            // and the holder is turned back on.
             if (title == "")
             {
                 _txtTitle.transform.parent.gameObject.SetActive(false);
+            }
+            else
+            {
+                _txtTitle.text = title;
+                _txtTitle.transform.parent.gameObject.SetActive(true);
             }
         }
 
