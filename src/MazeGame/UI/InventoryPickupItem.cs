@@ -194,6 +194,10 @@ namespace MazeGame.UI
                 CurrentDragObject = Instantiate(PrefabPickUpItem, Input.mousePosition, Quaternion.identity, Manager<LevelManager>.Instance.LevelTransform);
                 CurrentDragObject.transform.localScale = new Vector2(Manager<LevelManager>.Instance.CurrentActiveLevel.Properties.TileSize, Manager<LevelManager>.Instance.CurrentActiveLevel.Properties.TileSize);
             }
+            else
+            {
+                CurrentDragObject = null;
+            }
         }
 
         public virtual void OnDrag(PointerEventData eventData)
