@@ -185,7 +185,7 @@ namespace MazeGame.UI
 		{
 			int currentLevelNr = UserDataManager.MaximumUnlockedLevel;
 			//Set the track from the start till current level
-			int amountOfFullPathTracks = Mathf.FloorToInt(currentLevelNr / 8);
+			int amountOfFullPathTracks = Mathf.FloorToInt((currentLevelNr - 1) / 8);
 			int currentLevelNrTrack = (amountOfFullPathTracks) * 8 + 1;
 
 			// Tracks are found as tagged children of the first button's grandparent, the content
@@ -371,8 +371,8 @@ namespace MazeGame.UI
 		/// <summary>
 		/// Draws one band per recorded region start, from the pickup panel of the button before
 		/// that start to the panel before the next start. The first band reaches up to
-		/// Screen.height and the last down to the final button. With only one region start, reading
-		/// i + 1 fails.
+		/// Screen.height and the last down to the final button. With only one region start, that
+		/// band runs from Screen.height to the final button.
 		/// </summary>
 		private void CreateRegions(int currentWorld, List<GameObject> levelButtons)
 		{
@@ -389,7 +389,7 @@ namespace MazeGame.UI
 				{
 					levelReferenceForRegionText = _indexOfLevelsOfEachRegion[i];
 
-					int nextRegionIndex = _indexOfLevelsOfEachRegion[i + 1];
+					int nextRegionIndex = i + 1 < _indexOfLevelsOfEachRegion.Count ? _indexOfLevelsOfEachRegion[i + 1] : levelButtons.Count - 1;
 					GameObject nextRegionButton = levelButtons[nextRegionIndex];
 
 					startPosY = Screen.height;
