@@ -20,11 +20,17 @@ namespace MazeGame.UI
 
         private void Awake()
         {
-            // Subscribed in Awake with no matching unsubscribe, so the manager keeps a reference
-            // after this object is destroyed.
+            // Subscribed in Awake and unsubscribed in OnDestroy.
             Manager<FacebookManager>.Instance.OnFacebookFriendUpdateEvent += UpdateFacebookFriend;
             Manager<FacebookManager>.Instance.OnFacebookLoggedInEvent += ToggleFacebookLogIn;
             Manager<FacebookManager>.Instance.OnFacebookFriendDeleteEvent += DeleteFacebookFriend;
+        }
+
+        private void OnDestroy()
+        {
+            Manager<FacebookManager>.Instance.OnFacebookFriendUpdateEvent -= UpdateFacebookFriend;
+            Manager<FacebookManager>.Instance.OnFacebookLoggedInEvent -= ToggleFacebookLogIn;
+            Manager<FacebookManager>.Instance.OnFacebookFriendDeleteEvent -= DeleteFacebookFriend;
         }
 
         ///<summary>
