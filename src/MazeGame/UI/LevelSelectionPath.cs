@@ -47,7 +47,7 @@ namespace MazeGame.UI
         public void AnimateLinePathMask(float animationTime, GameObject currentLevelObject, GameObject targetLevelObject, bool targetIsAnotherTrack, bool fromStart)
         {
             // The target stays in the animating list until its own unlock animation completes and
-            // removes it.
+            // removes it, or until an instant restore completes.
             Manager<MenuManager>.Instance.AnimatingLevelSelectionItems.Add(targetLevelObject);
             RectTransform maskedLinePathRectTransform = _linePathMask.GetComponent<RectTransform>();
             float heightToGo = Utility.ConvertToReferenceHeight(Mathf.Abs(currentLevelObject.transform.position.y - targetLevelObject.transform.position.y));
@@ -72,6 +72,10 @@ namespace MazeGame.UI
                 if (animationTime > 0.01f)
                 {
                     targetLevelObject.GetComponent<LevelSelectionNormalLevelButton>().Unlock(0.5f);
+                }
+                else
+                {
+                    Manager<MenuManager>.Instance.AnimatingLevelSelectionItems.Remove(targetLevelObject);
                 }
                 if (targetIsAnotherTrack)
                 {
