@@ -153,6 +153,7 @@ namespace MazeGame.UI
         private void FailLevel()
         {
             Manager<MenuManager>.Instance.CloseAllPopupsInSequence();
+            Manager<LevelManager>.Instance.ResumeLevel();
             Manager<LevelManager>.Instance.PlayerNoMoreEnergy();
         }
 
