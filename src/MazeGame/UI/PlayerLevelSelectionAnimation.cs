@@ -135,11 +135,12 @@ namespace MazeGame.UI
             
             // The distance is compared with Screen.height, so it is only meaningful while button
             // positions and screen size are in the same units.
-            if (Vector2.Distance(buttons[indexNow].transform.position, targetLevelButton.transform.position) > Screen.height)
+            if (wayPoints.Length >= 13 &&
+                Vector2.Distance(buttons[indexNow].transform.position, targetLevelButton.transform.position) > Screen.height)
             {
                 // Paths longer than a screen are cut to their last 12 points and the avatar jumps
-                // to the point just before them. This needs at least 13 waypoints, so a jump of
-                // fewer than 7 levels that is still over a screen tall would index out of range.
+                // to the point just before them. This needs at least 13 waypoints, so shorter
+                // paths are played whole.
                 transform.position = wayPoints[wayPoints.Length - 13];
                 Vector3[] temp = wayPoints;
                 wayPoints = new Vector3[12];
