@@ -55,8 +55,6 @@ namespace MazeGame.UI
 
             emailAddress.Trim();
             emailAddress.TrimEnd();
-            // Drops the last character of the address before it is sent.
-            emailAddress = emailAddress.Substring(0, emailAddress.Length - 1);
 
             // Messages shorter than 5 characters show the warning text and are not sent.
             if (_contentText.text.Length >= 5)
@@ -104,7 +102,7 @@ namespace MazeGame.UI
 
             // Message and address are Base64 encoded before being placed in the query string; the
             // language is fixed to "nl".
-            url = String.Format(url, EncodeStringToBase64(messageToEncode), "com.example.mazegame", "nl", EncodeStringToBase64(emailAddress));
+            url = String.Format(url, Uri.EscapeDataString(EncodeStringToBase64(messageToEncode)), "com.example.mazegame", "nl", Uri.EscapeDataString(EncodeStringToBase64(emailAddress)));
 
             WWW foundwww = null;
             yield return StartCoroutine(DownloadFile(url, value => foundwww = value));
