@@ -96,6 +96,8 @@ namespace MazeGame.UI
 
         public void StartCollectReward(WorldLevelDefinitionManager.RewardData reward)
         {
+            _itemsReceived = false;
+            _currentReward = reward;
             StartCoroutine(WaitForOpenChest(reward));
         }
         
@@ -228,6 +230,17 @@ namespace MazeGame.UI
                             }));
                         break;
                     }
+                    case RewardType.Batteries:
+                    {
+                        item.Value.transform.GetChild(0).GetChild(0).GetComponent<TextMeshProUGUI>().text = "+ " + _currentReward.NumberBatteries.ToString();
+                        _chestOpeningSequence.Append(item.Value.transform
+                            .DOJump(_positionsToTweenTo[index].transform.position, UnityEngine.Random.Range(-100, 100), 1, 0.8f)
+                            .OnComplete(() =>
+                            {
+                                Manager<AudioManager>.Instance.PlayEffect(Manager<AudioManager>.Instance.sfxOpenRewardItem);
+                            }));
+                        break;
+                    }
                     case RewardType.BonusSkin:
                     {
                         ReceiveAndSetupBonusSkinItem(item.Value);
@@ -276,7 +289,10 @@ namespace MazeGame.UI
             {
                 Manager<EconomyManager>.Instance.IncreaseRoboCoins(_currentReward.NumberCoins, "Game", "OpenChest");
                 Manager<EconomyManager>.Instance.IncreaseBatteries(_currentReward.NumberBatteries);
+                _itemsReceived = true;
             }
+            _sequenceCompleted = true;
+            _continueButton.gameObject.SetActive(true);
 
             _chestObjectOpened.SetActive(true);
             _chestObjectClosed.SetActive(false);
