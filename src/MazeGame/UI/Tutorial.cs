@@ -73,6 +73,7 @@ namespace MazeGame.UI
         private int _levelToLoad;
         private int _bonusLevelToLoad;
         private LevelSelectionScreen _levelSelection;
+        private MoveBoxMechanic _moveBox;
 
         private enum SwipeDirection
         {
@@ -165,6 +166,7 @@ namespace MazeGame.UI
                 {
                     if (IsValidDistance())
                     {
+                        _isSwiping = false;
                         CompleteTutorial();
                         // Completion runs first so MoveIsNotAllowed is cleared before the player
                         // is moved.
@@ -291,6 +293,7 @@ namespace MazeGame.UI
                     // twice.
                     mb.OnUndo -= ClickOnTutorialItem;
                     mb.OnUndo += ClickOnTutorialItem;                        
+                    _moveBox = mb;
                 }
             });
         }
@@ -483,6 +486,11 @@ namespace MazeGame.UI
                 string lvlNr = Regex.Replace(Manager<LevelManager>.Instance.CurrentActiveLevel.LevelName, @"[^0-9]", "");
                 AnalyticsHandler.LogDefaultDoubleActivityEvent(AnalyticsHandler.LogType.HowLongUserReadTutorialText, "LevelName", Manager<LevelManager>.Instance.CurrentActiveLevel.LevelName, "TimeSpentReading", Time.realtimeSinceStartup-textShownToUser);
                 textShownToUser = -1f;
+            }
+            if (_moveBox != null)
+            {
+                _moveBox.OnUndo -= ClickOnTutorialItem;
+                _moveBox = null;
             }
             // Frees player movement again before the popups close.
             Manager<LevelManager>.Instance.CurrentActiveLevel.Properties.Player.MoveIsNotAllowed = false;
