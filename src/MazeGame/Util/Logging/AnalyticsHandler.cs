@@ -1121,12 +1121,12 @@ namespace MazeGame.Util.Logging
 
             parameterList.Add("LevelNr", levelNr);
 
-            // Unity uses IsNullOrEmpty in the yes-flag test, so an empty string value reaches both
-            // Add calls with the same key. Dictionary.Add throws on a duplicate key.
+            // Like the other services, the yes-flag applies only when the string value is null, so
+            // an empty string value is sent as given. Dictionary.Add throws on a duplicate key.
             if (parameter != null && paramStringValue != null)
                 parameterList.Add(parameter, paramStringValue);
 
-            if (parameter != null && string.IsNullOrEmpty(paramStringValue) && paramIntValue == -9999)
+            if (parameter != null && paramStringValue == null && paramIntValue == -9999)
                 parameterList.Add(parameter, "Yes");
 
             // With a string and an int both supplied, this Add repeats the key already added
