@@ -152,6 +152,10 @@ public class RemoteSettings : MonoBehaviour
                 Debug.Log(String.Format("Firebase  Remote data loaded and ready (last fetch time {0}).", info.FetchTime));
                 LoadFirebaseToLiveSettings();
                 IsDataRetrievedFromFirebase = true;
+                if (OnRemoteSettingsRetrieved != null)
+                {
+                    OnRemoteSettingsRetrieved();
+                }
                 break;
             case Firebase.RemoteConfig.LastFetchStatus.Failure:
                 switch (info.LastFetchFailureReason)
