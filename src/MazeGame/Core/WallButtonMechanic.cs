@@ -190,11 +190,11 @@ namespace MazeGame.Core
 
             foreach (var item in _linkedObjects)
             {
-                // A destroyed Unity object compares equal to null here, and break stops processing
-                // all later linked walls too.
+                // A destroyed Unity object compares equal to null here and is skipped, so later
+                // linked walls are still processed.
                 if (item.Equals(null))
                 {
-                    break;
+                    continue;
                 }
 
                 // Stopping the knob tween first lets a new press cut short a running timer
