@@ -174,10 +174,10 @@ namespace MazeGame.Core
 
             foreach (var item in this._linkedObjects)
             {
-                // A destroyed linked wall ends the loop, and any walls after it are not toggled.
+                // A destroyed linked wall is skipped, and the walls after it are still toggled.
                 if (item.Equals(null))
                 {
-                    break;
+                    continue;
                 }
 
                 // Switches always call the mechanic with false and zero, so every switch works
@@ -186,7 +186,7 @@ namespace MazeGame.Core
 
             }
 
-            // The lever sprite flips on every interaction, even when the link list stops early.
+            // The lever sprite flips on every interaction.
             ToggleSprites();
         }
 
