@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Jobs 23–24: beta tools and test levels, auto-play; beta comes from the version the user starts with.
+    // Beta tools and test levels, auto-play; beta comes from the version the user starts with.
     public class BetaTests : GameTest
     {
         static void Start(string version = "1.1")

@@ -14,7 +14,7 @@ using EditorScreen = LevelEditor.Util.Extensions.ScreenType;
 
 namespace Tests
 {
-    // Jobs 25–27: the level editor makes a level with the mouse and keys, exports it and imports it again (beta build, world 99).
+    // The level editor makes a level with the mouse and keys, exports it and imports it again (beta build, world 99).
     public class EditorTests : GameTest, IDisposable
     {
         const string World = "Assets/Resources/TestLevels/99";

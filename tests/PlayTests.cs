@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Jobs 4–7: the start-level pop-up, playing a level, completing it, failing it and reviving.
+    // The start-level pop-up, playing a level, completing it, failing it and reviving.
     public class PlayTests : GameTest
     {
         // A returning user taps the level on the map and plays it.

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Jobs 8–14: skip, hint, coins, shop and purchases, rewarded video, interstitial, skins.
+    // Skip, hint, coins, shop and purchases, rewarded video, interstitial, skins.
     public class ShopTests : GameTest, IDisposable
     {
         public ShopTests()

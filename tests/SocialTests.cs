@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Jobs 15–22: settings, sharing, reminders, Facebook friends, analytics, remote settings, promos, the back button.
+    // Settings, sharing, reminders, Facebook friends, analytics, remote settings, promos, the back button.
     public class SocialTests : GameTest, IDisposable
     {
         static void Restart()

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Jobs 1–3: start, first-time tutorial, level selection map.
+    // Start, first-time tutorial, level selection map.
     public class StartTests : GameTest
     {
         [Fact]

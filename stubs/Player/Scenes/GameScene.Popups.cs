@@ -48,7 +48,7 @@ namespace Player
             B.Set(menu, "_allPromoPopups", Promos(c));
         }
 
-        // A pop-up that the jobs here do not open: its script with blank widgets.
+        // A pop-up that is not built out here: its script with blank widgets.
         static GameObject Popup<T>(string name, Transform parent) where T : Component
         {
             GameObject go = Off(Stretch(name, parent));
