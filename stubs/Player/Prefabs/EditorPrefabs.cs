@@ -40,8 +40,7 @@ namespace Player
             foreach (string name in new[] { "Rotator", "Enemy", "Direction", "CurrencyPickUp", "BatteryPickUp", "WalkwayPickUp",
                 "PressurePlateBox", "MoveBoxNormal", "StopTile", "PacmanKey", "EndFloor" })
             {
-                string n = name;
-                Add(n, () => Tile(n));
+                Add(name, () => Tile(name));
             }
         }
 

@@ -20,13 +20,12 @@ namespace Player
         const string Root = "Player/Level/";
         static bool _registered;
 
-        // The LevelBuilder on a new child of parent; every factory builds under levelTransform. Its
+        // The LevelBuilder on a new child of parent; every factory builds under level. Its
         // _hudBattery (the Game scene's HUD battery) is left for the scene to set.
-        public static LevelBuilder Create(Transform parent, Transform levelTransform)
+        public static LevelBuilder Create(Transform parent, Transform level)
         {
             Register();
             LevelBuilder builder = Build.Go("LevelBuilder", parent).AddComponent<LevelBuilder>();
-            Transform level = levelTransform;
             FactoryFloor floor = Factory<FactoryFloor>(builder, "_factoryFloor", level, "_floorNormalPrefab", "Floor",
                 "_floorIcePrefab", "FloorIce", "_floorBreakablePrefab", "FloorBreakable", "_floorDrainPrefab", "FloorDrain");
             Build.Set(floor, "_drainSprites", new[] { Sprite("Drain0"), Sprite("Drain1") });
