@@ -78,7 +78,7 @@ namespace MazeGame.Managers
 			{
 				CurrentBuildVersionChangedThisSession = true;
 
-				BuildVersionAtFirstInstall = 16;
+				BuildVersionAtFirstInstall = AppSettings.CURRENT_BUILD_VERSION;
 
 				// Install date is written only once, together with the first-install version.
 				AppInstallDate = DateTimeUtil.DateTimeToStringPlayerPrefs(DateTime.Now);
@@ -86,9 +86,9 @@ namespace MazeGame.Managers
 
 			// Reading CurrentBuildVersion writes 16 when the key is absent, so a player whose key
 			// is missing is not flagged as changed here.
-			if (CurrentBuildVersion != 16)
+			if (CurrentBuildVersion != AppSettings.CURRENT_BUILD_VERSION)
 			{
-				CurrentBuildVersion = 16;
+				CurrentBuildVersion = AppSettings.CURRENT_BUILD_VERSION;
 				CurrentBuildVersionChangedThisSession = true;
 			}
 		}
@@ -96,7 +96,7 @@ namespace MazeGame.Managers
 		public static int BuildVersionAtFirstInstall
 		{
 			// Default 16 covers reads before Start has stored the key.
-			get { return PlayerPrefs.GetInt("BuildVersionAtFirstInstall", 16); }
+			get { return PlayerPrefs.GetInt("BuildVersionAtFirstInstall", AppSettings.CURRENT_BUILD_VERSION); }
 			set { PlayerPrefs.SetInt("BuildVersionAtFirstInstall", value); }
 		}
 
@@ -106,7 +106,7 @@ namespace MazeGame.Managers
 			{
 				if (!PlayerPrefs.HasKey("CurrentBuildVersion"))
 				{
-					PlayerPrefs.SetInt("CurrentBuildVersion", 16);
+					PlayerPrefs.SetInt("CurrentBuildVersion", AppSettings.CURRENT_BUILD_VERSION);
 				}
 
 				return PlayerPrefs.GetInt("CurrentBuildVersion");

@@ -869,7 +869,7 @@ namespace MazeGame.Util.Logging
                                                                                 Manager<StarManager>.Instance
                                                                                                     .GetAllReceivedStars()),
                                                                   new Parameter(
-                                                                                "CurrentBuildNumber", 16L),
+                                                                                "CurrentBuildNumber", AppSettings.CURRENT_BUILD_VERSION),
                                                                   new Parameter(
                                                                                 "BuildVersionFirstInstall",
                                                                                 UserDataManager.BuildVersionAtFirstInstall),
@@ -1328,7 +1328,7 @@ namespace MazeGame.Util.Logging
                 : "False";
             // The same constant is sent as CurrentBuildNumber in the Firebase final event, where
             // it is passed as a long.
-            parameterList["CurrentBuildNumber"] = 16;
+            parameterList["CurrentBuildNumber"] = AppSettings.CURRENT_BUILD_VERSION;
             parameterList["LevelCompletedAmount"] = amountCompletes;
 
             Facebook.Unity.FB.LogAppEvent("FinalLevelCompleted", null, parameterList);
