@@ -1,46 +1,27 @@
 using System.Collections.Generic;
 using System.Xml.Serialization;
+using General.Extensions;
+using LevelEditor.Core.LevelObjects;
 
 namespace LevelEditor.Core.Serializable
 {
-    /// <summary>
-    /// Wall element lists use one- or two-letter array names. Renaming them breaks loading of
-    /// existing files.
-    /// </summary>
-    public class WallData
-    {
-        /// <summary>
-        /// Portals and directions can also be stored under walls, in addition to the floor lists.
-        /// </summary>
-        [XmlArray("P")]
-        [XmlArrayItem(Type = typeof(PortalData))]
-        public List<PortalData> Portals = new List<PortalData>();
+	/// <summary>
+	/// Field initializers keep both lists non-null on a new instance, even before anything is
+	/// added.
+	/// </summary>
+	public class WallData
+	{
+		#region Public Properties
 
-        [XmlArray("D")]
-        [XmlArrayItem(Type = typeof(DirectionData))]
-        public List<DirectionData> Directions = new List<DirectionData>();
+		/// <summary>
+		/// The element names "RotatorWall" and "Door" are part of the saved format.
+		/// </summary>
+		[XmlArray("RotatorWall"), XmlArrayItem(Type = typeof(RotatorWallData))]
+		public List<RotatorWallData> RotatorWalls = new List<RotatorWallData>();
 
-        [XmlArray("T")]
-        [XmlArrayItem(Type = typeof(TurretData))]
-        public List<TurretData> Turrets = new List<TurretData>();
+		[XmlArray("Door"), XmlArrayItem(Type = typeof(DoorData))]
+		public List<DoorData> Doors = new List<DoorData>();
 
-        [XmlArray("S")]
-        [XmlArrayItem(Type = typeof(SwitchData))]
-        public List<SwitchData> Switchs = new List<SwitchData>();
-
-        [XmlArray("B")]
-        [XmlArrayItem(Type = typeof(ButtonData))]
-        public List<ButtonData> Buttons = new List<ButtonData>();
-
-        [XmlArray("Dr")]
-        [XmlArrayItem(Type = typeof(DoorData))]
-        public List<DoorData> Doors = new List<DoorData>();
-        /// <summary>
-        /// The RW array holds the rotator walls.
-        /// </summary>
-        [XmlArray("RW")]
-        [XmlArrayItem(Type = typeof(RotatorWallData))]
-        public List<RotatorWallData> RotatorWalls = new List<RotatorWallData>();
-
-    }
+		#endregion
+	}
 }
