@@ -95,7 +95,7 @@ namespace LevelEditor.Core
                     if (!floor.IsActive)
                     {
                         // Inactive floors are always written as 3, whatever their type.
-                        rowData += 3.ToString();
+                        rowData += ((int)FloorType.None).ToString();
                     }
                     else
                     {
@@ -301,12 +301,9 @@ namespace LevelEditor.Core
             //Save Level Data
             energyData = levelCreationManager.GetEnergyAmount();
 
-            var date = DateTime.Now;
             // Month and day names follow the current culture, so the stored text depends on the
             // machine's locale.
-            var dateInString = date.ToString("yy-MMM-dd ddd");
-
-            metaData.Date = dateInString;
+            metaData.Date = DateTime.Now.ToString("yy-MMM-dd ddd");
 
             levelSerializable.EnergyData = energyData;
             levelSerializable.FloorElements = floorPuzzleElementData;
