@@ -283,9 +283,9 @@ namespace MazeGame.Util.Logging
             Debug.Log("Analytics Log Tutorial Scenario");
 
             FirebaseLogUserTutorialScenario();
-            UnityLogUserTutorialdScenario();
+            UnityLogUserTutorialScenario();
             FacebookLogUserTutorialScenario();
-            GameAnalyticsLogUserTutorialdScenario();
+            GameAnalyticsLogUserTutorialScenario();
         }
 
         public static void LogTutorialLevelEvent(TutorialLevelLogType logType, int levelNr)
@@ -622,7 +622,7 @@ namespace MazeGame.Util.Logging
             GameAnalyticsSDK.GameAnalytics.NewDesignEvent(eventName);
         }
 
-        private static void GameAnalyticsLogUserTutorialdScenario()
+        private static void GameAnalyticsLogUserTutorialScenario()
         {
             if (!IsAnalyticsTurnedOn)
                 return;
@@ -1064,7 +1064,7 @@ namespace MazeGame.Util.Logging
                                                         parameterList);
         }
 
-        private static void UnityLogUserTutorialdScenario()
+        private static void UnityLogUserTutorialScenario()
         {
             Debug.Log("Analytics UNITY Log tutorial scenario");
 
@@ -1082,7 +1082,7 @@ namespace MazeGame.Util.Logging
         {
             Debug.Log("Analytics UNITY Log app version details");
 
-            string evenkeyname = "AppVersionDetails";
+            string eventName = "AppVersionDetails";
             Dictionary<string, object> parameterList = new Dictionary<string, object>();
             parameterList.Add("BuildVersionFirstInstall", UserDataManager.BuildVersionAtFirstInstall);
             parameterList.Add("Scenario", GetCurrentScenarioForReporting);
@@ -1092,7 +1092,7 @@ namespace MazeGame.Util.Logging
             parameterList.Add("ScreenDimensions", string.Format("{0}x{1}", Screen.width, Screen.height));
             parameterList.Add("SreenSizeInch", Mathf.FloorToInt(DeviceInfo.Diagonal).ToString());
 
-            UnityEngine.Analytics.Analytics.CustomEvent(evenkeyname,
+            UnityEngine.Analytics.Analytics.CustomEvent(eventName,
                                                         parameterList);
         }
 
@@ -1165,8 +1165,6 @@ namespace MazeGame.Util.Logging
         {
             Debug.Log("Analytics UNITY Log tutorial event: " + keyName);
 
-            string evenkeyname = keyName;
-
             Dictionary<string, object> parameterList = new Dictionary<string, object>();
             parameterList.Add("BuildVersionFirstInstall", UserDataManager.BuildVersionAtFirstInstall);
             parameterList.Add("TutorialScenario", GetCurrentTutorialScenarioForReporting);
@@ -1174,7 +1172,7 @@ namespace MazeGame.Util.Logging
             parameterList.Add("LevelNr", levelNr);
             parameterList.Add("SessionNr", UserDataManager.SessionNr);
 
-            UnityEngine.Analytics.Analytics.CustomEvent(evenkeyname,
+            UnityEngine.Analytics.Analytics.CustomEvent(keyName,
                                                         parameterList);
         }
 
@@ -1182,23 +1180,19 @@ namespace MazeGame.Util.Logging
         {
             Debug.Log("Analytics UNITY Log started first time: " + levelNr);
 
-            string evenkeyname = keyName;
-
             Dictionary<string, object> parameterList = new Dictionary<string, object>();
             parameterList.Add("BuildVersionFirstInstall", UserDataManager.BuildVersionAtFirstInstall);
             parameterList.Add("Scenario", GetCurrentScenarioForReporting);
             parameterList.Add("LevelNr", levelNr);
             parameterList.Add("SessionNr", UserDataManager.SessionNr);
 
-            UnityEngine.Analytics.Analytics.CustomEvent(evenkeyname,
+            UnityEngine.Analytics.Analytics.CustomEvent(keyName,
                                                         parameterList);
         }
 
         private static void UnityLevelCompleted(string keyName, string levelNr, bool skipped, int time, int stars)
         {
             Debug.Log("Analytics UNITY Log completed level: " + levelNr);
-
-            string evenkeyname = keyName;
 
             Dictionary<string, object> parameterList = new Dictionary<string, object>();
             parameterList.Add("BuildVersionFirstInstall", UserDataManager.BuildVersionAtFirstInstall);
@@ -1211,7 +1205,7 @@ namespace MazeGame.Util.Logging
             parameterList.Add("TotalCoins", UserDataManager.RocoinAmount);
             parameterList.Add("TotalStars", Manager<StarManager>.Instance.GetAllReceivedStars());
 
-            UnityEngine.Analytics.Analytics.CustomEvent(evenkeyname,
+            UnityEngine.Analytics.Analytics.CustomEvent(keyName,
                                                         parameterList);
         }
 
@@ -1219,7 +1213,7 @@ namespace MazeGame.Util.Logging
         {
             Debug.Log("Analytics UNITY Log final completed level: " + levelNr);
 
-            string evenkeyname = "FinalLevelCompleted";
+            string eventName = "FinalLevelCompleted";
 
             Dictionary<string, object> parameterList = new Dictionary<string, object>();
 
@@ -1237,7 +1231,7 @@ namespace MazeGame.Util.Logging
             parameterList.Add("TotalCoins", UserDataManager.RocoinAmount);
             parameterList.Add("TotalStars", Manager<StarManager>.Instance.GetAllReceivedStars());
 
-            UnityEngine.Analytics.Analytics.CustomEvent(evenkeyname,
+            UnityEngine.Analytics.Analytics.CustomEvent(eventName,
                                                         parameterList);
         }
 
@@ -1288,8 +1282,7 @@ namespace MazeGame.Util.Logging
             Dictionary<string, object> parameterList = new Dictionary<string, object>();
             parameterList["BuildVersionFirstInstall"] = UserDataManager.BuildVersionAtFirstInstall.ToString();
             parameterList["Scenario"] = GetCurrentScenarioForReporting;
-            // levelNr is already a string; ToString leaves it unchanged.
-            parameterList["LevelNr"] = levelNr.ToString();
+            parameterList["LevelNr"] = levelNr;
             parameterList["SessionNr"] = UserDataManager.SessionNr;
             parameterList["Skipped"] = System.Convert.ToInt32(skipped);
             parameterList["Time"] = time;
