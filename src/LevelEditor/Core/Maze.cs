@@ -97,12 +97,12 @@ namespace LevelEditor.Core
                     if (column < jointColumns && row < jointRows - 1)
                     {
                         Joint verticalJoint = new Joint();
-                        verticalJoint.Create(column: column, row: row, size: objectSize, startOffset: startOffset, _alignment: JointAlignment.Vertical);
+                        verticalJoint.Create(column: column, row: row, size: objectSize, startOffset: startOffset, alignment: JointAlignment.Vertical);
                     }
                     if (column < jointColumns - 1 && row < jointRows)
                     {
                         Joint horizontalJoint = new Joint();
-                        horizontalJoint.Create(column: column, row: row, size: objectSize, startOffset: startOffset, _alignment: JointAlignment.Horizontal);
+                        horizontalJoint.Create(column: column, row: row, size: objectSize, startOffset: startOffset, alignment: JointAlignment.Horizontal);
                     }
                     // Yields more often than GenerateFloors (every multiple of 100 instead of
                     // 250), because each lattice cell can create two joints.

@@ -20,7 +20,7 @@ namespace LevelEditor.UI
         /// centred on the row. With size 2, offset 0, column 1 and row 1, Horizontal gives (3,2)
         /// and Vertical gives (2,3). Any other alignment leaves both position and rotation at zero.
         /// </summary>
-        public GameObject Create(int column, int row, int size, Vector3 startOffset, JointAlignment _alignment)
+        public GameObject Create(int column, int row, int size, Vector3 startOffset, JointAlignment alignment)
         {
             GameObject jointPrefab = GameObject.Instantiate(Manager<ResourcesManager>.Instance.JointPrefab);
 
@@ -28,7 +28,6 @@ namespace LevelEditor.UI
             Vector3 rotation = Vector3.zero;
             // Every new joint starts as River; its type is changed later through ChangeJoint.
             JointType type = JointType.River;
-            JointAlignment alignment = _alignment;
 
             switch (alignment)
             {
