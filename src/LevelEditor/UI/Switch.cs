@@ -29,30 +29,30 @@ namespace LevelEditor.UI
             // data.R may be null or empty: its first element is logged only when present, before
             // anything is instantiated.
             if (data.R != null && data.R.Any()) Debug.Log(data.R[0].ToString());
-            SwitchSettings button = GameObject.Instantiate(switchPrefab).AddComponent<SwitchSettings>();
-            if (button)
+            SwitchSettings lever = GameObject.Instantiate(switchPrefab).AddComponent<SwitchSettings>();
+            if (lever)
             {
-                button.tag = Tags.WallSwitch.ToString();
+                lever.tag = Tags.WallSwitch.ToString();
 
                 switch (data.Side)
                 {
                     case WallElementSide.Left:
                         // A negative x scale mirrors the Left switch. Any other Side leaves the
                         // switch unparented at its prefab position.
-                        SetTransform(button.gameObject, parent.Find("Left"), -size, size);
+                        SetTransform(lever.gameObject, parent.Find("Left"), -size, size);
                         break;
                     case WallElementSide.Right:
-                        SetTransform(button.gameObject, parent.Find("Right"), size, size);
+                        SetTransform(lever.gameObject, parent.Find("Right"), size, size);
                         break;
                 }
 
 
-                button.Data.R = data.R;
-                button.Data.Side = data.Side;
-                button.Data.WId = data.WId;
+                lever.Data.R = data.R;
+                lever.Data.Side = data.Side;
+                lever.Data.WId = data.WId;
             }
 
-            return button.gameObject;
+            return lever.gameObject;
 
         }
 
