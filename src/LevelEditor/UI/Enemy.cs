@@ -22,17 +22,17 @@ namespace LevelEditor.UI
 
         public GameObject Create(Vector2 spawnPosition, int size, EnemyData data)
         {
-            GameObject floorPrefab = GameObject.Instantiate(Manager<ResourcesManager>.Instance.EnemyPrefab);
-            if (floorPrefab != null)
+            GameObject enemyObject = GameObject.Instantiate(Manager<ResourcesManager>.Instance.EnemyPrefab);
+            if (enemyObject != null)
             {
-                floorPrefab.transform.SetParent(levelCreationManager.LevelTransform);
-                floorPrefab.transform.position = new Vector3(spawnPosition.x, spawnPosition.y, Z_VALUE);
-                floorPrefab.transform.localScale = new Vector3(size, size, 1);
-                floorPrefab.tag = Tags.Enemy.ToString();
+                enemyObject.transform.SetParent(levelCreationManager.LevelTransform);
+                enemyObject.transform.position = new Vector3(spawnPosition.x, spawnPosition.y, Z_VALUE);
+                enemyObject.transform.localScale = new Vector3(size, size, 1);
+                enemyObject.tag = Tags.Enemy.ToString();
 
                 // Copies Ns, MovementSpeed, TId, IsLooping and Damage from the data. No Id is
                 // copied here, so EnemySettings keeps its own.
-                EnemySettings enemy = floorPrefab.AddComponent<EnemySettings>();
+                EnemySettings enemy = enemyObject.AddComponent<EnemySettings>();
                 enemy.Data.Ns = data.Ns;
                 enemy.Data.MovementSpeed = data.MovementSpeed;
                 enemy.Data.TId = data.TId;
@@ -41,7 +41,7 @@ namespace LevelEditor.UI
 
             }
 
-            return floorPrefab;
+            return enemyObject;
         }
     }
 }

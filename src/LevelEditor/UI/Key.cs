@@ -22,23 +22,23 @@ namespace LevelEditor.UI
 
         public GameObject Create(Vector2 spawnPosition, int size, KeyData data)
         {
-            GameObject floorPrefab = GameObject.Instantiate(Manager<ResourcesManager>.Instance.KeyPrefab);
-            if (floorPrefab != null)
+            GameObject keyObject = GameObject.Instantiate(Manager<ResourcesManager>.Instance.KeyPrefab);
+            if (keyObject != null)
             {
-                floorPrefab.transform.SetParent(levelCreationManager.LevelTransform);
-                floorPrefab.transform.position = new Vector3(spawnPosition.x, spawnPosition.y, Z_VALUE);
-                floorPrefab.transform.localScale = new Vector3(size, size, 1);
-                floorPrefab.tag = Tags.Key.ToString();
+                keyObject.transform.SetParent(levelCreationManager.LevelTransform);
+                keyObject.transform.position = new Vector3(spawnPosition.x, spawnPosition.y, Z_VALUE);
+                keyObject.transform.localScale = new Vector3(size, size, 1);
+                keyObject.tag = Tags.Key.ToString();
 
                 // KeySettings is fetched, not added, so the Key prefab must already carry that
                 // component. Only TId and Color are copied from the data.
-                KeySettings key = floorPrefab.GetComponent<KeySettings>();
+                KeySettings key = keyObject.GetComponent<KeySettings>();
                 key.Data.TId = data.TId;
                 key.Data.Color = data.Color;
                 
             }
 
-            return floorPrefab;
+            return keyObject;
         }
     }
 }

@@ -22,15 +22,15 @@ namespace LevelEditor.UI
 
         public GameObject Create(Vector2 spawnPosition, int size, SpikeData data)
         {
-            GameObject floorPrefab = GameObject.Instantiate(Manager<ResourcesManager>.Instance.SpikePrefab);
-            if (floorPrefab != null)
+            GameObject spikeObject = GameObject.Instantiate(Manager<ResourcesManager>.Instance.SpikePrefab);
+            if (spikeObject != null)
             {
-                floorPrefab.transform.SetParent(levelCreationManager.LevelTransform);
-                floorPrefab.transform.position = new Vector3(spawnPosition.x, spawnPosition.y, Z_VALUE);
-                floorPrefab.transform.localScale = new Vector3(size, size, 1);
-                floorPrefab.tag = Tags.SpikeFloor.ToString();
+                spikeObject.transform.SetParent(levelCreationManager.LevelTransform);
+                spikeObject.transform.position = new Vector3(spawnPosition.x, spawnPosition.y, Z_VALUE);
+                spikeObject.transform.localScale = new Vector3(size, size, 1);
+                spikeObject.tag = Tags.SpikeFloor.ToString();
 
-                SpikeSettings spike = floorPrefab.AddComponent<SpikeSettings>();
+                SpikeSettings spike = spikeObject.AddComponent<SpikeSettings>();
                 // Damage, TD, TF, StartState and Controller go through Initialize. TId and Id are
                 // set only after it runs.
                 spike.Initialize(data.Damage, data.TD, data.TF, data.StartState, data.Controller);
@@ -41,7 +41,7 @@ namespace LevelEditor.UI
                 }
             }
 
-            return floorPrefab;
+            return spikeObject;
         }
     }
 }
