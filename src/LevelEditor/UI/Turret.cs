@@ -14,13 +14,13 @@ namespace LevelEditor.UI
     {
         public GameObject Create(Transform parent, int size, TurretData data)
         {
-            GameObject t = Object.Instantiate(Manager<ResourcesManager>.Instance.TurretPrefab);
+            GameObject turret = Object.Instantiate(Manager<ResourcesManager>.Instance.TurretPrefab);
 
-            t.AddComponent<BoxCollider2D>();
+            turret.AddComponent<BoxCollider2D>();
             
-            if (t)
+            if (turret)
             {
-                t.tag = Tags.TurretWall.ToString();
+                turret.tag = Tags.TurretWall.ToString();
                 
                 Debug.Log(data.Side);
                 
@@ -29,17 +29,17 @@ namespace LevelEditor.UI
                     case WallElementSide.Left:
                         // A left turret gets a negative x scale, which mirrors the prefab; with
                         // size 2 the scale is (-2, 2) on the left and (2, 2) on the right.
-                        SetTransform(t.gameObject, parent.Find("Left"), -size, size);
+                        SetTransform(turret, parent.Find("Left"), -size, size);
                         break;
                     case WallElementSide.Right:
-                        SetTransform(t.gameObject, parent.Find("Right"), size, size);
+                        SetTransform(turret, parent.Find("Right"), size, size);
                         break;
                 }
                 
                 // Fields are copied one by one onto the component's own Data. Id is only
                 // overwritten when the saved one is non-empty, so a blank Id keeps what
                 // TurretSettings already holds.
-                var turretSettings = t.AddComponent<TurretSettings>();
+                var turretSettings = turret.AddComponent<TurretSettings>();
                 turretSettings.Data.WId = data.WId;
                 turretSettings.Data.Side = data.Side;
                 turretSettings.Data.IsOn = data.IsOn;
@@ -52,7 +52,7 @@ namespace LevelEditor.UI
                     turretSettings.Data.Id = data.Id;
                 }
             }
-            return t;
+            return turret;
         }
 
         /// <summary>
