@@ -61,8 +61,7 @@ namespace LevelEditor.UI
         {
             go.transform.localScale = new Vector2(x, y);
             go.transform.SetParent(parent);
-            Vector3 ds = new Vector3(0, 0, 0);
-            go.transform.localPosition = ds;
+            go.transform.localPosition = Vector3.zero;
             go.transform.localRotation = Quaternion.Euler(Vector3.zero);
             go.transform.SetParent(Manager<LevelCreationManager>.Instance.LevelTransform);
 
