@@ -401,12 +401,12 @@ namespace LevelEditor.Core
 			// Each child of FEs is named after a FloorElementType. Most cases set CurrentFloor and
 			// then call a Spawn method that reads it.
 			var floorPuzzleElements = mazeInfo.Elements("FEs").Elements().ToList();
-			FloorSettings targetfloor = null;
+			FloorSettings targetFloor = null;
         
 			foreach (var floorPuzzleElement in floorPuzzleElements)
 			{
-				FloorElementType flooorElementType = Utility.ParseEnum<FloorElementType>(floorPuzzleElement.Name.ToString(), FloorElementType.None);
-				switch (flooorElementType)
+				FloorElementType floorElementType = Utility.ParseEnum<FloorElementType>(floorPuzzleElement.Name.ToString(), FloorElementType.None);
+				switch (floorElementType)
 				{
 					case FloorElementType.MoveBox:
 						foreach (var moveBox in XmlHelper.RetrieveListOfElements(floorPuzzleElement))
@@ -416,8 +416,8 @@ namespace LevelEditor.Core
 							moveBoxData.TId = XmlHelper.RetrieveString(moveBox, true, "TId");
 							moveBoxData.Type = Utility.ParseEnum<BoxType>(XmlHelper.RetrieveString(moveBox, false, "T"), BoxType.None);
 							
-							targetfloor = floors[moveBoxData.TId];
-							levelCreationManager.CurrentFloor = targetfloor;
+							targetFloor = floors[moveBoxData.TId];
+							levelCreationManager.CurrentFloor = targetFloor;
 							levelCreationManager.SpawnMoveBox(moveBoxData);
 						}
 						break;
@@ -429,8 +429,8 @@ namespace LevelEditor.Core
 							pressurePlateBoxData.TId = XmlHelper.RetrieveString(pressurePlateBox, true, "TId");
 							pressurePlateBoxData.R = XmlHelper.RetrieveArrayOfElements(pressurePlateBox, "R", "Id").ToList();
 
-							targetfloor = floors[pressurePlateBoxData.TId];
-							levelCreationManager.CurrentFloor = targetfloor;
+							targetFloor = floors[pressurePlateBoxData.TId];
+							levelCreationManager.CurrentFloor = targetFloor;
 							levelCreationManager.SpawnPressurePlateBox(pressurePlateBoxData);
 						}
 						break;
@@ -447,8 +447,8 @@ namespace LevelEditor.Core
 							spikeData.TD = XmlHelper.RetrieveFloat(spike, true, "TD");
 							spikeData.Damage = XmlHelper.RetrieveFloat(spike, false, "D");
 							
-							targetfloor = floors[spikeData.TId];
-							levelCreationManager.CurrentFloor = targetfloor;
+							targetFloor = floors[spikeData.TId];
+							levelCreationManager.CurrentFloor = targetFloor;
 							levelCreationManager.SpawnSpike(spikeData);
 						}
 						break;
@@ -461,8 +461,8 @@ namespace LevelEditor.Core
 							int.TryParse(XmlHelper.RetrieveString(key, false, "Col"), out int color);
 							keyData.Color = color;
 							
-							targetfloor = floors[keyData.TId];
-							levelCreationManager.CurrentFloor = targetfloor;
+							targetFloor = floors[keyData.TId];
+							levelCreationManager.CurrentFloor = targetFloor;
 							levelCreationManager.SpawnKey(keyData);
 						}
 						break;
@@ -476,10 +476,10 @@ namespace LevelEditor.Core
 							portalData.IsOn = XmlHelper.RetrieveBoolean(portal, false, "O");
 							portalData.R = XmlHelper.RetrieveArrayOfElements(portal, "R", "Id").ToList();
 							
-							targetfloor = floors[portalData.TId];
+							targetFloor = floors[portalData.TId];
 							// The portal receives its floor directly, so CurrentFloor is left
 							// unchanged here.
-							levelCreationManager.SpawnPortal(portalData, targetfloor.gameObject);
+							levelCreationManager.SpawnPortal(portalData, targetFloor.gameObject);
 						}
 						break;
 					case FloorElementType.Rotator:
@@ -491,8 +491,8 @@ namespace LevelEditor.Core
 							rotatorData.Id = XmlHelper.RetrieveString(rotator, false, "Id");
 							rotatorData.Clockwise = XmlHelper.RetrieveBoolean(rotator, false, "C");
 							
-							targetfloor = floors[rotatorData.TId];
-							levelCreationManager.CurrentFloor = targetfloor;
+							targetFloor = floors[rotatorData.TId];
+							levelCreationManager.CurrentFloor = targetFloor;
 							levelCreationManager.SpawnRotator(rotatorData);
 						}
 						break;
@@ -506,8 +506,8 @@ namespace LevelEditor.Core
 							directionData.Clockwise = XmlHelper.RetrieveBoolean(direction, false, "C");
 							directionData.StartDirection = Utility.ParseEnum<DirectionOrientation>(XmlHelper.RetrieveString(direction, false, "SD"), DirectionOrientation.Up);
 							
-							targetfloor = floors[directionData.TId];
-							levelCreationManager.CurrentFloor = targetfloor;
+							targetFloor = floors[directionData.TId];
+							levelCreationManager.CurrentFloor = targetFloor;
 							levelCreationManager.SpawnDirection(directionData);
 						}
 						break;
@@ -522,8 +522,8 @@ namespace LevelEditor.Core
 							enemyData.TId = XmlHelper.RetrieveString(enemy, true, "TId");
 							enemyData.Damage = XmlHelper.RetrieveFloat(enemy, false, "D");
 							
-							targetfloor = floors[enemyData.TId];
-							levelCreationManager.CurrentFloor = targetfloor;
+							targetFloor = floors[enemyData.TId];
+							levelCreationManager.CurrentFloor = targetFloor;
 							levelCreationManager.SpawnEnemy(enemyData);
 						}
 						break;
@@ -535,8 +535,8 @@ namespace LevelEditor.Core
 							numberData.TId = XmlHelper.RetrieveString(number, true, "TId");
 							numberData.Number = XmlHelper.RetrieveInteger(number, false, "N");
 							
-							targetfloor = floors[numberData.TId];
-							levelCreationManager.CurrentFloor = targetfloor;
+							targetFloor = floors[numberData.TId];
+							levelCreationManager.CurrentFloor = targetFloor;
 							levelCreationManager.SpawnNumber(numberData);
 						}
 						break;
@@ -547,8 +547,8 @@ namespace LevelEditor.Core
 							
 							stopTileData.TId = XmlHelper.RetrieveString(stopTile, true, "TId");
 							
-							targetfloor = floors[stopTileData.TId];
-							levelCreationManager.CurrentFloor = targetfloor;
+							targetFloor = floors[stopTileData.TId];
+							levelCreationManager.CurrentFloor = targetFloor;
 							levelCreationManager.SpawnStopTile();
 						}
 						break;
@@ -560,8 +560,8 @@ namespace LevelEditor.Core
 							pacmanDoorData.TId = XmlHelper.RetrieveString(pacmanDoor, true, "TId");
 							pacmanDoorData.Number = XmlHelper.RetrieveInteger(pacmanDoor, false, "N");
 
-							targetfloor = floors[pacmanDoorData.TId];
-							levelCreationManager.CurrentFloor = targetfloor;
+							targetFloor = floors[pacmanDoorData.TId];
+							levelCreationManager.CurrentFloor = targetFloor;
 							levelCreationManager.SpawnPacmanDoor(pacmanDoorData);
 						}
 						break;
@@ -569,8 +569,8 @@ namespace LevelEditor.Core
 						foreach (var end in XmlHelper.RetrieveListOfElements(floorPuzzleElement))
 						{
 							var targetId = end.Value;
-							targetfloor = floors[targetId];
-							levelCreationManager.CurrentFloor = targetfloor;
+							targetFloor = floors[targetId];
+							levelCreationManager.CurrentFloor = targetFloor;
 							levelCreationManager.SpawnEnd();
 						}
 						break;
@@ -578,8 +578,8 @@ namespace LevelEditor.Core
 						foreach (var spawn in XmlHelper.RetrieveListOfElements(floorPuzzleElement))
 						{
 							var targetId = spawn.Value;
-							targetfloor = floors[targetId];
-							levelCreationManager.CurrentFloor = targetfloor;
+							targetFloor = floors[targetId];
+							levelCreationManager.CurrentFloor = targetFloor;
 							levelCreationManager.SpawnSpawn();
 						}
 						break;
@@ -603,17 +603,17 @@ namespace LevelEditor.Core
 								int.TryParse(values[j].ToString(), out value);
 								if (value != 0)
 								{
-									// If no floor is at the cell, targetfloor is null and reading
+									// If no floor is at the cell, targetFloor is null and reading
 									// Id throws.
-									targetfloor = floors.Where(x => x.Value.Column == column).Where(x => x.Value.Row == row).FirstOrDefault().Value;
+									targetFloor = floors.Where(x => x.Value.Column == column).Where(x => x.Value.Row == row).FirstOrDefault().Value;
 									
 									// pacmanKeyData is filled in but never passed, because
 									// SpawnPacmanKey takes no arguments.
 									PacmanKeyData pacmanKeyData = new PacmanKeyData();
 									
-									pacmanKeyData.TId = targetfloor.Id;
+									pacmanKeyData.TId = targetFloor.Id;
 									
-									levelCreationManager.CurrentFloor = targetfloor;
+									levelCreationManager.CurrentFloor = targetFloor;
 									levelCreationManager.SpawnPacmanKey();
 								}
 							}
@@ -710,11 +710,9 @@ namespace LevelEditor.Core
 			
 			if (xmlVersion < 0.2f)
 			{
-				var level = mazeInfo.Element("Level");
+				var levelInfo = mazeInfo.Element("Level");
 				
-				int targetEnergy = XmlHelper.RetrieveInteger(level, false, "E");
-				
-				data.Total = targetEnergy;
+				data.Total = XmlHelper.RetrieveInteger(levelInfo, false, "E");
 				data.Three = 0;
 				data.Two = 0;
 			}
