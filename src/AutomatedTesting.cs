@@ -179,7 +179,7 @@ public class AutomatedTesting : MonoBehaviour
 		WorldLevelDefinitionManager.WorldDefinition currentWorld = worldManager.CurrentScenario.WorldOrder[0];
 		Dbug.Log("WORLD: " + currentWorld.Name);
 		WorldLevelDefinitionManager.LevelDefinitionData currentLevel = currentWorld.Levels[CurrentLevelToTest];
-		WorldLevelDefinitionManager.BonusDefinitionData currentBonsusLevel = null;
+		WorldLevelDefinitionManager.BonusDefinitionData bonusLevel = null;
 		// Incremented before starting, so StartedLevelNr receives the 1-based number, for example
 		// 1 for index 0.
 		CurrentLevelToTest++;
@@ -207,7 +207,7 @@ public class AutomatedTesting : MonoBehaviour
 		// Only WorldOrder[0] is played, so the world number is always 1.
 		Manager<LevelManager>.Instance.CurrentWorldNr = 1;
 		
-		Manager<LevelManager>.Instance.StartLevel(GetNumberOfStarsToPlay(NumberOfStarsToTest), currentLevel, currentBonsusLevel);
+		Manager<LevelManager>.Instance.StartLevel(GetNumberOfStarsToPlay(NumberOfStarsToTest), currentLevel, bonusLevel);
 	}
 
 	public void PlayNextBonusLevelToTest()
@@ -215,18 +215,18 @@ public class AutomatedTesting : MonoBehaviour
 		WorldLevelDefinitionManager.WorldDefinition currentWorld = worldManager.CurrentScenario.WorldOrder[0];
 		Dbug.Log("WORLD: " + currentWorld.Name);
 		WorldLevelDefinitionManager.LevelDefinitionData currentLevel = currentWorld.Levels[CurrentLevelToTest - 1];
-		WorldLevelDefinitionManager.BonusDefinitionData currentBonsusLevel = null;
+		WorldLevelDefinitionManager.BonusDefinitionData bonusLevel = null;
 		Dbug.Log(string.Format("{1}: TEST BONUS TRACK {2} BONUS LEVEL: {0}", currentLevel.BonusLevels[CurrentBonusLevel].Name, CurrentLevelToTest - 1, CurrentBonusLevel));
-		currentBonsusLevel = currentLevel.BonusLevels[CurrentBonusLevel];
+		bonusLevel = currentLevel.BonusLevels[CurrentBonusLevel];
 
 		CurrentBonusLevel++;
-		Dbug.Log(string.Format("{1}: TEST BONUS LEVEL: {0}",currentBonsusLevel.Name,CurrentBonusLevel - 1));
+		Dbug.Log(string.Format("{1}: TEST BONUS LEVEL: {0}",bonusLevel.Name,CurrentBonusLevel - 1));
 
 		Manager<LevelManager>.Instance.StartedLevelNr = CurrentLevelToTest;
 		Manager<LevelManager>.Instance.StartedBonusLevelNr = CurrentBonusLevel;
 		Manager<LevelManager>.Instance.CurrentWorldNr = 1;
 		
-		Manager<LevelManager>.Instance.StartLevel(GetNumberOfStarsToPlay(NumberOfStarsToTest), currentLevel, currentBonsusLevel);
+		Manager<LevelManager>.Instance.StartLevel(GetNumberOfStarsToPlay(NumberOfStarsToTest), currentLevel, bonusLevel);
 	}
 
 	#endregion
@@ -269,19 +269,19 @@ public class AutomatedTesting : MonoBehaviour
 		Dbug.Log("TRAILER Bonus Levelnummer: " + CurrentBonusLevel);
 
 		WorldLevelDefinitionManager.LevelDefinitionData currentLevel = currentWorld.Levels[CurrentLevelToTest - 1];
-		WorldLevelDefinitionManager.BonusDefinitionData currentBonsusLevel = null;
+		WorldLevelDefinitionManager.BonusDefinitionData bonusLevel = null;
 		// Values above -1 mark a bonus level; the number is lowered to a 0-based index into
 		// BonusLevels.
 		if (CurrentBonusLevel > -1)
 		{
 			CurrentBonusLevel--;
-			currentBonsusLevel = currentLevel.BonusLevels[CurrentBonusLevel];
+			bonusLevel = currentLevel.BonusLevels[CurrentBonusLevel];
 		}
 		NumberOfStarsToTest = 3;
 		Manager<LevelManager>.Instance.StartedLevelNr = CurrentLevelToTest;
 		Manager<LevelManager>.Instance.StartedBonusLevelNr = CurrentBonusLevel;
 		Manager<LevelManager>.Instance.CurrentWorldNr = 1;
-		Manager<LevelManager>.Instance.StartLevel(GetNumberOfStarsToPlay(NumberOfStarsToTest), currentLevel, currentBonsusLevel);
+		Manager<LevelManager>.Instance.StartLevel(GetNumberOfStarsToPlay(NumberOfStarsToTest), currentLevel, bonusLevel);
 
 		// Removed after starting, so the next completion plays the following entry and an empty
 		// list stops the sequence.
