@@ -42,12 +42,11 @@ namespace General.Character
         /// </summary>
         private void PickupCoin(string id, string levelId)
         {
-            var UUId = Id;
             if (UserDataManager.CoinPickupsTakenLevels == null)
                 UserDataManager.CoinPickupsTakenLevels = new System.Collections.Generic.List<string>();
-            var temp = UserDataManager.CoinPickupsTakenLevels;
-            temp.Add(UUId);
-            UserDataManager.CoinPickupsTakenLevels = temp;
+            var takenPickups = UserDataManager.CoinPickupsTakenLevels;
+            takenPickups.Add(Id);
+            UserDataManager.CoinPickupsTakenLevels = takenPickups;
         }
 
         /// <summary>
