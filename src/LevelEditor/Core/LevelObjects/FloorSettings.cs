@@ -62,8 +62,7 @@ namespace LevelEditor.Core.LevelObjects
 		private void SetName()
 		{
 			// Example: a Normal floor at 3,5 is named "FloorNormal, 3,5".
-			string name = string.Format("Floor{0}, {1},{2}", Type.ToString(), Column.ToString(), Row.ToString());
-			gameObject.name = name;
+			gameObject.name = string.Format("Floor{0}, {1},{2}", Type.ToString(), Column.ToString(), Row.ToString());
 		}
 
 		/// <summary>
