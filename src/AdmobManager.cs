@@ -386,7 +386,7 @@ public class AdmobManager : MonoBehaviour
     {
         if (BannerHeight == -1)
         {
-            BannerHeight = GetBannerHeightByCalulating();
+            BannerHeight = GetBannerHeightByCalculating();
             if (OnBannerHeightSet != null) OnBannerHeightSet(BannerHeight);
         }
     }
@@ -482,21 +482,21 @@ public class AdmobManager : MonoBehaviour
         Debug.Log("Banner HandleAdLoaded event received");
         Debug.Log("Banner HEIGHT: " + GetBannerHeightInPixels());
         Debug.Log("Banner WIDTH: " + GetBannerWidthInPixels());
-        Debug.Log("Banner definitive HEIGHT: " + GetBannerHeightByCalulating());
+        Debug.Log("Banner definitive HEIGHT: " + GetBannerHeightByCalculating());
         BannerPresent = true;
         // -1 marks the height as not yet known; it is set once, and listeners hear about it only
         // then.
         if (BannerHeight == -1)
         {
-            BannerHeight = GetBannerHeightByCalulating();
+            BannerHeight = GetBannerHeightByCalculating();
             if (OnBannerHeightSet != null) OnBannerHeightSet(BannerHeight);
         }
 
         // The first measured height is kept as the reserved space; a later ad taller than that is
         // hidden and replaced so it never covers game content.
-        if (GetBannerHeightByCalulating() > BannerHeight)
+        if (GetBannerHeightByCalculating() > BannerHeight)
         {
-            Debug.Log(string.Format("BANNER TOO LARGE  {0}//{1}", GetBannerHeightByCalulating(), BannerHeight));
+            Debug.Log(string.Format("BANNER TOO LARGE  {0}//{1}", GetBannerHeightByCalculating(), BannerHeight));
             _bannerLoaded = false;
             BannerPresent = false;
             HideBanner();
@@ -517,7 +517,7 @@ public class AdmobManager : MonoBehaviour
         // any banner arrives.
         if (BannerHeight == -1)
         {
-            BannerHeight = GetBannerHeightByCalulating();
+            BannerHeight = GetBannerHeightByCalculating();
             if (OnBannerHeightSet != null) OnBannerHeightSet(BannerHeight);
         }
 
@@ -544,7 +544,7 @@ public class AdmobManager : MonoBehaviour
 
 
     // Calculates the banner height
-    private static int GetBannerHeightByCalulating()
+    private static int GetBannerHeightByCalculating()
     {
         // A permanently hidden banner reserves no space.
         if (_permanentBannerHide)
