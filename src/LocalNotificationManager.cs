@@ -11,7 +11,7 @@ using VoxelBusters.Utility;
 /// </summary>
 public class LocalNotificationManager : Manager<LocalNotificationManager>
 {
-    bool _coinsNotificaiontSetThisSession = false;
+    bool _coinsNotificationSetThisSession = false;
 
     [SerializeField, EnumMaskField(typeof(NotificationType))]
     NotificationType  m_notificationType;
@@ -93,7 +93,7 @@ public class LocalNotificationManager : Manager<LocalNotificationManager>
         // The coins reminder takes the first slot scheduled in this call: the day-1 one if it is
         // still ahead, otherwise the day-7 one. Resetting the flag here lets a later pause offer
         // coins again.
-        _coinsNotificaiontSetThisSession = false;
+        _coinsNotificationSetThisSession = false;
         long timeFirstStartUp = Convert.ToInt64(UserDataManager.TimeFirstStartUp);
         // TimeFirstStartUp holds a DateTime packed with ToBinary, so it must be read back with
         // FromBinary. If the first start was Monday 10:00 and it is now Monday 15:00, the day-1
@@ -108,19 +108,19 @@ public class LocalNotificationManager : Manager<LocalNotificationManager>
         // A target already in the past is skipped, so once a day has gone by only the 7-day
         // reminder is scheduled, and after a week none at all. The int cast drops the fractional
         // seconds.
-        if(nextDate > DateTime.Now) SetNoticification((int)difference.TotalSeconds, 1);
+        if(nextDate > DateTime.Now) SetNotification((int)difference.TotalSeconds, 1);
         nextDate = DateTime.FromBinary(timeFirstStartUp).AddDays(7); //7 days after start
         Debug.Log("Nextdate2: " + nextDate.ToLongTimeString());
         difference = nextDate.Subtract(DateTime.Now);
         Debug.Log("NOTIFICATION: TIME DIFFERENCE 7 days: " + (int)difference.TotalSeconds);
-        if (nextDate > DateTime.Now) SetNoticification((int)difference.TotalSeconds, 7);
+        if (nextDate > DateTime.Now) SetNotification((int)difference.TotalSeconds, 7);
     }
 
     /// <summary>
     /// Picks one message per reminder in a fixed priority: coins first, then stars when fewer than
     /// 12 are missing, otherwise the plain help message.
     /// </summary>
-    void SetNoticification(int afterSeconds, int daysFromAppStart)
+    void SetNotification(int afterSeconds, int daysFromAppStart)
     {
         string resultIndex = "";
         int starsForNextBonusLevel = WorldLevelDefinitionManager.Instance.GetStarsNeededNextBonusTrack(LevelManager.Instance.CurrentActiveLevel == null ? UserDataManager.MaximumUnlockedLevel : LevelManager.Instance.CurrentActiveLevel.CurrentLevelNr);
@@ -129,9 +129,9 @@ public class LocalNotificationManager : Manager<LocalNotificationManager>
         int starsUntilNextLevelMilestone = starsForNextBonusLevel - StarManager.Instance.GetAllReceivedStars();
 
         // If we can actually get some coins, that increase may be at stake:
-        if (!_coinsNotificaiontSetThisSession && PlayerPrefs.GetInt("NotificationCoinsEarned", 0) < 150)
+        if (!_coinsNotificationSetThisSession && PlayerPrefs.GetInt("NotificationCoinsEarned", 0) < 150)
         {
-            _coinsNotificaiontSetThisSession = true;
+            _coinsNotificationSetThisSession = true;
             string coinsReward = 250.ToString();
             resultIndex = ScheduleLocalNotification(CreateNotification(afterSeconds, string.Format("DAY{0}", daysFromAppStart),"ZALTEVIK", string.Format("Finish 1 level to get {0} XTRA COINS!", coinsReward), "EarnCoins"));
 
@@ -168,7 +168,7 @@ public class LocalNotificationManager : Manager<LocalNotificationManager>
     }
 
     /// <summary>
-    /// Fires within 10 seconds and checks stars before coins, the reverse of SetNoticification. It
+    /// Fires within 10 seconds and checks stars before coins, the reverse of SetNotification. It
     /// creates the coins key with 0 only when the key is missing, and it never sets
     /// NotificationsHaveBeenSet.
     /// </summary>
