@@ -17,14 +17,14 @@ namespace MazeGame.Factories
         public WallTurretMechanic CreateTurret(XElement infoElement, LevelProperties levelProperties, Transform parentWall)
         {
             var id = infoElement.RetrieveString(false, "Id");
-            var clockwise = infoElement.RetrieveBoolean(false, "O");
-            var freq = infoElement.RetrieveFloat(true, "FR");
-            var speed = infoElement.RetrieveFloat(false, "SO");
-            var size = infoElement.RetrieveFloat(true, "BS");
+            var isOn = infoElement.RetrieveBoolean(false, "O");
+            var fireRate = infoElement.RetrieveFloat(true, "FR");
+            var startTimeOffset = infoElement.RetrieveFloat(false, "SO");
+            var bulletSpeed = infoElement.RetrieveFloat(true, "BS");
             // An absent or unmatched side string yields WallElementSide.None, which only logs a
             // warning below.
             var side = Utility.ParseEnum<WallElementSide>(infoElement.RetrieveString(false, "S"), WallElementSide.None);
-            var directionChangeTime = infoElement.RetrieveFloat(false, "D");
+            var damage = infoElement.RetrieveFloat(false, "D");
 
             // With side None or an unknown value, SetTransform is skipped and the turret keeps the
             // prefab's own transform.
@@ -51,7 +51,7 @@ namespace MazeGame.Factories
             obj.transform.SetParent(parentWall);
 
             var turretMechanic = obj.GetComponent<WallTurretMechanic>();
-            turretMechanic.Initialize(freq, clockwise, speed, size, id, directionChangeTime);
+            turretMechanic.Initialize(fireRate, isOn, startTimeOffset, bulletSpeed, id, damage);
 
             return turretMechanic;
         }
