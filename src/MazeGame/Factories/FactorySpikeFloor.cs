@@ -25,8 +25,8 @@ namespace MazeGame.Factories
         {
             string id = XmlHelper.RetrieveString(infoElement, false, "Id");
             // "TF" and "TD" are required; "D" below is optional.
-            float timerForward = XmlHelper.RetrieveFloat(infoElement, true, "TF");
-            float timerDown = XmlHelper.RetrieveFloat(infoElement, true, "TD");
+            float timerIn = XmlHelper.RetrieveFloat(infoElement, true, "TF");
+            float timerOut = XmlHelper.RetrieveFloat(infoElement, true, "TD");
 
             string stateString = XmlHelper.RetrieveString(infoElement, false, "SS");
             // An unparseable state or controller becomes None and is still passed to the spike.
@@ -35,7 +35,7 @@ namespace MazeGame.Factories
             string controllerString = XmlHelper.RetrieveString(infoElement, false, "C");
             SpikeController controller = Utility.ParseEnum<SpikeController>(controllerString, SpikeController.None);
 
-            float delay = XmlHelper.RetrieveFloat(infoElement, false, "D");
+            float damage = XmlHelper.RetrieveFloat(infoElement, false, "D");
 
             GameObject go = Instantiate(_spikeFloorPrefab);
             go.transform.SetParent(_parent);
@@ -43,7 +43,7 @@ namespace MazeGame.Factories
             go.transform.localScale = new Vector2(size, size);
             SpikeMechanic sm = go.GetComponent<SpikeMechanic>();
             // Argument order must match Initialize.
-            sm.Initialize(startingState, id, timerForward, timerDown, controller, delay);
+            sm.Initialize(startingState, id, timerIn, timerOut, controller, damage);
             return sm;
         }
     }
