@@ -516,23 +516,21 @@ namespace MazeGame.Core
         /// <summary>
         /// Die onCurrentNode ist dazu da die absichtliche Sackgasse zu unterscheiden 
         /// </summary>
-        private bool IsPathBlocked(bool isOnCurretNode)
+        private bool IsPathBlocked(bool isOnCurrentNode)
         {
-            // The variable names are crossed: hitToTargetTiles is cast toward the current node and
-            // hitToCurrentTiles toward the target.
             Vector2 dirToTargetTile = (_nodes[_targetNode] - (Vector2)transform.position).normalized;
             Vector2 dirToCurrentTile = (_nodes[_currentNode] - (Vector2)transform.position).normalized;
 
-            RaycastHit2D[] hitToTargetTiles = Physics2D.RaycastAll(transform.position, dirToCurrentTile, _tilesize, _blockableLayer);
-            RaycastHit2D[] hitToCurrentTiles = Physics2D.RaycastAll(transform.position, dirToTargetTile, _tilesize, _blockableLayer);
+            RaycastHit2D[] hitsTowardCurrent = Physics2D.RaycastAll(transform.position, dirToCurrentTile, _tilesize, _blockableLayer);
+            RaycastHit2D[] hitsTowardTarget = Physics2D.RaycastAll(transform.position, dirToTargetTile, _tilesize, _blockableLayer);
 
             // A count above 1 means something besides this enemy's own collider was hit.
-            if (hitToTargetTiles.Length > 1 && hitToCurrentTiles.Length > 1)
+            if (hitsTowardCurrent.Length > 1 && hitsTowardTarget.Length > 1)
             {
                 return true;
             }
 
-            if (hitToCurrentTiles.Length > 1 && isOnCurretNode)
+            if (hitsTowardTarget.Length > 1 && isOnCurrentNode)
             {
                 // On an inner node, turn back only when the previous node's side shows just this
                 // enemy.
@@ -584,12 +582,12 @@ namespace MazeGame.Core
                 return true;
             }
 
-            if (hitToCurrentTiles.Length == 1)
+            if (hitsTowardTarget.Length == 1)
             {
                 return false;
             }
 
-            if (hitToTargetTiles.Length == 1)
+            if (hitsTowardCurrent.Length == 1)
             {
                 // Swaps current and target so the enemy heads back the way it came.
                 int temp = _targetNode;
@@ -665,16 +663,16 @@ namespace MazeGame.Core
             Vector2 dirToTargetTile = (_nodes[_targetNode] - (Vector2)transform.position).normalized;
             Vector2 dirToCurrentTile = (_nodes[_currentNode] - (Vector2)transform.position).normalized;
 
-            RaycastHit2D[] hitToTargetTiles = Physics2D.RaycastAll(transform.position, dirToCurrentTile, _tilesize, _blockableLayer);
-            RaycastHit2D[] hitToCurrentTiles = Physics2D.RaycastAll(transform.position, dirToTargetTile, _tilesize, _blockableLayer);
+            RaycastHit2D[] hitsTowardCurrent = Physics2D.RaycastAll(transform.position, dirToCurrentTile, _tilesize, _blockableLayer);
+            RaycastHit2D[] hitsTowardTarget = Physics2D.RaycastAll(transform.position, dirToTargetTile, _tilesize, _blockableLayer);
 
-            if (hitToTargetTiles.Length > 1 && hitToCurrentTiles.Length > 1)
+            if (hitsTowardCurrent.Length > 1 && hitsTowardTarget.Length > 1)
             {
                 // Each retry starts a new coroutine, and only the newest one is kept in
                 // _pathStillBlocked.
                 _pathStillBlocked = StartCoroutine(CheckPathStillBlocked(onCurrentNode));
             }
-            else if (hitToCurrentTiles.Length <= 1 || dirToCurrentTile != Vector2.zero)
+            else if (hitsTowardTarget.Length <= 1 || dirToCurrentTile != Vector2.zero)
             {
                 TweenMoveEnemy(_nodes[_currentNode]);
             }
