@@ -34,7 +34,7 @@ namespace MazeGame.Core
 		private bool IsPlayerNextToMe()
 		{
 			Transform player = LevelManager.Instance.CurrentActiveLevel.Properties.Player.transform;
-			Vector2 distanceFromPlayerToMe = (transform.position - player.position).normalized;
+			Vector2 directionFromPlayerToMe = (transform.position - player.position).normalized;
 
 			// The 0.1% margin keeps a player exactly one tile away counted as adjacent despite
 			// float error, e.g. tile size 1 allows up to 1.001.
@@ -43,7 +43,7 @@ namespace MazeGame.Core
 				RaycastHit2D rayCast;
 				// The ray runs one tile from the player toward the door. Its first blocking hit
 				// must be a door, so anything between them, or no hit at all, gives false.
-				rayCast = Physics2D.Raycast(player.position, distanceFromPlayerToMe, _tileSize, _blockableLayer);
+				rayCast = Physics2D.Raycast(player.position, directionFromPlayerToMe, _tileSize, _blockableLayer);
 				if (rayCast.collider != null)
 				{
 					if(rayCast.collider.tag != General.Extensions.Tags.PacmanDoor.ToString())
