@@ -64,8 +64,8 @@ namespace MazeGame.Core {
 			var direction = posToMove - (Vector2) transform.position;
 			// Flight duration grows with the distance in tiles, clamped to 4..50 tiles, so it
 			// ranges from 0.32 to 4 seconds. For example, 10 tiles takes 0.8 seconds.
-			float speed = Mathf.Clamp(Vector3.Distance(posToMove, transform.position) / Manager<LevelManager>.Instance.CurrentActiveLevel.Properties.TileSize, 4, 50) * TWEEN_MOVE_SPEED;
-			transform.DOBlendableMoveBy(new Vector3(direction.x, direction.y, 0), speed).SetEase(Ease.Linear);
+			float flightTime = Mathf.Clamp(Vector3.Distance(posToMove, transform.position) / Manager<LevelManager>.Instance.CurrentActiveLevel.Properties.TileSize, 4, 50) * TWEEN_MOVE_SPEED;
+			transform.DOBlendableMoveBy(new Vector3(direction.x, direction.y, 0), flightTime).SetEase(Ease.Linear);
 
 			var screen = Manager<MenuManager>.Instance.GetScreen(ScreenType.InGame).GetComponent<GameScreen>();
 			screen.PickUpPacmanCoinVisual();
@@ -74,10 +74,10 @@ namespace MazeGame.Core {
 			// the path into an arc bowing toward screen centre. The yoyo ends together with the
 			// straight move, and that is when the object is destroyed.
 			if (this.transform.position.x <= Screen.width / 2) {
-				transform.DOBlendableMoveBy(new Vector3(distance / 8, 0, 0), speed / 2).SetLoops(2, LoopType.Yoyo).OnComplete(() => Destroy(this.gameObject));
+				transform.DOBlendableMoveBy(new Vector3(distance / 8, 0, 0), flightTime / 2).SetLoops(2, LoopType.Yoyo).OnComplete(() => Destroy(this.gameObject));
 			}
 			else {
-				transform.DOBlendableMoveBy(new Vector3(-(distance / 8), 0, 0), speed / 2).SetLoops(2, LoopType.Yoyo).OnComplete(() => Destroy(this.gameObject));
+				transform.DOBlendableMoveBy(new Vector3(-(distance / 8), 0, 0), flightTime / 2).SetLoops(2, LoopType.Yoyo).OnComplete(() => Destroy(this.gameObject));
 			}
 		}
 
