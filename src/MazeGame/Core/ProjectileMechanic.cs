@@ -170,9 +170,9 @@ namespace MazeGame.Core
             var distance = Vector2.Distance(transform.position, _newPosition);
             // Duration grows with the distance in tiles: one tile at speed 1 takes 0.15 s, two
             // tiles at speed 2 also take 0.15 s. A speed of zero gives an infinite duration.
-            var length = (distance/ levelProperties.TileSize) * MOVEMENTSPEED / _speed;
+            var duration = (distance/ levelProperties.TileSize) * MOVEMENTSPEED / _speed;
             
-            transform.DOMove(_newPosition, length, false).SetEase(Ease.Linear).OnComplete(() =>
+            transform.DOMove(_newPosition, duration, false).SetEase(Ease.Linear).OnComplete(() =>
             {
                 if (collision != null)
                 {
@@ -249,13 +249,13 @@ namespace MazeGame.Core
             {
                 // A new projectile first snaps to the centre of its own tile, while later steps go
                 // one tile further. This throws if no floor tile is under it.
-                var newCollision = GetCurrentTile().transform.position;
+                var targetPosition = GetCurrentTile().transform.position;
                 if (!newlyCreated)
                 {
-                    newCollision += (Vector3)Direction* levelProperties.TileSize;
+                    targetPosition += (Vector3)Direction* levelProperties.TileSize;
                 }
                 
-                TweenToTargetPosition(newCollision);
+                TweenToTargetPosition(targetPosition);
                 return;
             }
             TweenToTargetPosition(CollisionCorrection(hitObjectOnTop.point), hitObjectOnTop.collider);
