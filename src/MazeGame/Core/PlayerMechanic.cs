@@ -633,11 +633,11 @@ namespace MazeGame.Core
                 // is logged as 5.
                 int elapsedTime = Mathf.RoundToInt(FirstRealTimeSinceLevelStartMovement - Manager<LevelManager>.Instance.CurrentActiveLevel.LevelStartedAt);
 
-                string realTimeSinceStartupString = elapsedTime.ToString();
+                string elapsedSecondsString = elapsedTime.ToString();
 
-                AnalyticsHandler.LogDefaultActivityEvent(AnalyticsHandler.LogType.SecondsBeforePlayerMovesInLevel, "SecondsBeforeFirstMoveInLevel", realTimeSinceStartupString, -9999);
+                AnalyticsHandler.LogDefaultActivityEvent(AnalyticsHandler.LogType.SecondsBeforePlayerMovesInLevel, "SecondsBeforeFirstMoveInLevel", elapsedSecondsString, -9999);
 
-                Debug.Log("Seconds before first move: " + realTimeSinceStartupString);
+                Debug.Log("Seconds before first move: " + elapsedSecondsString);
             }
 
             var direction = new Vector2(x, y);
@@ -995,7 +995,7 @@ namespace MazeGame.Core
                         break;
                     }
 
-                    Vector2 direction = new Vector2(directionMechanic.MoveTowardsDirection.x, directionMechanic.MoveTowardsDirection.y);
+                    Vector2 direction = directionMechanic.MoveTowardsDirection;
 
                     TweenToTargetPosition(directionFloorPosition, true, direction);
 
