@@ -115,9 +115,8 @@ namespace MazeGame.Animations
         private void ShowCurrentPlayer()
         {
             var currentSkin = Manager<SkinManager>.Instance.GetCurrentSkin();
-            var test = Manager<SkinManager>.Instance.GetSprite(currentSkin.Skin.BaseSprite,
+            _baseImage.sprite = Manager<SkinManager>.Instance.GetSprite(currentSkin.Skin.BaseSprite,
                 SkinManager.SpriteResolution.LOWRES);
-            _baseImage.sprite = test;
             _socketImage.sprite = Manager<SkinManager>.Instance.GetSprite(currentSkin.Skin.SocketSprite,
                 SkinManager.SpriteResolution.LOWRES);
             _eyeImage.sprite = Manager<SkinManager>.Instance.GetSprite(currentSkin.Skin.EyeSprite,
@@ -585,10 +584,10 @@ namespace MazeGame.Animations
         /// </summary>
         public void PlayInvulnerableAnimation(float timeInvulnerable)
         {
-            Sequence test = DOTween.Sequence();
-            _eyeImage.GetComponent<SpriteRenderer>().color = Color.yellow;
-            test.PrependInterval(timeInvulnerable);
-            test.Append(_eyeImage.GetComponent<SpriteRenderer>().DOColor(_startColor, 0.1f));
+            Sequence invulnerableSequence = DOTween.Sequence();
+            _eyeImage.color = Color.yellow;
+            invulnerableSequence.PrependInterval(timeInvulnerable);
+            invulnerableSequence.Append(_eyeImage.DOColor(_startColor, 0.1f));
         }
     }
 }
