@@ -26,7 +26,7 @@ namespace MazeGame.Core.Animation
         public void PickupCoin()
         {
             _animator.enabled = true;
-            _animator        .GetComponent<Animator>().Play("PickUpStart");
+            _animator.Play("PickUpStart");
 
             // A new pickup restarts the timer, so the animator is not switched off in the middle
             // of the newer animation.
