@@ -118,7 +118,7 @@ namespace MazeGame
 				_orthographicSizeOfLevel = _orthographicSizeFullScreen;
 			}
 			// The snap margin is one percent of the level size.
-			_magneticOrthographicSize = _orthographicSizeOfLevel * 0.01f;
+			_magneticOrthographicSize = _orthographicSizeOfLevel * MAGNETIC_ORTHOGRAPHIC_SIZE_PERCENTAGE;
 			Vector3 bounds = CalculateMinMaxOffsetOfCameraPositionBasedOnOrthographicSize(_orthographicSizeOfLevel);
 			_minY = bounds.x;
 			_maxY = bounds.y;
@@ -159,7 +159,7 @@ namespace MazeGame
 			// Z is pinned at -400 to keep the camera in front of the level.
 			Vector3 targetPosition = new Vector3(base.transform.position.x, targetY, -400f);
 			// 5% of the remaining gap each frame. The speed depends on frame rate.
-			Vector3 smoothedPosition = Vector3.Lerp(base.transform.position, targetPosition, 0.05f);
+			Vector3 smoothedPosition = Vector3.Lerp(base.transform.position, targetPosition, SMOOTHFOLLOWSPEED);
 			if (withSmoothing)
 			{
 				base.transform.position = smoothedPosition;
@@ -193,7 +193,7 @@ namespace MazeGame
 			float sizeDifference = Mathf.Abs(_orthographicSizeOfLevel - orthographicSize);
 			// Tween time is 0.0025 s per unit of size change, capped at 1 s. Example: 1000 to 400
 			// gives 1.5, so 1 s.
-			float zoomTime = Mathf.Clamp(sizeDifference * 0.0025f, 0f, 1f);
+			float zoomTime = Mathf.Clamp(sizeDifference * ZOOMTIMESPEED, 0f, 1f);
 			// Pulses out to 110% and back over one second before the real zoom. The move and
 			// resize that follow share zoomTime so they finish together.
 			DOTween.Sequence().Append(cam.DOOrthoSize(orthographicSize * 1.1f, 0.5f)).Append(cam.DOOrthoSize(orthographicSize, 0.5f).OnComplete(delegate
@@ -249,7 +249,7 @@ namespace MazeGame
 			_offsetY = bounds.z;
 			float halfPixelOffset = ((Screen.height % 2 != 0) ? 0.5f : 0f);
 			Vector3 centerPosition = new Vector3(Screen.width / 2, (float)(Screen.height / 2) + halfPixelOffset, base.transform.position.z);
-			float zoomTime = Mathf.Clamp(Mathf.Abs(_camera.orthographicSize - _orthographicSizeFullScreen) * 0.0025f, 0f, 1f);
+			float zoomTime = Mathf.Clamp(Mathf.Abs(_camera.orthographicSize - _orthographicSizeFullScreen) * ZOOMTIMESPEED, 0f, 1f);
 			if (zoomOnPosition)
 			{
 				base.transform.DOMoveY(centerPosition.y, zoomTime).SetEase(Ease.Linear);
@@ -276,7 +276,7 @@ namespace MazeGame
 			float distance = Mathf.Abs(targetY - base.transform.position.y);
 			// Time comes from the larger of the size change and the travel distance, so a long pan
 			// at an unchanged size still gets time to animate.
-			float zoomTime = Mathf.Clamp(Mathf.Max(sizeDifference, distance) * 0.0025f * multiplier, 0f, 1f);
+			float zoomTime = Mathf.Clamp(Mathf.Max(sizeDifference, distance) * ZOOMTIMESPEED * multiplier, 0f, 1f);
 			if (zoomOnPosition)
 			{
 				base.transform.DOMoveY(targetY, zoomTime).SetEase(Ease.Linear);
