@@ -91,7 +91,7 @@ namespace MazeGame.Core
 
             if (_clockWise)
             {
-                rotateDirection = new Vector3(0, 0, -90);
+                rotateDirection = new Vector3(0, 0, -DEGREESROTATION);
             }
             else
             {
@@ -157,16 +157,16 @@ namespace MazeGame.Core
                     }
                 }
 
-                RaycastHit2D[] hittest = Physics2D.RaycastAll(transform.position, _directions[i],
+                RaycastHit2D[] doorTriggerHits = Physics2D.RaycastAll(transform.position, _directions[i],
                     levelManager.CurrentActiveLevel.Properties.TileSize, _doorTriggerLayer);
-                for (int j = 0; j < hittest.Length; j++)
+                for (int j = 0; j < doorTriggerHits.Length; j++)
                 {
-                    if (hittest[j].collider.transform.tag ==
+                    if (doorTriggerHits[j].collider.transform.tag ==
                         Tags.TriggerColliderDoor.ToString())
                     {
                         // A door trigger overrides the blockable result for that side, and the
                         // door object is its parent.
-                        _currentWalls[i] = hittest[j].collider.transform.parent.gameObject;
+                        _currentWalls[i] = doorTriggerHits[j].collider.transform.parent.gameObject;
                     }
                 }
             }
