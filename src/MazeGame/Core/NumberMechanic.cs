@@ -19,7 +19,7 @@ namespace MazeGame.Core
 
         private bool _isAnimating;
 
-        private Coroutine _AnimateEnemy;
+        private Coroutine _animateEnemyRoutine;
         
         public bool IsDeadly { get; private set; }
 
@@ -82,7 +82,7 @@ namespace MazeGame.Core
 
                 // The enemy grow starts halfway through the door opening, so the scale-up overlaps
                 // the doors rather than waiting for them to finish.
-                _AnimateEnemy = StartCoroutine(AnimateEnemy(_animator.AnimationLength("OpenDoors") / 2));
+                _animateEnemyRoutine = StartCoroutine(AnimateEnemy(_animator.AnimationLength("OpenDoors") / 2));
 
                 // The number label is hidden at zero; the punch callback still writes "0" into the
                 // now inactive text.
@@ -108,7 +108,7 @@ namespace MazeGame.Core
                 }
             );
 
-            _AnimateEnemy = null;
+            _animateEnemyRoutine = null;
         }
         
         private void AnimateEnemy()
@@ -132,9 +132,9 @@ namespace MazeGame.Core
                 _animator.Play("CloseDoors");
             }
 
-            if (_AnimateEnemy != null)
+            if (_animateEnemyRoutine != null)
             {
-                _AnimateEnemy = StartCoroutine(AnimateEnemy(_animator.AnimationLength("OpenDoors") / 2));
+                _animateEnemyRoutine = StartCoroutine(AnimateEnemy(_animator.AnimationLength("OpenDoors") / 2));
             }
         }
 
