@@ -59,7 +59,7 @@ namespace MazeGame.Core
         
         private Extensions.BoxType _boxType;
         private ActiveLevel _currentActiveLevel;
-        private float _MovingMoveBoxScale;
+        private float _startScale;
         private GameObject[] _blastWaves;
         /// <summary>
         /// Delay in seconds between an explosive box being triggered and ExplodeBox running. The
@@ -83,7 +83,7 @@ namespace MazeGame.Core
 
         private void Start()
         {
-            _MovingMoveBoxScale = transform.localScale.x;
+            _startScale = transform.localScale.x;
             _currentActiveLevel = Manager<LevelManager>.Instance.CurrentActiveLevel;
             // A press counts on the box only within the arrow sprite's half-width of the box
             // centre.
@@ -435,7 +435,7 @@ namespace MazeGame.Core
         {
             IsOnPressurePlate = true;
             gameObject.layer = LayerMask.NameToLayer(Extensions.Layermasks.Blockable.ToString());
-            transform.localScale = new Vector3(_MovingMoveBoxScale, _MovingMoveBoxScale,_MovingMoveBoxScale);
+            transform.localScale = new Vector3(_startScale, _startScale,_startScale);
             _currentActiveLevel.CurrentMovingObjects.Remove(gameObject);
             transform.DOMove(newPosition, time).SetEase(Ease.Linear).OnComplete(() =>
             {
@@ -459,7 +459,7 @@ namespace MazeGame.Core
         private void MoveOutPressurePlate()
         {
             IsOnPressurePlate = false;
-            transform.DOScale(_MovingMoveBoxScale, .1f).SetEase(Ease.OutCubic);
+            transform.DOScale(_startScale, .1f).SetEase(Ease.OutCubic);
         }
         
         private void SetUndoButton()
@@ -581,7 +581,7 @@ namespace MazeGame.Core
         {
             // Stops the box where it is and snaps it to a tile. The layer goes back to Blockable
             // so it blocks pushes and rays again.
-            transform.localScale = new Vector3(_MovingMoveBoxScale, _MovingMoveBoxScale,_MovingMoveBoxScale);
+            transform.localScale = new Vector3(_startScale, _startScale,_startScale);
             if (_currentActiveLevel != null && _currentActiveLevel.CurrentMovingObjects != null && _currentActiveLevel.CurrentMovingObjects.Contains(gameObject))
             {
                 _currentActiveLevel.CurrentMovingObjects.Remove(gameObject);
