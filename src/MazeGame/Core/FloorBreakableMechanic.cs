@@ -28,8 +28,7 @@ namespace MazeGame.Core
         // begin direction vector2
         private Vector2[] _directions = new Vector2[] {new Vector2(1, 0), new Vector2(-1, 0),
             new Vector2(0, 1),new Vector2(0, -1) };
-        // delete sequence
-        bool _delSeq = false;
+        bool _isFalling = false;
         Vector3 _startScale;
         private void Awake()
         {
@@ -73,7 +72,7 @@ namespace MazeGame.Core
             {
                 Manager<AudioManager>.Instance.PlayEffect(Manager<AudioManager>.Instance.sfxGameBreakFloor);
             }
-            _delSeq = true;
+            _isFalling = true;
             // Each direction clears blockables within 0.4 of a tile, turns breakable edges
             // blockable and fades them, and swaps walk-over joints for blockable ones.
             for (int i = 0; i < _directions.Length; i++)
@@ -124,7 +123,7 @@ namespace MazeGame.Core
             // strolling towards the abyss
             transform.DOScale(0.1f, 1f).OnComplete(() =>
             {
-                _delSeq = false;
+                _isFalling = false;
                 gameObject.GetComponent<SpriteRenderer>().sprite = null;
                 transform.localScale = _startScale;
             });
@@ -144,7 +143,7 @@ namespace MazeGame.Core
         {
             // Spins 15 degrees per frame while the fall tween runs, so speed depends on frame
             // rate.
-            if (_delSeq)
+            if (_isFalling)
             {
                 transform.Rotate(0, 0, 15);
             }
