@@ -30,24 +30,24 @@ namespace MazeGame.Factories
 
         public GameObject CreateFloor(int type, int column, int row, float size, List<DrainTileMechanic> drainTiles)
         {
-            GameObject floorType = null;
+            GameObject floor = null;
             // Tile centre: cell index times size plus half a cell, offset by the level's
             // bottom-left bound. Example: column 2, size 1, left -3 gives x = -0.5.
-            Vector3 _pos = new Vector3((column * size) + size / 2 + LayoutManager.Instance.LevelBounds.Left, (row * size) + size / 2 + LayoutManager.Instance.LevelBounds.Bottom, 0);
+            Vector3 position = new Vector3((column * size) + size / 2 + LayoutManager.Instance.LevelBounds.Left, (row * size) + size / 2 + LayoutManager.Instance.LevelBounds.Bottom, 0);
             FloorType myType = (FloorType)type;
             switch (myType)
             {
                 case FloorType.Normal:
-                    floorType = SpawnFloorNormal();
+                    floor = SpawnFloorNormal();
                     break;
                 case FloorType.Ice:
-                    floorType = SpawnFloorIce();
+                    floor = SpawnFloorIce();
                     break;
                 case FloorType.Breakable:
-                    floorType = SpawnFloorBreakable();
+                    floor = SpawnFloorBreakable();
                     break;
                 case FloorType.Drain:
-                    floorType = SpawnFloorDrain(drainTiles);
+                    floor = SpawnFloorDrain(drainTiles);
                     break;
                 // None and unknown codes spawn nothing and the method returns null, so callers
                 // must handle an empty cell.
@@ -59,14 +59,14 @@ namespace MazeGame.Factories
             }
             // Scale and parent are set before position, and position is world space, so the
             // parent's transform does not shift the tile.
-            if (floorType)
+            if (floor)
             {
-                floorType.transform.localScale = new Vector2(size, size);
-                floorType.transform.SetParent(_parent);
-                floorType.transform.position = _pos;
-                floorType.GetComponent<FloorBaseMechanic>().Initialize(size, myType);
+                floor.transform.localScale = new Vector2(size, size);
+                floor.transform.SetParent(_parent);
+                floor.transform.position = position;
+                floor.GetComponent<FloorBaseMechanic>().Initialize(size, myType);
             }
-            return floorType;
+            return floor;
 
         }
 
@@ -82,11 +82,11 @@ namespace MazeGame.Factories
 
         private GameObject SpawnFloorDrain(List<DrainTileMechanic> drainTiles)
         {
-            GameObject go1 = Instantiate(_floorDrainPrefab);
+            GameObject drainFloor = Instantiate(_floorDrainPrefab);
             // Every drain tile is also recorded in the caller's list, so that list must be
             // non-null.
-            drainTiles.Add(SetRandomAppearanceOfDrainTile(go1));
-            return go1;
+            drainTiles.Add(SetRandomAppearanceOfDrainTile(drainFloor));
+            return drainFloor;
         }
 
         /// <summary>
