@@ -30,7 +30,7 @@ namespace MazeGame.Factories
         /// </summary>
         public GameObject CreateJoint(int type, int alignment, int column, int row, float size)
         {
-            GameObject wallType = null;
+            GameObject joint = null;
             JointType myType = (JointType)type;
 
             switch (myType)
@@ -38,19 +38,19 @@ namespace MazeGame.Factories
                 // River and Bridge both use the normal prefab; Bridge only changes which
                 // components are enabled.
                 case JointType.River:
-                    wallType = SpawnJointRiver();
+                    joint = SpawnJointRiver();
                     break;
                 case JointType.Bridge:
-                    wallType = SpawnJointBridge();
+                    joint = SpawnJointBridge();
                     break;
                 case JointType.Ice:
-                    wallType = SpawnJointIce();
+                    joint = SpawnJointIce();
                     break;
                 case JointType.Break:
-                    wallType = SpawnJointBreak();
+                    joint = SpawnJointBreak();
                     break;
                 case JointType.Drain:
-                    wallType = SpawnJointDrain();
+                    joint = SpawnJointDrain();
                     break;
                 case JointType.None:
                     Debug.LogWarning("string xml doesn't match wallBase enum Type");
@@ -60,23 +60,23 @@ namespace MazeGame.Factories
                     break;
             }
 
-            if (wallType)
+            if (joint)
             {
                 // Position and rotation come first, then scale and parent; position is world
                 // space, so later parenting keeps it.
-                SetTransform(wallType.transform, alignment, column, row, size);
-                wallType.transform.localScale = new Vector2(size, size);
-                wallType.transform.SetParent(_parent);
-                WallBaseMechanic wbm = wallType.GetComponent<WallBaseMechanic>();
+                SetTransform(joint.transform, alignment, column, row, size);
+                joint.transform.localScale = new Vector2(size, size);
+                joint.transform.SetParent(_parent);
+                WallBaseMechanic wbm = joint.GetComponent<WallBaseMechanic>();
                 // The object name is set to the ID, so the ID also acts as a name lookup key for
                 // the joint.
                 wbm.Id = GenerateId(column, row, alignment);
                 wbm.Type = myType;
-                wallType.name = wbm.Id;
+                joint.name = wbm.Id;
 
 
             }
-            return wallType;
+            return joint;
         }
 
         /// <summary>
@@ -149,9 +149,9 @@ namespace MazeGame.Factories
             Vector3 _rot = Vector3.zero;
             Vector3 _pos = Vector3.zero;
 
-            JointAlignment myAligment = (JointAlignment)alignment;
+            JointAlignment jointAlignment = (JointAlignment)alignment;
 
-            switch (myAligment)
+            switch (jointAlignment)
             {
                 case JointAlignment.Horizontal:
                     _rot = new Vector3(0, 0, -90);
