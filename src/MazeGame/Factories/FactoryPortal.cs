@@ -68,28 +68,28 @@ namespace MazeGame.Factories
             string id1 = XmlHelper.RetrieveString(portal1Element, false, "Id");
 
             // "TId" is required and holds "column,row" indexes into the floor grid.
-            Transform portal1TileId = GetFloor(XmlHelper.RetrieveString(portal1Element, true, "TId"), tempInformation.Floors).transform;
-            bool portals1One = XmlHelper.RetrieveBoolean(portal1Element, false, "O");
+            Transform portal1Tile = GetFloor(XmlHelper.RetrieveString(portal1Element, true, "TId"), tempInformation.Floors).transform;
+            bool stateOn = XmlHelper.RetrieveBoolean(portal1Element, false, "O");
 
-            string[] array2Info = XmlHelper.RetrieveArrayOfElements(portal1Element, "R", "Id");
+            string[] linkedIds = XmlHelper.RetrieveArrayOfElements(portal1Element, "R", "Id");
             // Only the first "R" reference is used as the partner.
-            string idToPortal2 = array2Info[0];
+            string idToPortal2 = linkedIds[0];
 
             GameObject go = Instantiate(_portalPrefab);
             go.tag = Tags.PortalFloor.ToString();
             go.transform.SetParent(_parent);
-            go.transform.position = (Vector2)portal1TileId.position;
+            go.transform.position = (Vector2)portal1Tile.position;
             go.transform.localScale = new Vector2(size, size);
             PortalMechanic portal1 = go.GetComponent<PortalMechanic>();
 
             // If no element has a matching ID, the result is null and the next line's lookup
             // depends on how the helper treats null.
             XElement portal2Element = allPortals.FirstOrDefault(x => XmlHelper.RetrieveString(x, false, "Id") == idToPortal2);
-            Transform portal2TileId = GetFloor(XmlHelper.RetrieveString(portal2Element, true, "TId"), tempInformation.Floors).transform;
+            Transform portal2Tile = GetFloor(XmlHelper.RetrieveString(portal2Element, true, "TId"), tempInformation.Floors).transform;
             GameObject go2 = Instantiate(_portalPrefab);
             go2.tag = Tags.PortalFloor.ToString();
             go2.transform.SetParent(_parent);
-            go2.transform.position = (Vector2)portal2TileId.position;
+            go2.transform.position = (Vector2)portal2Tile.position;
             go2.transform.localScale = new Vector2(size, size);
             PortalMechanic portal2 = go2.GetComponent<PortalMechanic>();
 
@@ -100,8 +100,8 @@ namespace MazeGame.Factories
             tempInformation.LinkedObjects[idToPortal2] = portal2.GetComponent<ILinkedMechanicInterface>();
 
             // The first portal's "O" flag applies to both ends of the pair.
-            portal1.Initialize(id1, portal2, portals1One, _colors[colorIndex]);
-            portal2.Initialize(idToPortal2, portal1, portals1One, _colors[colorIndex]);
+            portal1.Initialize(id1, portal2, stateOn, _colors[colorIndex]);
+            portal2.Initialize(idToPortal2, portal1, stateOn, _colors[colorIndex]);
 
             return new XElement[2] { portal1Element, portal2Element };
 
@@ -114,9 +114,7 @@ namespace MazeGame.Factories
         private FloorBaseMechanic GetFloor(string tileId, GameObject[,] floors)
         {
             string[] columnRow = tileId.Split(",".ToCharArray());
-            FloorBaseMechanic floorb = floors[Convert.ToInt16(columnRow[0]), Convert.ToInt16(columnRow[1])].GetComponent<FloorBaseMechanic>();
-
-            return floorb;
+            return floors[Convert.ToInt16(columnRow[0]), Convert.ToInt16(columnRow[1])].GetComponent<FloorBaseMechanic>();
         }
     }
 }
