@@ -44,10 +44,10 @@ namespace MazeGame.Factories
 
             SetCorrectColorSprite(go.transform.GetChild(0).GetComponent<SpriteRenderer>(), colorToBe);
 
-            KeyNormalMechanic keyB = go.GetComponent<KeyNormalMechanic>();
-            keyB.Initialize(colorToBe);
+            KeyNormalMechanic keyMechanic = go.GetComponent<KeyNormalMechanic>();
+            keyMechanic.Initialize(colorToBe);
 
-            return keyB;
+            return keyMechanic;
         }
 
         private void SetCorrectColorSprite(SpriteRenderer spriteRenderer, KeyColor color)
