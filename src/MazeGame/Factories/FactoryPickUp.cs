@@ -33,7 +33,7 @@ namespace MazeGame.Factories
         /// </summary>
         private string _newId = string.Empty;
 
-        public void CreatePickUp(XElement infoElement, Transform parentFloor, LevelProperties args, TempLevelInformation temp)
+        public void CreatePickUp(XElement infoElement, Transform parentFloor, LevelProperties levelProperties, TempLevelInformation temp)
         {
             PickUpType type = Utility.ParseEnum<PickUpType>(XmlHelper.RetrieveString(infoElement, false, "T"), PickUpType.None);
             PickUpAmount amount = Utility.ParseEnum<PickUpAmount>(XmlHelper.RetrieveString(infoElement, false, "A"), PickUpAmount.None);
@@ -60,7 +60,7 @@ namespace MazeGame.Factories
                 case PickUpType.Walkway:
                     // HasBridge is set on the level properties even before the walkway object
                     // exists.
-                    args.HasBridge = true;
+                    levelProperties.HasBridge = true;
                     go = Instantiate(_bridgePrefab);
                     break;
                 case PickUpType.None:
@@ -73,9 +73,9 @@ namespace MazeGame.Factories
             {
                 go.transform.SetParent(_parent);
                 go.transform.position = (Vector2)parentFloor.position;
-                // Scale comes from args.TileSize rather than a size parameter, unlike the other
-                // factories.
-                go.transform.localScale = new Vector3(args.TileSize, args.TileSize);
+                // Scale comes from levelProperties.TileSize rather than a size parameter, unlike the
+                // other factories.
+                go.transform.localScale = new Vector3(levelProperties.TileSize, levelProperties.TileSize);
             }
 
         }
