@@ -34,9 +34,7 @@ namespace MazeGame.Factories
                 ILinkedMechanicInterface linkedInterface = null;
                 // Ids missing from the lookup are skipped without warning, so the button may link
                 // to fewer mechanics than listed.
-                bool success = allLinkedObjects.TryGetValue(objectString, out linkedInterface);
-
-                if (success)
+                if (allLinkedObjects.TryGetValue(objectString, out linkedInterface))
                 {
                     linkedMechanics.Add(linkedInterface);
                 }
@@ -67,7 +65,7 @@ namespace MazeGame.Factories
 
                     break;
                 case WallElementSide.Right:
-                    SetTransform(buttonGo.gameObject, parentWall.transform.Find("Right"), size, size);
+                    SetTransform(buttonGo, parentWall.transform.Find("Right"), size, size);
 
                     break;
                 case WallElementSide.None:
