@@ -44,10 +44,10 @@ namespace MazeGame.Factories
                 case WallElementSide.Left:
                     // Attaches to the wall's "Left" child with negative size, which mirrors it;
                     // the wall prefab must have that child.
-                    SetTransform(go.gameObject, parentWall.transform.Find("Left"), -size, size);
+                    SetTransform(go, parentWall.transform.Find("Left"), -size, size);
                     break;
                 case WallElementSide.Right:
-                    SetTransform(go.gameObject, parentWall.transform.Find("Right"), size, size);
+                    SetTransform(go, parentWall.transform.Find("Right"), size, size);
                     break;
                 case WallElementSide.None:
                     break;
