@@ -36,12 +36,12 @@ namespace MazeGame.UI
             if (coinCostHintText != null)
             {
                 // These labels must match the amounts charged in BuySkip and BuyVideoHint.
-                coinCostHintText.text = 350.ToString();
+                coinCostHintText.text = EconomyManager.COST_SOLUTION_ROCOIN.ToString();
             }
 
             if (coinCostSkipText != null)
             {
-                coinCostSkipText.text = 200.ToString();
+                coinCostSkipText.text = EconomyManager.COST_SKIP_ROCOIN.ToString();
             }
 
             SetRewardedVideo();
@@ -101,7 +101,7 @@ namespace MazeGame.UI
         private void BuySkip()
         {
             // The amount checked here must match the amount deducted below.
-            if (EconomyManager.Instance.HasEnoughRoCoins(200))
+            if (EconomyManager.Instance.HasEnoughRoCoins(EconomyManager.COST_SKIP_ROCOIN))
             {
                 string levelName = null;
                 if (LevelManager.Instance.CurrentActiveLevel != null)
@@ -109,7 +109,7 @@ namespace MazeGame.UI
                     levelName = LevelManager.Instance.CurrentActiveLevel.LevelNameLevelSelection;
                 }
 
-                EconomyManager.Instance.DecreaseRoCoins(200, "Level", "Skip");
+                EconomyManager.Instance.DecreaseRoCoins(EconomyManager.COST_SKIP_ROCOIN, "Level", "Skip");
 
                 // When a level is running it is unpaused and the player is allowed to move again
                 // before skipping. Otherwise the level selection screen is refreshed.
@@ -289,7 +289,7 @@ namespace MazeGame.UI
 
         private void BuyVideoHint()
         {
-            if (EconomyManager.Instance.HasEnoughRoCoins(350))
+            if (EconomyManager.Instance.HasEnoughRoCoins(EconomyManager.COST_SOLUTION_ROCOIN))
             {
                 string levelName = null;
                 if (LevelManager.Instance.CurrentActiveLevel != null)
@@ -297,7 +297,7 @@ namespace MazeGame.UI
                     levelName = LevelManager.Instance.CurrentActiveLevel.LevelNameLevelSelection;
                 }
                 
-                EconomyManager.Instance.DecreaseRoCoins(350, "Level", "Hint");
+                EconomyManager.Instance.DecreaseRoCoins(EconomyManager.COST_SOLUTION_ROCOIN, "Level", "Hint");
 
                 if (LevelManager.Instance.CurrentActiveLevel != null && LevelManager.Instance.CurrentActiveLevel.IsUserPlaying)
                 {

@@ -87,12 +87,12 @@ namespace MazeGame.UI
             if (_textCoinCostSkip != null)
             {
                 // These shown prices must match the amounts charged: 200 in SkipLevel.
-                _textCoinCostSkip.text = 200.ToString();
+                _textCoinCostSkip.text = EconomyManager.COST_SKIP_ROCOIN.ToString();
             }
 
             if (_textCoinCostSolution != null)
             {
-                _textCoinCostSolution.text = 350.ToString();
+                _textCoinCostSolution.text = EconomyManager.COST_SOLUTION_ROCOIN.ToString();
 
                 // The solution price is hidden once the hint for this level and bonus was used,
                 // since viewing it again costs nothing.
@@ -178,7 +178,7 @@ namespace MazeGame.UI
         {
             // Coins are checked before anything is taken; with too few the shop opens and no coins
             // are removed.
-            if (Manager<EconomyManager>.Instance.HasEnoughRoCoins(200))
+            if (Manager<EconomyManager>.Instance.HasEnoughRoCoins(EconomyManager.COST_SKIP_ROCOIN))
             {
                 ActiveLevel tempLevel = null;
                 string levelNameLevelSelection = null;
@@ -191,7 +191,7 @@ namespace MazeGame.UI
 
                 // Coins are taken before the skip, so the skip runs after the balance has already
                 // dropped by 200.
-                Manager<EconomyManager>.Instance.DecreaseRoCoins(200, "Level", "Skip");
+                Manager<EconomyManager>.Instance.DecreaseRoCoins(EconomyManager.COST_SKIP_ROCOIN, "Level", "Skip");
                 if (Manager<LevelManager>.Instance.CurrentActiveLevel != null && Manager<LevelManager>.Instance.CurrentActiveLevel.IsUserPlaying)
                 {
                     // Movement is allowed again before skipping, as the paused popup may have

@@ -140,13 +140,13 @@ namespace MazeGame.UI
         {
             if (_textCostSolution != null)
             {
-                // Both costs are fixed here rather than read from data, so changing a price means
-                // changing these numbers.
-                _textCostSolution.text = 350.ToString();
+                // Both costs come from the EconomyManager constants rather than from data, so
+                // changing a price means changing those constants.
+                _textCostSolution.text = EconomyManager.COST_SOLUTION_ROCOIN.ToString();
             }
             if (_textCostSkip != null)
             {
-                _textCostSkip.text = 200.ToString();
+                _textCostSkip.text = EconomyManager.COST_SKIP_ROCOIN.ToString();
             }
         }
 

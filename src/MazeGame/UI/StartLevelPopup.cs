@@ -421,7 +421,7 @@ namespace MazeGame.UI
                  skipButton.transform.parent.GetComponent<ContentSizeFitter>().horizontalFit = ContentSizeFitter.FitMode.MinSize;
                 // 200 is only the displayed coin price; the actual charge is handled by the
                 // SkipLevel popup.
-                General.Util.Utility.GetChildWithName("txtCostSkip", General.Util.Utility.GetChildWithName("iconCoin", skipButton)).GetComponent<TextMeshProUGUI>().text = 200.ToString();
+                General.Util.Utility.GetChildWithName("txtCostSkip", General.Util.Utility.GetChildWithName("iconCoin", skipButton)).GetComponent<TextMeshProUGUI>().text = EconomyManager.COST_SKIP_ROCOIN.ToString();
                 //Run the force update again
                 Canvas.ForceUpdateCanvases();
                 // Sets the first child's width to match the solution button width and keeps the
@@ -459,7 +459,7 @@ namespace MazeGame.UI
             {
                 skipButton.SetActive(true);
                 skipButton.transform.parent.GetComponent<ContentSizeFitter>().horizontalFit = ContentSizeFitter.FitMode.MinSize;
-                General.Util.Utility.GetChildWithName("txtCostSkip", General.Util.Utility.GetChildWithName("iconCoin", skipButton)).GetComponent<TextMeshProUGUI>().text = 200.ToString();
+                General.Util.Utility.GetChildWithName("txtCostSkip", General.Util.Utility.GetChildWithName("iconCoin", skipButton)).GetComponent<TextMeshProUGUI>().text = EconomyManager.COST_SKIP_ROCOIN.ToString();
 
             } else
             {
