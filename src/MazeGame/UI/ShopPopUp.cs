@@ -161,7 +161,7 @@ namespace MazeGame.UI
             Manager<AdvertisingManager>.Instance.OnRewardedVideoCompleted -= WatchAdCoinCompleted;
             AnalyticsHandler.LogDefaultActivityEvent(AnalyticsHandler.LogType.AdRewardedShown, "ShopPopup", "1");
             // Coins are granted on completion regardless of the animation, which is only visual.
-            Manager<EconomyManager>.Instance.IncreaseRoboCoins(150, "Video", "RewardedVideo");
+            Manager<EconomyManager>.Instance.IncreaseRoboCoins(EconomyManager.RECEIVE_ROCOIN_REWARDEDVIDEO, "Video", "RewardedVideo");
             _RewardWatchedComplete = true;
             SetRewardVideoButton();
         }
@@ -171,7 +171,7 @@ namespace MazeGame.UI
             yield return new WaitForSeconds(0.5f);
             if (_RewardWatchedComplete)
             {
-                UiAnimations.instance.AnimateReceiveItemVertical(new Vector2(Screen.width / 2, Screen.height / 2), 20, UiAnimations.RewardItem.Coins, 150);
+                UiAnimations.instance.AnimateReceiveItemVertical(new Vector2(Screen.width / 2, Screen.height / 2), 20, UiAnimations.RewardItem.Coins, EconomyManager.RECEIVE_ROCOIN_REWARDEDVIDEO);
             }
         }
 

@@ -97,8 +97,8 @@ namespace MazeGame.UI.Shop
             int iCounterCoin = 0;
 
             // These amounts match what the ad reward handlers grant: 150 coins and 1 battery.
-            _rewardVideoCoin.text = "+ " + 150;
-            _rewardVideoBattery.text = "+ " + 1;
+            _rewardVideoCoin.text = "+ " + EconomyManager.RECEIVE_ROCOIN_REWARDEDVIDEO;
+            _rewardVideoBattery.text = "+ " + EconomyManager.RECEIVE_BATTERY_REWARDEDVIDEO;
 
             foreach (EconomyManager.IAPItemData item in dataItems)
             {
@@ -287,9 +287,9 @@ namespace MazeGame.UI.Shop
         private void WatchAdBatteriesCompleted()
         {
             Manager<AdvertisingManager>.Instance.OnRewardedVideoCompleted -= WatchAdBatteriesCompleted;
-            BuyItemAnalytics(UserDataManager.RocoinAmount, UserDataManager.BatteryAmount, 0, 1, 0, true);
+            BuyItemAnalytics(UserDataManager.RocoinAmount, UserDataManager.BatteryAmount, 0, EconomyManager.RECEIVE_BATTERY_REWARDEDVIDEO, 0, true);
 
-            Manager<EconomyManager>.Instance.IncreaseBatteries(1);
+            Manager<EconomyManager>.Instance.IncreaseBatteries(EconomyManager.RECEIVE_BATTERY_REWARDEDVIDEO);
 
             _isBatteryRewardWatchedComplete = true;
         }
@@ -305,8 +305,8 @@ namespace MazeGame.UI.Shop
         private void WatchAdCoinCompleted()
         {
             Manager<AdvertisingManager>.Instance.OnRewardedVideoCompleted -= WatchAdCoinCompleted;
-            BuyItemAnalytics(UserDataManager.RocoinAmount, UserDataManager.BatteryAmount, 150, 0, 0, true);
-            Manager<EconomyManager>.Instance.IncreaseRoboCoins(150, "Video", "RewardedVideo");
+            BuyItemAnalytics(UserDataManager.RocoinAmount, UserDataManager.BatteryAmount, EconomyManager.RECEIVE_ROCOIN_REWARDEDVIDEO, 0, 0, true);
+            Manager<EconomyManager>.Instance.IncreaseRoboCoins(EconomyManager.RECEIVE_ROCOIN_REWARDEDVIDEO, "Video", "RewardedVideo");
 
             _isCoinRewardWatchedComplete = true;
         }
@@ -330,7 +330,7 @@ namespace MazeGame.UI.Shop
             if (_isCoinRewardWatchedComplete)
             {
                 UiAnimations.instance.AnimateReceiveItemVertical(new Vector2(Screen.width / 2, Screen.height / 2),
-                    20, UiAnimations.RewardItem.Coins, 150);
+                    20, UiAnimations.RewardItem.Coins, EconomyManager.RECEIVE_ROCOIN_REWARDEDVIDEO);
             }
         }
 
