@@ -393,7 +393,7 @@ namespace MazeGame.Managers
 				if (!PlayerPrefs.HasKey("BatteryAmount"))
 				{
 					// New players start with 5 batteries until a value is written.
-					return 5;
+					return EconomyManager.DEFAULT_BATTERY_AMOUNT;
 				}
 
 				return PlayerPrefs.GetInt("BatteryAmount");
@@ -485,7 +485,7 @@ namespace MazeGame.Managers
 				if (!PlayerPrefs.HasKey("CurrentEquipedSkin"))
 				{
 					// Skin used when none has been equipped yet.
-					return "CLEVER";
+					return SkinManager.DEFAULT_SKIN;
 				}
 
 				return PlayerPrefs.GetString("CurrentEquipedSkin");
