@@ -111,8 +111,8 @@ namespace MazeGame.UI
 
             Manager<MenuManager>.Instance.CloseAllPopupsInSequence();
 
-            // The first-time tutorial starts unless the tutorial state is already 6.
-            if (UserDataManager.CurrentTutorialState != 6)
+            // The first-time tutorial starts unless the tutorial state is already Completed.
+            if (UserDataManager.CurrentTutorialState != (int)TutorialManager.TutorialProgressionState.Completed)
             {
                 Manager<TutorialManager>.Instance.StartFirstTimeTutorialSequence();
             }
