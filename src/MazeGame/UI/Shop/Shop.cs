@@ -193,15 +193,13 @@ namespace MazeGame.UI.Shop
 
                 if (child.childCount > 0)
                 {
-                    List<GameObject> childList = new List<GameObject>();
+                    List<GameObject> childList = GetAllChildrenWithTag(child, tagChild);
 
-                    childList = GetAllChildrenWithTag(child, tagChild);
-
-                    foreach (var gameObject in childList)
+                    foreach (var descendant in childList)
                     {
-                        if (!children.Contains(gameObject))
+                        if (!children.Contains(descendant))
                         {
-                            children.Add(gameObject);
+                            children.Add(descendant);
                         }
                     }
                 }
