@@ -80,8 +80,7 @@ namespace MazeGame.Managers
                 return;
             }
             
-            var screenType = screen.Type;
-            switch (screenType)
+            switch (screen.Type)
             {
                 case ScreenType.InGame:
                     Debug.Log("Set sleeptimeout to never");

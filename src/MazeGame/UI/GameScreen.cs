@@ -283,8 +283,7 @@ namespace MazeGame.UI
             _panicButton.interactable = true;
             _hintPanel.SetActive(false);
             _togglePauseOverlay.SetActive(false);
-            var playMode = newLevel.CurrentPlayMode;
-            switch (playMode)
+            switch (newLevel.CurrentPlayMode)
             {
                 case ActiveLevel.LevelPlayMode.TestLevel:
                 case ActiveLevel.LevelPlayMode.Normal:

@@ -384,8 +384,7 @@ namespace MazeGame.UI
 
 			for (i = 0; i < _indexOfLevelsOfEachRegion.Count; i++)
 			{
-				int index = i;
-				if (index == 0)
+				if (i == 0)
 				{
 					levelReferenceForRegionText = _indexOfLevelsOfEachRegion[i];
 
@@ -395,7 +394,7 @@ namespace MazeGame.UI
 					startPosY = Screen.height;
 					endPosY = Utility.GetChildWithName("pnlRewardPickupItem", nextRegionButton).transform.position.y;
 				}
-				else if (index == _indexOfLevelsOfEachRegion.Count - 1)
+				else if (i == _indexOfLevelsOfEachRegion.Count - 1)
 				{
 					levelReferenceForRegionText = _indexOfLevelsOfEachRegion[i];
 
@@ -408,7 +407,7 @@ namespace MazeGame.UI
 					startPosY = Utility.GetChildWithName("pnlRewardPickupItem", currentButton).transform.position.y;
 					endPosY = Utility.GetChildWithName("pnlRewardPickupItem", levelButtons[levelButtons.Count - 1]).transform.position.y;
 				}
-				else if (index < _indexOfLevelsOfEachRegion.Count - 1)
+				else if (i < _indexOfLevelsOfEachRegion.Count - 1)
 				{
 					levelReferenceForRegionText = _indexOfLevelsOfEachRegion[i];
 
@@ -421,7 +420,7 @@ namespace MazeGame.UI
 					endPosY = Utility.GetChildWithName("pnlRewardPickupItem", nextRegionButton).transform.position.y;
 				}
 
-				_regionBuilder.CreateRegion(levelReferenceForRegionText, currentWorld, scaledReferenceScreenWidth, index, startPosY, endPosY);
+				_regionBuilder.CreateRegion(levelReferenceForRegionText, currentWorld, scaledReferenceScreenWidth, i, startPosY, endPosY);
 			}
 
 			Transform lastLevelButtonTransform = levelButtons[levelButtons.Count - 1].transform;

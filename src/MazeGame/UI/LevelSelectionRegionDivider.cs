@@ -80,10 +80,9 @@ namespace MazeGame.UI
             // A divider holds either coins or batteries; either one is granted and saved here.
             if (_coinAmount > 0)
             {
-                int coinAnimationAmount = _coinAmount;
                 // The number of flying coin sprites is capped to 1..30, e.g. 120 coins animate 30
                 // sprites but still credit 120.
-                UiAnimations.instance.AnimateReceiveItemVertical(_rewardHolder.transform.position, Mathf.Clamp(coinAnimationAmount, 1, 30), UiAnimations.RewardItem.Coins, _coinAmount, true);
+                UiAnimations.instance.AnimateReceiveItemVertical(_rewardHolder.transform.position, Mathf.Clamp(_coinAmount, 1, 30), UiAnimations.RewardItem.Coins, _coinAmount, true);
                 EconomyManager.Instance.IncreaseRoboCoins(_coinAmount, "LevelSelection", "NextRegionBonus");
 
                 SavePickupToUserData();

@@ -309,7 +309,6 @@ namespace MazeGame.UI
                 transform.SetParent(buttons[indexParent].transform);
             }
 
-            int                   indexNow       = indexParent;
             List<GameObject>      bonusButtons   = _levelSelectionScreen.GetItemsFromParent("LsBonusBtn", buttons[indexParent]);
             Vector2               posParentLevel = bonusButtons[0].transform.position;
             bool                  hasToMove      = false;
@@ -351,7 +350,7 @@ namespace MazeGame.UI
                 }
             }
 
-            List<GameObject> wayPointObjects = _levelSelectionScreen.GetItemsFromParent("LsExtraWaypoints", buttons[indexNow]);
+            List<GameObject> wayPointObjects = _levelSelectionScreen.GetItemsFromParent("LsExtraWaypoints", buttons[indexParent]);
             int              counter2        = 0;
             Vector3[]        bonusWaypoints  = new Vector3[wayPointObjects.Count];
 

@@ -242,8 +242,7 @@ namespace MazeGame.UI
                 {
                     // The coin animation shows at most 20 icons, e.g. 150 coins shows 20 icons
                     // with a total of 150.
-                    int amountToAdd = amountAdded < 0 ? 0 : amountAdded;
-                    UiAnimations.instance.AnimateReceiveItemVertical(new Vector2(Screen.width / 2, Screen.height / 2), Mathf.Clamp(amountToAdd, 0, 20), UiAnimations.RewardItem.Coins, amountToAdd);
+                    UiAnimations.instance.AnimateReceiveItemVertical(new Vector2(Screen.width / 2, Screen.height / 2), Mathf.Clamp(amountAdded, 0, 20), UiAnimations.RewardItem.Coins, amountAdded);
                 }
 
                 // A successful share closes the panel; a failed one leaves it open and unchanged.
