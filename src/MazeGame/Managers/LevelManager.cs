@@ -748,24 +748,24 @@ namespace MazeGame.Managers
         public void IncreaseCompleteLevelAmount(string levelName)
         {
             int amount;
-            var attempts = new Dictionary<string, int>();
+            var completes = new Dictionary<string, int>();
 
             if (UserDataManager.CompletesPerLevel == null)
                 UserDataManager.CompletesPerLevel = new Dictionary<string, int>();
 
-            attempts = UserDataManager.CompletesPerLevel;
+            completes = UserDataManager.CompletesPerLevel;
 
-            if (attempts.TryGetValue(levelName, out amount))
+            if (completes.TryGetValue(levelName, out amount))
             {
                 amount++;
-                attempts[levelName] = amount;
+                completes[levelName] = amount;
             }
             else
             {
-                attempts.Add(levelName, 1);
+                completes.Add(levelName, 1);
             }
 
-            UserDataManager.CompletesPerLevel = attempts;
+            UserDataManager.CompletesPerLevel = completes;
         }
 
         public void SetCompletedBonusLevel(string levelId)
