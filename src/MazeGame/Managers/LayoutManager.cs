@@ -90,18 +90,18 @@ namespace MazeGame.Managers
 			// Zero columns or rows gives float infinity here, not an exception.
 			float tileSizeX = Playgroundsize.Width / columns;
 			float tileSizeY = Playgroundsize.Height / rows;
-			bool widthIsLimitingFactor = true;
+			bool heightIsLimitingFactor = true;
 			float tileSize;
 			// The smaller of the two sizes wins. For example, a 1000x2000 field with 10 columns
 			// and 10 rows gives tileSizeX 100 and tileSizeY 200, so tileSize is 100 and
-			// widthIsLimitingFactor is false.
+			// heightIsLimitingFactor is false.
 			if (tileSizeY < tileSizeX)
             {
 				tileSize = tileSizeY;
-				widthIsLimitingFactor = true;
+				heightIsLimitingFactor = true;
 			} else {
 				tileSize = tileSizeX;
-				widthIsLimitingFactor = false;
+				heightIsLimitingFactor = false;
 			}
 
 			LevelSize.Width = tileSize * columns;
@@ -113,7 +113,7 @@ namespace MazeGame.Managers
 			int rowsToBeDisplayedWithInventory = (int)(MINROWSDISPLAYED * ratio);
 			if (isForcedInScreen)
 			{
-				MaximumZoom = widthIsLimitingFactor ? (rows * tileSize) : (columns * tileSize);
+				MaximumZoom = heightIsLimitingFactor ? (rows * tileSize) : (columns * tileSize);
 				LevelFitsInScreen = true;
 			}
 			else if (columns > rowsToBeDisplayedWithInventory)
@@ -122,7 +122,7 @@ namespace MazeGame.Managers
 				// field's aspect ratio.
 				MaximumZoom = LevelSize.Width / Playgroundsize.Width * Playgroundsize.Height;
 				LevelFitsInScreen = MaximumZoom >= LevelSize.Height;
-			} else if (widthIsLimitingFactor) {
+			} else if (heightIsLimitingFactor) {
 				if ((rows + 1) > MINROWSDISPLAYED)
 				{
 					MaximumZoom = MINROWSDISPLAYED * tileSize;
