@@ -447,14 +447,14 @@ namespace MazeGame.Managers
                     return;
 
 
-                PromoPopupType censoredPromoPopup = (PromoPopupType) Enum.Parse(typeof(PromoPopupType), promoPop);
+                PromoPopupType promoPopupType = (PromoPopupType) Enum.Parse(typeof(PromoPopupType), promoPop);
                 // The first listed promo whose don't-ask-again flag is unset is shown. A name that
                 // parses but has no entry in _promoPopups throws.
-                if (_promoPopups[censoredPromoPopup].PromoGameObject.GetComponent<PromoPopup>()
+                if (_promoPopups[promoPopupType].PromoGameObject.GetComponent<PromoPopup>()
                     .DontAskAgainIsSet() == false)
                 {
-                    _promoPopups[censoredPromoPopup].PromoGameObject.SetActive(true);
-                    _currentPromoPopUp = _promoPopups[censoredPromoPopup].PromoGameObject;
+                    _promoPopups[promoPopupType].PromoGameObject.SetActive(true);
+                    _currentPromoPopUp = _promoPopups[promoPopupType].PromoGameObject;
                     _lastTimePromoCurrentSession = DateTime.Now;
                     return;
                 }
