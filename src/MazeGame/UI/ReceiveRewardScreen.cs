@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using MazeGame.Util;
-using User = MazeGame.Managers.UserDataManager;
-using Manager = MazeGame.Managers.Manager<MazeGame.Managers.MenuManager>;
 using DG.Tweening;
 using TMPro;
 using General.Extensions;
@@ -136,23 +134,23 @@ namespace MazeGame.UI
                         // Relies on the prefab's child layout: child 3, then child 0, holds the
                         // base image, and that image nests the socket image, which nests the eye
                         // image.
-                        var image = skin.transform.GetChild(3).GetChild(0).GetComponent<Image>();
-                        var secondImage = image.transform.GetChild(0).GetComponent<Image>();
-                        var thirdImage = secondImage.transform.GetChild(0).GetComponent<Image>();
-                        image.sprite = Manager<SkinManager>.Instance.GetSprite(bonusSkin.Skin.BaseSprite, SkinManager.SpriteResolution.MIDRES);
-                        image.SetNativeSize();
-                        secondImage.sprite = Manager<SkinManager>.Instance.GetSprite(bonusSkin.Skin.SocketSprite, SkinManager.SpriteResolution.MIDRES);
-                        secondImage.SetNativeSize();
-                        thirdImage.sprite = Manager<SkinManager>.Instance.GetSprite(bonusSkin.Skin.EyeSprite, SkinManager.SpriteResolution.MIDRES);
-                        thirdImage.SetNativeSize();
+                        var baseImage = skin.transform.GetChild(3).GetChild(0).GetComponent<Image>();
+                        var socketImage = baseImage.transform.GetChild(0).GetComponent<Image>();
+                        var eyeImage = socketImage.transform.GetChild(0).GetComponent<Image>();
+                        baseImage.sprite = Manager<SkinManager>.Instance.GetSprite(bonusSkin.Skin.BaseSprite, SkinManager.SpriteResolution.MIDRES);
+                        baseImage.SetNativeSize();
+                        socketImage.sprite = Manager<SkinManager>.Instance.GetSprite(bonusSkin.Skin.SocketSprite, SkinManager.SpriteResolution.MIDRES);
+                        socketImage.SetNativeSize();
+                        eyeImage.sprite = Manager<SkinManager>.Instance.GetSprite(bonusSkin.Skin.EyeSprite, SkinManager.SpriteResolution.MIDRES);
+                        eyeImage.SetNativeSize();
                         // Colors are stored without the leading hash. If parsing fails, the out
                         // color is the default and is still assigned.
-                        ColorUtility.TryParseHtmlString("#" + bonusSkin.Skin.BaseColor, out var x);
-                        ColorUtility.TryParseHtmlString("#" + bonusSkin.Skin.SocketColor, out var y);
-                        ColorUtility.TryParseHtmlString("#" + bonusSkin.Skin.EyeColor, out var z);
-                        image.color = x;
-                        secondImage.color = y;
-                        thirdImage.color = z;
+                        ColorUtility.TryParseHtmlString("#" + bonusSkin.Skin.BaseColor, out var baseColor);
+                        ColorUtility.TryParseHtmlString("#" + bonusSkin.Skin.SocketColor, out var socketColor);
+                        ColorUtility.TryParseHtmlString("#" + bonusSkin.Skin.EyeColor, out var eyeColor);
+                        baseImage.color = baseColor;
+                        socketImage.color = socketColor;
+                        eyeImage.color = eyeColor;
                         skin.transform.GetChild(0).GetComponent<Button>().onClick.AddListener((() =>
                         {
                             SetNewSkin(bonusSkin.Id);
@@ -271,9 +269,9 @@ namespace MazeGame.UI
         {
             Manager<AudioManager>.Instance.PlayEffect(Manager<AudioManager>.Instance.sfxUiButtonClick);
             // A chest opened on the map hands the map on, so the skin screen goes back there.
-            var fromScreen = Manager.Instance.PreviousScreen.Type == Extensions.ScreenType.LevelSelection ? Extensions.ScreenType.LevelSelection : Extensions.ScreenType.ReceiveReward;
-            Manager.Instance.ShowScreen(Extensions.ScreenType.EquipSkin);
-            Manager.Instance.GetCurrentScreenInfo().Screen.GetComponent<EquipSkinScreen>().SetDefaultInformation(fromScreen, skinId);
+            var fromScreen = Manager<MenuManager>.Instance.PreviousScreen.Type == Extensions.ScreenType.LevelSelection ? Extensions.ScreenType.LevelSelection : Extensions.ScreenType.ReceiveReward;
+            Manager<MenuManager>.Instance.ShowScreen(Extensions.ScreenType.EquipSkin);
+            Manager<MenuManager>.Instance.GetCurrentScreenInfo().Screen.GetComponent<EquipSkinScreen>().SetDefaultInformation(fromScreen, skinId);
         }
         
         /// <summary>
@@ -336,7 +334,7 @@ namespace MazeGame.UI
                 Manager<EconomyManager>.Instance.IncreaseRoboCoins(_currentReward.NumberCoins, "Game", "OpenChest");
                 Manager<EconomyManager>.Instance.IncreaseBatteries(_currentReward.NumberBatteries);
             }
-            Manager.Instance.ShowScreen(Extensions.ScreenType.LevelSelection);
+            Manager<MenuManager>.Instance.ShowScreen(Extensions.ScreenType.LevelSelection);
         }
 
         public void BtnContinue()
@@ -358,7 +356,7 @@ namespace MazeGame.UI
             }
             // A chest opened on the map goes back to the map; one shown right after a completed
             // level goes on to its completed screen.
-            Manager.Instance.ShowScreen(Manager.Instance.PreviousScreen.Type == Extensions.ScreenType.LevelSelection ? Extensions.ScreenType.LevelSelection : Extensions.ScreenType.LevelCompleted);
+            Manager<MenuManager>.Instance.ShowScreen(Manager<MenuManager>.Instance.PreviousScreen.Type == Extensions.ScreenType.LevelSelection ? Extensions.ScreenType.LevelSelection : Extensions.ScreenType.LevelCompleted);
         }
 
         private void ReceiveAndSetupBonusSkinItem(GameObject bonusSkin)
