@@ -4,7 +4,6 @@ using DG.Tweening;
 using MazeGame.Util;
 using UnityEngine;
 using UnityEngine.UI;
-using User = MazeGame.Managers.UserDataManager;
 using Extensions = MazeGame.Util.Extensions;
 
 namespace MazeGame.UI
