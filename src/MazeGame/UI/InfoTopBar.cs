@@ -338,12 +338,12 @@ namespace MazeGame.UI
             tempCoin.transform.position = pos;
             // The random value is passed as the jump height, so each coin arcs differently on its
             // way to the counter icon.
-            float xEndPos = Random.Range(-100, 100);
+            float jumpPower = Random.Range(-100, 100);
             tempCoin.transform.DOScale(1.5f, rndTime / 2).OnComplete(() =>
             {
                 tempCoin.transform.DOScale(1f, rndTime / 2);
             });
-            tempCoin.transform.DOJump(_imgCoin.transform.position, xEndPos, 1, rndTime).OnComplete(() =>
+            tempCoin.transform.DOJump(_imgCoin.transform.position, jumpPower, 1, rndTime).OnComplete(() =>
             {
                 Destroy(tempCoin);
             });
