@@ -437,18 +437,18 @@ namespace MazeGame.UI
                                 .GetNumberOfLevelsInWorld(_currentWorld))
                             {
                                 // Every 8th level (8, 16, 24, ...) is passed to the path animation
-                                // as a note level.
-                                bool isNoteLevel = numberNormalLevel % 8 == 0;
+                                // as targetIsAnotherTrack.
+                                bool targetIsAnotherTrack = numberNormalLevel % 8 == 0;
                                 GameObject nextButton = _levelButtons[numberNormalLevel];
                                 // The next button is activated before the path animation reaches
                                 // it.
                                 nextButton.GetComponent<LevelSelectionLevelButton>().IsActivated = true;
                                 lsButton.transform.parent.GetComponent<LevelSelectionPath>()
-                                    .AnimateLinePathMask(0.5f, lsButton.gameObject, nextButton, isNoteLevel, false);
+                                    .AnimateLinePathMask(0.5f, lsButton.gameObject, nextButton, targetIsAnotherTrack, false);
                             }
                             else
                             {
-                                bool isNoteLevel = numberNormalLevel % 8 == 0;
+                                bool targetIsAnotherTrack = numberNormalLevel % 8 == 0;
                                 // On the last level, the chest is looked up under the element at
                                 // index numberNormalLevel, which equals the number of levels in
                                 // the world. The list must therefore hold one more element than
@@ -457,7 +457,7 @@ namespace MazeGame.UI
                                         _levelButtons[numberNormalLevel])
                                     .GetComponent<ChestItemLevelSelection>();
                                 lsButton.transform.parent.GetComponent<LevelSelectionPath>()
-                                    .AnimateLinePathMask(0.5f, lsButton.gameObject, chestLS, isNoteLevel, false);
+                                    .AnimateLinePathMask(0.5f, lsButton.gameObject, chestLS, targetIsAnotherTrack, false);
                             }
                         }
                         else
@@ -475,20 +475,20 @@ namespace MazeGame.UI
                                     return;
                                 }
 
-                                bool isNoteLevel = numberNormalLevel % 8 == 0;
+                                bool targetIsAnotherTrack = numberNormalLevel % 8 == 0;
                                 GameObject nextButton = _levelButtons[numberNormalLevel];
                                 nextButton.GetComponent<LevelSelectionLevelButton>().IsActivated = true;
                                 lsButton.transform.parent.GetComponent<LevelSelectionPath>()
-                                    .AnimateLinePathMask(0.5f, lsButton.gameObject, nextButton, isNoteLevel, false);
+                                    .AnimateLinePathMask(0.5f, lsButton.gameObject, nextButton, targetIsAnotherTrack, false);
                             }
                             else
                             {
-                                bool isNoteLevel = numberNormalLevel % 8 == 0;
+                                bool targetIsAnotherTrack = numberNormalLevel % 8 == 0;
                                 ChestItemLevelSelection chestLS = Utility.GetChildObjectWithTag(TAG_CHEST,
                                         _levelButtons[numberNormalLevel])
                                     .GetComponent<ChestItemLevelSelection>();
                                 lsButton.transform.parent.GetComponent<LevelSelectionPath>()
-                                    .AnimateLinePathMask(0.5f, lsButton.gameObject, chestLS, isNoteLevel, false);
+                                    .AnimateLinePathMask(0.5f, lsButton.gameObject, chestLS, targetIsAnotherTrack, false);
                             }
                         }
 
