@@ -151,13 +151,13 @@ namespace MazeGame.UI
 						levelButtonObjects.Add(normalLevelComponent.gameObject);
 						//CHEST
 						string levelKeyForChest = Manager<LevelManager>.Instance.GetLevelKey(Manager<WorldLevelDefinitionManager>.Instance.GetLevelsFromWorld(currentWorld).Count, -1, true);
-						GameObject chestPrefab = Instantiate(_chestPrefab);
-						chestPrefab.transform.parent = normalLevelComponent.transform;
+						GameObject chest = Instantiate(_chestPrefab);
+						chest.transform.parent = normalLevelComponent.transform;
 						normalLevelComponent.GetComponent<LevelSelectionLevelButton>().DisableButton();
 
-						chestPrefab.transform.localPosition = Vector3.zero;
-						chestPrefab.transform.localScale = new Vector3(1f, 1f, 1f);
-						chestPrefab.GetComponent<ChestItemLevelSelection>().Initialize(levelKeyForChest, currentWorld, Manager<WorldLevelDefinitionManager>.Instance.GetLevelsFromWorld(currentWorld).Count, -1);
+						chest.transform.localPosition = Vector3.zero;
+						chest.transform.localScale = new Vector3(1f, 1f, 1f);
+						chest.GetComponent<ChestItemLevelSelection>().Initialize(levelKeyForChest, currentWorld, Manager<WorldLevelDefinitionManager>.Instance.GetLevelsFromWorld(currentWorld).Count, -1);
 					}
 					else
 					{
@@ -292,19 +292,19 @@ namespace MazeGame.UI
 				var key = Manager<LevelManager>.Instance.GetLevelKey(indexOfBonusParent + 1, index + 1, true);
 
 				GameObject createdObject = Instantiate(_bonusButtonPrefab);
-				LevelSelectionBonusLevelButton LSbonusLevelButton = createdObject.GetComponent<LevelSelectionBonusLevelButton>();
-				LSbonusLevelButton.LevelNr = indexOfBonusParent + 1;
-				LSbonusLevelButton.BonusNr = index + 1;
-				LSbonusLevelButton.transform.GetComponent<Button>().onClick.AddListener(() => levelSelection.BtnLevelSelectLevel(indexOfBonusParent + 1, index + 1, indexOfRegion));
+				LevelSelectionBonusLevelButton bonusLevelButton = createdObject.GetComponent<LevelSelectionBonusLevelButton>();
+				bonusLevelButton.LevelNr = indexOfBonusParent + 1;
+				bonusLevelButton.BonusNr = index + 1;
+				bonusLevelButton.transform.GetComponent<Button>().onClick.AddListener(() => levelSelection.BtnLevelSelectLevel(indexOfBonusParent + 1, index + 1, indexOfRegion));
 
-				bonusObjects[i] = LSbonusLevelButton.gameObject;
+				bonusObjects[i] = bonusLevelButton.gameObject;
 
-				var bonusLevelImage = Utility.GetChildWithName("imgBonusLevel", LSbonusLevelButton.gameObject);
-				float xImageSize = Utility.ConvertFromReferenceHeight(bonusLevelImage.GetComponent<RectTransform>().sizeDelta.y);
+				var bonusLevelImage = Utility.GetChildWithName("imgBonusLevel", bonusLevelButton.gameObject);
+				float imageHeight = Utility.ConvertFromReferenceHeight(bonusLevelImage.GetComponent<RectTransform>().sizeDelta.y);
 
-				Utility.GetChildObjectWithTag(TAG_BTN_TXT, LSbonusLevelButton.gameObject).GetComponent<TextMeshProUGUI>().text = (indexOfBonusParent + 1) + "-" + LSbonusLevelButton.BonusNr;
-				LSbonusLevelButton.transform.SetParent(parent.transform);
-				LSbonusLevelButton.transform.localScale = Vector3.one;
+				Utility.GetChildObjectWithTag(TAG_BTN_TXT, bonusLevelButton.gameObject).GetComponent<TextMeshProUGUI>().text = (indexOfBonusParent + 1) + "-" + bonusLevelButton.BonusNr;
+				bonusLevelButton.transform.SetParent(parent.transform);
+				bonusLevelButton.transform.localScale = Vector3.one;
 
 				var bonusLevelComplete = Manager<LevelManager>.Instance.GetCompletedBonusLevel(key);
 				//first level button of bonus track
@@ -312,7 +312,7 @@ namespace MazeGame.UI
 				{
 					// The first button sits a quarter image height above the end line; later ones
 					// sit half a height above the previous button's XPosNextBonus marker.
-					LSbonusLevelButton.transform.position = new Vector3(_bonusLevelsReferencePoint.transform.position.x, endLine.position.y + (xImageSize / 4), LSbonusLevelButton.transform.position.z);
+					bonusLevelButton.transform.position = new Vector3(_bonusLevelsReferencePoint.transform.position.x, endLine.position.y + (imageHeight / 4), bonusLevelButton.transform.position.z);
 
 					if (unlockedBonusStart)
 					{
@@ -320,12 +320,12 @@ namespace MazeGame.UI
 
 						if (bonusLevelComplete)
 						{
-							LSbonusLevelButton.Finish();
-							LSbonusLevelButton.EnablePath();
+							bonusLevelButton.Finish();
+							bonusLevelButton.EnablePath();
 						}
 						else if (!hasUnlocked)
 						{
-							LSbonusLevelButton.Unlock(0);
+							bonusLevelButton.Unlock(0);
 							hasUnlocked = true;
 						}
 					}
@@ -335,18 +335,18 @@ namespace MazeGame.UI
 					GameObject previousButton = bonusObjects[i - 1];
 					GameObject nextWayPoint = Utility.GetChildWithName("XPosNextBonus", previousButton);
 					Vector3 nextWayPointPos = nextWayPoint.transform.position;
-					LSbonusLevelButton.transform.position = new Vector3(_bonusLevelsReferencePoint.transform.position.x, nextWayPointPos.y + (xImageSize / 2), LSbonusLevelButton.transform.position.z);
+					bonusLevelButton.transform.position = new Vector3(_bonusLevelsReferencePoint.transform.position.x, nextWayPointPos.y + (imageHeight / 2), bonusLevelButton.transform.position.z);
 
 					if (unlockedBonusStart)
 					{
 						if (bonusLevelComplete)
 						{
-							LSbonusLevelButton.Finish();
-							LSbonusLevelButton.EnablePath();
+							bonusLevelButton.Finish();
+							bonusLevelButton.EnablePath();
 						}
 						else if (!hasUnlocked)
 						{
-							LSbonusLevelButton.Unlock(0);
+							bonusLevelButton.Unlock(0);
 							hasUnlocked = true;
 						}
 					}
@@ -358,14 +358,14 @@ namespace MazeGame.UI
 			GameObject lastBonusObjectRefPos = Utility.GetChildWithName("XPosNextBonus", lastBonusObject);
 			var refPos = lastBonusObjectRefPos.transform.position;
 			string levelKeyForChest = Manager<LevelManager>.Instance.GetLevelKey(indexOfBonusParent + 1, amountOfBonusLevels, true);
-			GameObject chestPrefab = Instantiate(_chestPrefab);
+			GameObject chest = Instantiate(_chestPrefab);
 			// The bonus chest key uses the last bonus number, the same scheme as the world chest
 			// with -1.
-			chestPrefab.GetComponent<ChestItemLevelSelection>().Initialize(levelKeyForChest, currentWorld, indexOfBonusParent + 1, amountOfBonusLevels);
-			chestPrefab.transform.SetParent(parent.transform);
-			chestPrefab.transform.localScale = Vector3.one;
-			var chestScaledHeight = Utility.ConvertFromReferenceHeight(Utility.GetChildWithName("imgChest", chestPrefab).GetComponent<RectTransform>().sizeDelta.y);
-			chestPrefab.transform.position = new Vector3(_bonusLevelsReferencePoint.transform.position.x, refPos.y + chestScaledHeight / 2, chestPrefab.transform.position.z);
+			chest.GetComponent<ChestItemLevelSelection>().Initialize(levelKeyForChest, currentWorld, indexOfBonusParent + 1, amountOfBonusLevels);
+			chest.transform.SetParent(parent.transform);
+			chest.transform.localScale = Vector3.one;
+			var chestScaledHeight = Utility.ConvertFromReferenceHeight(Utility.GetChildWithName("imgChest", chest).GetComponent<RectTransform>().sizeDelta.y);
+			chest.transform.position = new Vector3(_bonusLevelsReferencePoint.transform.position.x, refPos.y + chestScaledHeight / 2, chest.transform.position.z);
 		}
 
 		/// <summary>
