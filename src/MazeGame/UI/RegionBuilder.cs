@@ -35,14 +35,14 @@ namespace MazeGame.UI
 
         public void CreateBarrier(Transform parent)
         {
-            GameObject barrierTransform = Instantiate(_barrierPrefab);
-            barrierTransform.transform.SetParent(parent.parent);
-            barrierTransform.transform.localScale = Vector3.one;
-            barrierTransform.transform.localPosition = new Vector3(0, parent.localPosition.y, 0);
+            GameObject barrier = Instantiate(_barrierPrefab);
+            barrier.transform.SetParent(parent.parent);
+            barrier.transform.localScale = Vector3.one;
+            barrier.transform.localPosition = new Vector3(0, parent.localPosition.y, 0);
             // The barrier sits in the parent's parent at the parent's local y. That container
             // grows by |y| so the barrier stays inside it. For example, y = -300 turns a height of
             // 1000 into 1300.
-            barrierTransform.transform.parent.GetComponent<RectTransform>().sizeDelta = new Vector2(barrierTransform.transform.parent.GetComponent<RectTransform>().sizeDelta.x, barrierTransform.transform.parent.GetComponent<RectTransform>().sizeDelta.y + Mathf.Abs(parent.localPosition.y));
+            barrier.transform.parent.GetComponent<RectTransform>().sizeDelta = new Vector2(barrier.transform.parent.GetComponent<RectTransform>().sizeDelta.x, barrier.transform.parent.GetComponent<RectTransform>().sizeDelta.y + Mathf.Abs(parent.localPosition.y));
         }
 
         public void CreateRegion(int indexFirstLevelOfRegion, int currentWorld, float referenceWidth, int indexCurrentRegion, float startYPosition, float endYPosition)
@@ -87,8 +87,8 @@ namespace MazeGame.UI
             Material backgroundMaterial = Manager<BackgroundDefinitions>.Instance.GetLevelSelectionMaterialBasedOnRegion(indexCurrentRegion);
             // This is the sprite's height-to-width ratio. A 1024x2048 texture gives 2, so a
             // referenceWidth of 1080 gives itemHeight 2160.
-            float height = (float)backgroundSprite.texture.height / backgroundSprite.texture.width;
-            float itemHeight = referenceWidth * height;
+            float heightToWidthRatio = (float)backgroundSprite.texture.height / backgroundSprite.texture.width;
+            float itemHeight = referenceWidth * heightToWidthRatio;
             // Rounds up so the tiles cover the whole span, for example 5000 / 2160 = 2.31, which
             // gives 3 items. A zero span gives no items.
             int numBackgroundItems = Mathf.CeilToInt(sizeInHeight / itemHeight);
