@@ -104,7 +104,7 @@ namespace MazeGame.UI
             currentEnergyOutput.text = string.Format("Energy: {0}", percentage.ToString("#.##"));
         }
 
-        public void UpdateEnergyEvent(string isEvent, bool isPercentage, float amount)
+        public void UpdateEnergyEvent(string eventName, bool isPercentage, float amount)
         {
             if (!AppSettings.IsRunningAsBeta)
             {
@@ -116,15 +116,15 @@ namespace MazeGame.UI
             CancelInvoke("HideEnergyEvent");
             // Events are kept for the end-of-level summary until the next OnEnable clears the
             // list.
-            events.Add(isEvent);
+            events.Add(eventName);
             string text;
             if (isPercentage)
             {
-                text = string.Format("event: {0}, {1}%", isEvent, amount);
+                text = string.Format("event: {0}, {1}%", eventName, amount);
             }
             else
             {
-                text = string.Format("event: {0}, {1}", isEvent, amount);
+                text = string.Format("event: {0}, {1}", eventName, amount);
             }
 
             energyEventOutput.text = text;
@@ -138,14 +138,14 @@ namespace MazeGame.UI
 
         public string ConstructEnergyEventsOutput()
         {
-            string events = "";
+            string output = "";
 
-            foreach (string evnt in this.events)
+            foreach (string evnt in events)
             {
-                events += string.Format("{0}\n", evnt);
+                output += string.Format("{0}\n", evnt);
             }
 
-            return events;
+            return output;
         }
 
     }
