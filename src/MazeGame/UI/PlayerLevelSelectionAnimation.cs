@@ -310,7 +310,7 @@ namespace MazeGame.UI
             }
 
             List<GameObject>      bonusButtons   = _levelSelectionScreen.GetItemsFromParent("LsBonusBtn", buttons[indexParent]);
-            Vector2               posParentLevel = bonusButtons[0].transform.position;
+            Vector2               firstBonusButtonPos = bonusButtons[0].transform.position;
             bool                  hasToMove      = false;
             // First lets get the waypoints for going back to the level
             Vector3[] waypointsForLevel = GetWayPointsNormalLevel(indexToGo, indexParent, buttons);
@@ -351,14 +351,14 @@ namespace MazeGame.UI
             }
 
             List<GameObject> wayPointObjects = _levelSelectionScreen.GetItemsFromParent("LsExtraWaypoints", buttons[indexParent]);
-            int              counter2        = 0;
+            int              bonusWaypointIndex = 0;
             Vector3[]        bonusWaypoints  = new Vector3[wayPointObjects.Count];
 
             // Waypoints are not in line, so we have to reverse the order (bottom to top)
             for (int i = wayPointObjects.Count - 1; i >= 0; i--)
             {
-                bonusWaypoints[counter2] = wayPointObjects[i].transform.position;
-                counter2++;
+                bonusWaypoints[bonusWaypointIndex] = wayPointObjects[i].transform.position;
+                bonusWaypointIndex++;
             }
 
             ShowTeleportingAnimationAndHideZalteVik();
@@ -367,8 +367,8 @@ namespace MazeGame.UI
             // path is played.
             if (hasToMove)
             {
-                float dur2 = CalculateDistanceOfPath(levelPath) * _levelSelectionScreen.playerMovementSpeed;
-                transform.DOPath(levelPath, dur2, PathType.CatmullRom, PathMode.Full3D, 10).SetEase(Ease.Linear)
+                float levelPathDuration = CalculateDistanceOfPath(levelPath) * _levelSelectionScreen.playerMovementSpeed;
+                transform.DOPath(levelPath, levelPathDuration, PathType.CatmullRom, PathMode.Full3D, 10).SetEase(Ease.Linear)
                          .OnComplete(() =>
                          {
                              Manager<AudioManager>.Instance.PlayEffect(Manager<AudioManager>.Instance.sfxLevelSelectionArriveAtLevel);
@@ -380,11 +380,11 @@ namespace MazeGame.UI
             }
             else
             {
-                // The extra slot holds posParentLevel, the first bonus button, which starts the
-                // walk back along the reversed extra waypoints.
+                // The extra slot holds firstBonusButtonPos, the first bonus button, which starts
+                // the walk back along the reversed extra waypoints.
                 Vector3[] totalPath = new Vector3[bonusWaypoints.Length + levelPath.Length + 1];
                 //Path 1, from top level towards parent level
-                totalPath[0] = posParentLevel;
+                totalPath[0] = firstBonusButtonPos;
                 bonusWaypoints.CopyTo(totalPath, 1);
 
                 //Path 2, from parent level towards the new level
