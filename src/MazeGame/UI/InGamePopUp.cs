@@ -213,29 +213,29 @@ namespace MazeGame.UI
 
         private void ShowVideoHint()
         {
-            ActiveLevel tempLevel = Manager<LevelManager>.Instance.CurrentActiveLevel;
+            ActiveLevel activeLevel = Manager<LevelManager>.Instance.CurrentActiveLevel;
             // A hint already paid for restarts the level in hint mode straight away; otherwise the
             // pay or reward popup opens.
-            if (Manager<HintManager>.Instance.IsHintAlreadyUsed(tempLevel.CurrentLevelNr, tempLevel.CurrentBonusNr))
+            if (Manager<HintManager>.Instance.IsHintAlreadyUsed(activeLevel.CurrentLevelNr, activeLevel.CurrentBonusNr))
             {
                 int currentRegion = Manager<LevelManager>.Instance.CurrentActiveLevel.Properties.Region;
 
                 Manager<LevelManager>.Instance.CurrentActiveLevel.PauseTheGame(false);
 
-                if (tempLevel.CurrentPlayMode == ActiveLevel.LevelPlayMode.Normal)
+                if (activeLevel.CurrentPlayMode == ActiveLevel.LevelPlayMode.Normal)
                 {
                     // The current level is ended as a quit before the hint run starts; the second
                     // argument is true only for levels below the furthest unlocked.
                     Manager<LevelManager>.Instance.EndLevel(ResultLevelEnded.Quit);
-                    Manager<LevelManager>.Instance.StartLevel(ActiveLevel.LevelPlayMode.Hint, (tempLevel.CurrentLevelNr < UserDataManager.MaximumUnlockedLevel), tempLevel.LevelName);
+                    Manager<LevelManager>.Instance.StartLevel(ActiveLevel.LevelPlayMode.Hint, (activeLevel.CurrentLevelNr < UserDataManager.MaximumUnlockedLevel), activeLevel.LevelName);
                 }
                 else
                 {
                     // Bonus levels look up their completed state by key and start the hint run
                     // with the extra flag set.
-                    string key = Manager<LevelManager>.Instance.GetLevelKey(tempLevel.CurrentLevelNr, tempLevel.CurrentBonusNr, true);
+                    string key = Manager<LevelManager>.Instance.GetLevelKey(activeLevel.CurrentLevelNr, activeLevel.CurrentBonusNr, true);
                     Manager<LevelManager>.Instance.EndLevel(ResultLevelEnded.Quit);
-                    Manager<LevelManager>.Instance.StartLevel(ActiveLevel.LevelPlayMode.Hint, Manager<LevelManager>.Instance.GetCompletedBonusLevel(key), tempLevel.LevelName, true);
+                    Manager<LevelManager>.Instance.StartLevel(ActiveLevel.LevelPlayMode.Hint, Manager<LevelManager>.Instance.GetCompletedBonusLevel(key), activeLevel.LevelName, true);
                 }
 
                 string levelName = Manager<LevelManager>.Instance.CurrentActiveLevel.LevelName;
