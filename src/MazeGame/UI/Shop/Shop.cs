@@ -104,11 +104,11 @@ namespace MazeGame.UI.Shop
             {
                 if (item.itemType == ShopItemType.RoCoins)
                 {
-                    GameObject CoinCo = GetChildWithTag(_coinObjects[iCounterCoin].transform, TAG_COST_AMOUNT);
-                    GameObject CoinRe =
+                    GameObject coinCostText = GetChildWithTag(_coinObjects[iCounterCoin].transform, TAG_COST_AMOUNT);
+                    GameObject coinReceiveText =
                         GetChildWithTag(_coinObjects[iCounterCoin].transform, TAG_RECEIVE_AMOUNT);
-                    CoinCo.GetComponent<TextMeshProUGUI>().text = Manager<IAPurchaseManager>.Instance.GetStoreItemPrice(item.consumableProduct);
-                    CoinRe.GetComponent<TextMeshProUGUI>().text = "+" + item.amountRocoin;
+                    coinCostText.GetComponent<TextMeshProUGUI>().text = Manager<IAPurchaseManager>.Instance.GetStoreItemPrice(item.consumableProduct);
+                    coinReceiveText.GetComponent<TextMeshProUGUI>().text = "+" + item.amountRocoin;
                     // Listeners are cleared first because this runs on every enable and would
                     // otherwise stack purchases per click.
                     _coinObjects[iCounterCoin].GetComponent<Button>().onClick.RemoveAllListeners();
@@ -118,12 +118,12 @@ namespace MazeGame.UI.Shop
                 }
                 else if (item.itemType == ShopItemType.Batteries)
                 {
-                    GameObject BatteryCo =
+                    GameObject batteryCostText =
                         GetChildWithTag(_batterieObjects[iCounterBattery].transform, TAG_COST_AMOUNT);
-                    GameObject BatteryRe = GetChildWithTag(_batterieObjects[iCounterBattery].transform,
+                    GameObject batteryReceiveText = GetChildWithTag(_batterieObjects[iCounterBattery].transform,
                         TAG_RECEIVE_AMOUNT);
-                    BatteryCo.GetComponent<TextMeshProUGUI>().text = Manager<IAPurchaseManager>.Instance.GetStoreItemPrice(item.consumableProduct);
-                    BatteryRe.GetComponent<TextMeshProUGUI>().text = "+" + item.amountBatteries;
+                    batteryCostText.GetComponent<TextMeshProUGUI>().text = Manager<IAPurchaseManager>.Instance.GetStoreItemPrice(item.consumableProduct);
+                    batteryReceiveText.GetComponent<TextMeshProUGUI>().text = "+" + item.amountBatteries;
                     _batterieObjects[iCounterBattery].GetComponent<Button>().onClick.RemoveAllListeners();
                     _batterieObjects[iCounterBattery].GetComponent<Button>().onClick
                         .AddListener(() => BtnBuyItem(item));
@@ -133,15 +133,15 @@ namespace MazeGame.UI.Shop
                 {
                     // Only one bundle button exists; each bundle item overwrites it, so the last
                     // bundle in the data wins.
-                    GameObject ComboCo = GetChildWithTag(_comboObjects[0].transform, TAG_COST_AMOUNT);
-                    GameObject[] ComboRe = GetAllChildrenWithTag(_comboObjects[0].transform, TAG_RECEIVE_AMOUNT)
+                    GameObject comboCostText = GetChildWithTag(_comboObjects[0].transform, TAG_COST_AMOUNT);
+                    GameObject[] comboReceiveText = GetAllChildrenWithTag(_comboObjects[0].transform, TAG_RECEIVE_AMOUNT)
                         .ToArray();
-                    ComboCo.GetComponent<TextMeshProUGUI>().text = Manager<IAPurchaseManager>.Instance.GetStoreItemPrice(item.consumableProduct);
+                    comboCostText.GetComponent<TextMeshProUGUI>().text = Manager<IAPurchaseManager>.Instance.GetStoreItemPrice(item.consumableProduct);
                     // The bundle button needs at least two receive-tagged children: the first for
                     // batteries, the second for coins, in hierarchy order.
-                    ComboRe[0].GetComponent<TextMeshProUGUI>().text =
+                    comboReceiveText[0].GetComponent<TextMeshProUGUI>().text =
                         item.amountBatteries + " BATTERIES";
-                    ComboRe[1].GetComponent<TextMeshProUGUI>().text = item.amountRocoin + " COINS";
+                    comboReceiveText[1].GetComponent<TextMeshProUGUI>().text = item.amountRocoin + " COINS";
 
                     _comboObjects[0].GetComponent<Button>().onClick.RemoveAllListeners();
                     _comboObjects[0].GetComponent<Button>().onClick
