@@ -87,11 +87,12 @@ namespace MazeGame.UI
 
         void Awake()
         {
-            Vector3[] v = new Vector3[4];
-            _bonusLevelPanel.GetComponent<RectTransform>().GetWorldCorners(v);
-            // World-space height from the bottom-left corner (v[0]) to the top-left corner (v[1]).
+            Vector3[] corners = new Vector3[4];
+            _bonusLevelPanel.GetComponent<RectTransform>().GetWorldCorners(corners);
+            // World-space height from the bottom-left corner (corners[0]) to the top-left corner
+            // (corners[1]).
             // Both bonus panels are moved down by this amount and later slide back up from there.
-            _heightBonusLevelPanel = (v[1].y - v[0].y);
+            _heightBonusLevelPanel = (corners[1].y - corners[0].y);
             
             // The on-screen resting positions are captured before the panels are pushed down.
             // LevelHasEnded and LoadNewLevel depend on these captured positions.
@@ -246,10 +247,10 @@ namespace MazeGame.UI
             Vector2 lastPositionTopPanel = _topPanel.transform.position;
             // A Y position above the screen top, with a margin of twice the panel's height, so the
             // bar starts out of view.
-            float howHighIsTopBar = (Screen.height + Mathf.Abs(_topPanel.GetComponent<RectTransform>().sizeDelta.y * 2f));
+            float hiddenTopBarY = (Screen.height + Mathf.Abs(_topPanel.GetComponent<RectTransform>().sizeDelta.y * 2f));
             // With a duration of 0 the bar jumps at once. The slide back down to the saved Y then
             // takes 0.5 s, and the tutorial battery animation starts when it finishes.
-            _topPanel.transform.DOMoveY(howHighIsTopBar, 0, false);
+            _topPanel.transform.DOMoveY(hiddenTopBarY, 0, false);
             _topPanel.SetActive(true);
             _currentLevel.HudBattery.AnimateToEmpty();
             _topPanel.transform.DOMoveY(lastPositionTopPanel.y, 0.5f, false).SetEase(Ease.Linear).OnComplete(() =>
