@@ -14,7 +14,7 @@ using EditorScreen = LevelEditor.Util.Extensions.ScreenType;
 
 namespace Tests
 {
-    // Jobs 25–27: the level editor makes a level with the mouse and keys, exports it and imports it again (beta build, world 99).
+    // The level editor makes a level with the mouse and keys, exports it and imports it again (beta build, world 99).
     public class EditorTests : GameTest, IDisposable
     {
         const string World = "Assets/Resources/TestLevels/99";
@@ -108,6 +108,15 @@ namespace Tests
 
             string[] enemies = All<EnemySettings>().Select(e => e.Data.TId + ":" + e.Data.Ns).OrderBy(x => x).ToArray();
             Assert.Equal(new[] { "0,3:0,3-0,4", "2,1:" }, enemies);
+        }
+
+        [Fact]
+        public void ASwitchConfirmedWithoutLinkedObjectsIsPlaced()
+        {
+            OpenEditor();
+            Type("type NewRows 5", "tap NewCreate", "key T", "click 540 856", "select DdWallElement 0", "tap InteractableConfirm");
+
+            Assert.Equal("J02020", All<SwitchSettings>().Single().Data.WId);
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+using System.Linq;
 using General.Extensions;
 using LevelEditor.Core.LevelObjects;
 using LevelEditor.Core.Serializable;
@@ -25,33 +26,33 @@ namespace LevelEditor.UI
 
         public GameObject Create(Transform parent, int size, SwitchData data)
         {
-            // data.R must be non-null with at least one entry: its first element is read before
+            // data.R may be null or empty: its first element is logged only when present, before
             // anything is instantiated.
-            Debug.Log(data.R[0].ToString());
-            SwitchSettings button = GameObject.Instantiate(switchPrefab).AddComponent<SwitchSettings>();
-            if (button)
+            if (data.R != null && data.R.Any()) Debug.Log(data.R[0].ToString());
+            SwitchSettings lever = GameObject.Instantiate(switchPrefab).AddComponent<SwitchSettings>();
+            if (lever)
             {
-                button.tag = Tags.WallSwitch.ToString();
+                lever.tag = Tags.WallSwitch.ToString();
 
                 switch (data.Side)
                 {
                     case WallElementSide.Left:
                         // A negative x scale mirrors the Left switch. Any other Side leaves the
                         // switch unparented at its prefab position.
-                        SetTransform(button.gameObject, parent.Find("Left"), -size, size);
+                        SetTransform(lever.gameObject, parent.Find("Left"), -size, size);
                         break;
                     case WallElementSide.Right:
-                        SetTransform(button.gameObject, parent.Find("Right"), size, size);
+                        SetTransform(lever.gameObject, parent.Find("Right"), size, size);
                         break;
                 }
 
 
-                button.Data.R = data.R;
-                button.Data.Side = data.Side;
-                button.Data.WId = data.WId;
+                lever.Data.R = data.R;
+                lever.Data.Side = data.Side;
+                lever.Data.WId = data.WId;
             }
 
-            return button.gameObject;
+            return lever.gameObject;
 
         }
 

@@ -59,7 +59,7 @@ namespace MazeGame.Core
         
         private Extensions.BoxType _boxType;
         private ActiveLevel _currentActiveLevel;
-        private float _MovingMoveBoxScale;
+        private float _startScale;
         private GameObject[] _blastWaves;
         /// <summary>
         /// Delay in seconds between an explosive box being triggered and ExplodeBox running. The
@@ -83,7 +83,7 @@ namespace MazeGame.Core
 
         private void Start()
         {
-            _MovingMoveBoxScale = transform.localScale.x;
+            _startScale = transform.localScale.x;
             _currentActiveLevel = Manager<LevelManager>.Instance.CurrentActiveLevel;
             // A press counts on the box only within the arrow sprite's half-width of the box
             // centre.
@@ -121,9 +121,9 @@ namespace MazeGame.Core
 
                 if (Input.GetMouseButtonUp(0))
                 {
-                    // A release within half a tile (in screen units) of the press is a tap and
+                    // A release within half a tile (in world units) of the press is a tap and
                     // triggers undo. A larger movement is treated as a drag and ignored.
-                    if (Vector3.Distance(_startClickPosition, Input.mousePosition) <= _tileSize/2)
+                    if (Vector3.Distance(Camera.main.ScreenToWorldPoint(_startClickPosition), Camera.main.ScreenToWorldPoint(Input.mousePosition)) <= _tileSize/2)
                     {
                         CallEventUndo();
                     }
@@ -256,7 +256,11 @@ namespace MazeGame.Core
                 // If both land on ice and the box's tile has no direction tile, the push simply
                 // repeats. The early return keeps the player locked while they keep sliding
                 // together.
-                if (newBoxFloor.IsFloorType == Extensions.FloorType.Ice && newPlayerFloor.IsFloorType == Extensions.FloorType.Ice)
+                if (this == null)
+                {
+                    // The box was destroyed during the push, so only the player is released below.
+                }
+                else if (newBoxFloor.IsFloorType == Extensions.FloorType.Ice && newPlayerFloor.IsFloorType == Extensions.FloorType.Ice)
                 {
                     if (newBoxFloor.GetDirectionFloorOnMe() == null)
                     {
@@ -327,6 +331,10 @@ namespace MazeGame.Core
                     else
                         ResetUndoButton();
 
+                    _currentPlayer.StopMoving();
+                    _currentPlayer.LastMoveWasPushMoveBox = false;
+                    _currentPlayer.MoveIsNotAllowed = false;
+                    MovedFromPlayer = false;
                     _currentPlayer.IsMoving = false;
                     return;
                 }
@@ -427,7 +435,7 @@ namespace MazeGame.Core
         {
             IsOnPressurePlate = true;
             gameObject.layer = LayerMask.NameToLayer(Extensions.Layermasks.Blockable.ToString());
-            transform.localScale = new Vector3(_MovingMoveBoxScale, _MovingMoveBoxScale,_MovingMoveBoxScale);
+            transform.localScale = new Vector3(_startScale, _startScale,_startScale);
             _currentActiveLevel.CurrentMovingObjects.Remove(gameObject);
             transform.DOMove(newPosition, time).SetEase(Ease.Linear).OnComplete(() =>
             {
@@ -451,7 +459,7 @@ namespace MazeGame.Core
         private void MoveOutPressurePlate()
         {
             IsOnPressurePlate = false;
-            transform.DOScale(_MovingMoveBoxScale, .1f).SetEase(Ease.OutCubic);
+            transform.DOScale(_startScale, .1f).SetEase(Ease.OutCubic);
         }
         
         private void SetUndoButton()
@@ -573,7 +581,7 @@ namespace MazeGame.Core
         {
             // Stops the box where it is and snaps it to a tile. The layer goes back to Blockable
             // so it blocks pushes and rays again.
-            transform.localScale = new Vector3(_MovingMoveBoxScale, _MovingMoveBoxScale,_MovingMoveBoxScale);
+            transform.localScale = new Vector3(_startScale, _startScale,_startScale);
             if (_currentActiveLevel != null && _currentActiveLevel.CurrentMovingObjects != null && _currentActiveLevel.CurrentMovingObjects.Contains(gameObject))
             {
                 _currentActiveLevel.CurrentMovingObjects.Remove(gameObject);

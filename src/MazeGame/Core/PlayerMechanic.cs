@@ -633,11 +633,11 @@ namespace MazeGame.Core
                 // is logged as 5.
                 int elapsedTime = Mathf.RoundToInt(FirstRealTimeSinceLevelStartMovement - Manager<LevelManager>.Instance.CurrentActiveLevel.LevelStartedAt);
 
-                string realTimeSinceStartupString = elapsedTime.ToString();
+                string elapsedSecondsString = elapsedTime.ToString();
 
-                AnalyticsHandler.LogDefaultActivityEvent(AnalyticsHandler.LogType.SecondsBeforePlayerMovesInLevel, "SecondsBeforeFirstMoveInLevel", realTimeSinceStartupString, -9999);
+                AnalyticsHandler.LogDefaultActivityEvent(AnalyticsHandler.LogType.SecondsBeforePlayerMovesInLevel, "SecondsBeforeFirstMoveInLevel", elapsedSecondsString, -9999);
 
-                Debug.Log("Seconds before first move: " + realTimeSinceStartupString);
+                Debug.Log("Seconds before first move: " + elapsedSecondsString);
             }
 
             var direction = new Vector2(x, y);
@@ -702,10 +702,9 @@ namespace MazeGame.Core
 
             IsMoving = true;
 
-            // The cast to int applies to the distance before the division, so a distance of 1.9
-            // with _tileSize 1 truncates to 1 and the move takes one MovementSpeed instead of 1.9
-            // of them.
-            var travelTime = (int)Vector3.Distance(CurrentTile.transform.position, _newPosition) / _tileSize * MovementSpeed;
+            // Travel time follows the distance in tiles, so a distance of 1.9 with _tileSize 1
+            // takes 1.9 times MovementSpeed.
+            var travelTime = Vector3.Distance(CurrentTile.transform.position, _newPosition) / _tileSize * MovementSpeed;
 
             var direction = (_newPosition - transform.position);
 
@@ -996,7 +995,7 @@ namespace MazeGame.Core
                         break;
                     }
 
-                    Vector2 direction = new Vector2(directionMechanic.MoveTowardsDirection.x, directionMechanic.MoveTowardsDirection.y);
+                    Vector2 direction = directionMechanic.MoveTowardsDirection;
 
                     TweenToTargetPosition(directionFloorPosition, true, direction);
 

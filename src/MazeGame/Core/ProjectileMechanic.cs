@@ -145,7 +145,7 @@ namespace MazeGame.Core
                     transform.position = collider.gameObject.transform.position;
                     _newDirection = collider.gameObject.GetComponent<DirectionMechanic>().MoveTowardsDirection;
                     GoNewDirection();
-                    break;
+                    return;
                 case Tags.SpikeFloor: Destroy(gameObject); break;
                 case Tags.BreakableJoint: 
                     if (collider.gameObject.layer == LayerMask.NameToLayer(Layermasks.Blockable.ToString()))
@@ -154,8 +154,8 @@ namespace MazeGame.Core
                     }
                     break;
             }
-            // Every path ends here, so the projectile is destroyed even after turning on a
-            // direction floor.
+            // Every path except turning on a direction floor ends here, so the projectile is
+            // destroyed.
             Destroy(gameObject);
         }
 
@@ -170,9 +170,9 @@ namespace MazeGame.Core
             var distance = Vector2.Distance(transform.position, _newPosition);
             // Duration grows with the distance in tiles: one tile at speed 1 takes 0.15 s, two
             // tiles at speed 2 also take 0.15 s. A speed of zero gives an infinite duration.
-            var length = (distance/ levelProperties.TileSize) * MOVEMENTSPEED / _speed;
+            var duration = (distance/ levelProperties.TileSize) * MOVEMENTSPEED / _speed;
             
-            transform.DOMove(_newPosition, length, false).SetEase(Ease.Linear).OnComplete(() =>
+            transform.DOMove(_newPosition, duration, false).SetEase(Ease.Linear).OnComplete(() =>
             {
                 if (collision != null)
                 {
@@ -249,13 +249,13 @@ namespace MazeGame.Core
             {
                 // A new projectile first snaps to the centre of its own tile, while later steps go
                 // one tile further. This throws if no floor tile is under it.
-                var newCollision = GetCurrentTile().transform.position;
+                var targetPosition = GetCurrentTile().transform.position;
                 if (!newlyCreated)
                 {
-                    newCollision += (Vector3)Direction* levelProperties.TileSize;
+                    targetPosition += (Vector3)Direction* levelProperties.TileSize;
                 }
                 
-                TweenToTargetPosition(newCollision);
+                TweenToTargetPosition(targetPosition);
                 return;
             }
             TweenToTargetPosition(CollisionCorrection(hitObjectOnTop.point), hitObjectOnTop.collider);

@@ -68,9 +68,9 @@ namespace MazeGame.UI
                 Manager<LevelManager>.Instance.CurrentActiveLevel.PauseTheGame(true);
             }
 
-            // Skip is offered only on the furthest unlocked level in normal play; this reads
-            // CurrentActiveLevel without the null check used just above.
-            if (Manager<LevelManager>.Instance.CurrentActiveLevel.CurrentLevelNr == UserDataManager.MaximumUnlockedLevel && Manager<LevelManager>.Instance.CurrentActiveLevel.CurrentPlayMode == ActiveLevel.LevelPlayMode.Normal)
+            // Skip is offered only on the furthest unlocked level in normal play, and only while a
+            // level is active.
+            if (Manager<LevelManager>.Instance.CurrentActiveLevel != null && Manager<LevelManager>.Instance.CurrentActiveLevel.CurrentLevelNr == UserDataManager.MaximumUnlockedLevel && Manager<LevelManager>.Instance.CurrentActiveLevel.CurrentPlayMode == ActiveLevel.LevelPlayMode.Normal)
             {
                 EnableSkipButtons();
             }
@@ -87,16 +87,16 @@ namespace MazeGame.UI
             if (_textCoinCostSkip != null)
             {
                 // These shown prices must match the amounts charged: 200 in SkipLevel.
-                _textCoinCostSkip.text = 200.ToString();
+                _textCoinCostSkip.text = EconomyManager.COST_SKIP_ROCOIN.ToString();
             }
 
             if (_textCoinCostSolution != null)
             {
-                _textCoinCostSolution.text = 350.ToString();
+                _textCoinCostSolution.text = EconomyManager.COST_SOLUTION_ROCOIN.ToString();
 
                 // The solution price is hidden once the hint for this level and bonus was used,
                 // since viewing it again costs nothing.
-                if (Manager<HintManager>.Instance.IsHintAlreadyUsed(Manager<LevelManager>.Instance.CurrentActiveLevel.CurrentLevelNr, Manager<LevelManager>.Instance.CurrentActiveLevel.CurrentBonusNr))
+                if (Manager<LevelManager>.Instance.CurrentActiveLevel != null && Manager<HintManager>.Instance.IsHintAlreadyUsed(Manager<LevelManager>.Instance.CurrentActiveLevel.CurrentLevelNr, Manager<LevelManager>.Instance.CurrentActiveLevel.CurrentBonusNr))
                 {
                     _textCoinCostSolution.transform.parent.gameObject.SetActive(false);
                 }
@@ -178,7 +178,7 @@ namespace MazeGame.UI
         {
             // Coins are checked before anything is taken; with too few the shop opens and no coins
             // are removed.
-            if (Manager<EconomyManager>.Instance.HasEnoughRoCoins(200))
+            if (Manager<EconomyManager>.Instance.HasEnoughRoCoins(EconomyManager.COST_SKIP_ROCOIN))
             {
                 ActiveLevel tempLevel = null;
                 string levelNameLevelSelection = null;
@@ -191,7 +191,7 @@ namespace MazeGame.UI
 
                 // Coins are taken before the skip, so the skip runs after the balance has already
                 // dropped by 200.
-                Manager<EconomyManager>.Instance.DecreaseRoCoins(200, "Level", "Skip");
+                Manager<EconomyManager>.Instance.DecreaseRoCoins(EconomyManager.COST_SKIP_ROCOIN, "Level", "Skip");
                 if (Manager<LevelManager>.Instance.CurrentActiveLevel != null && Manager<LevelManager>.Instance.CurrentActiveLevel.IsUserPlaying)
                 {
                     // Movement is allowed again before skipping, as the paused popup may have
@@ -213,29 +213,29 @@ namespace MazeGame.UI
 
         private void ShowVideoHint()
         {
-            ActiveLevel tempLevel = Manager<LevelManager>.Instance.CurrentActiveLevel;
+            ActiveLevel activeLevel = Manager<LevelManager>.Instance.CurrentActiveLevel;
             // A hint already paid for restarts the level in hint mode straight away; otherwise the
             // pay or reward popup opens.
-            if (Manager<HintManager>.Instance.IsHintAlreadyUsed(tempLevel.CurrentLevelNr, tempLevel.CurrentBonusNr))
+            if (Manager<HintManager>.Instance.IsHintAlreadyUsed(activeLevel.CurrentLevelNr, activeLevel.CurrentBonusNr))
             {
                 int currentRegion = Manager<LevelManager>.Instance.CurrentActiveLevel.Properties.Region;
 
                 Manager<LevelManager>.Instance.CurrentActiveLevel.PauseTheGame(false);
 
-                if (tempLevel.CurrentPlayMode == ActiveLevel.LevelPlayMode.Normal)
+                if (activeLevel.CurrentPlayMode == ActiveLevel.LevelPlayMode.Normal)
                 {
                     // The current level is ended as a quit before the hint run starts; the second
                     // argument is true only for levels below the furthest unlocked.
                     Manager<LevelManager>.Instance.EndLevel(ResultLevelEnded.Quit);
-                    Manager<LevelManager>.Instance.StartLevel(ActiveLevel.LevelPlayMode.Hint, (tempLevel.CurrentLevelNr < UserDataManager.MaximumUnlockedLevel), tempLevel.LevelName);
+                    Manager<LevelManager>.Instance.StartLevel(ActiveLevel.LevelPlayMode.Hint, (activeLevel.CurrentLevelNr < UserDataManager.MaximumUnlockedLevel), activeLevel.LevelName);
                 }
                 else
                 {
                     // Bonus levels look up their completed state by key and start the hint run
                     // with the extra flag set.
-                    string key = Manager<LevelManager>.Instance.GetLevelKey(tempLevel.CurrentLevelNr, tempLevel.CurrentBonusNr, true);
+                    string key = Manager<LevelManager>.Instance.GetLevelKey(activeLevel.CurrentLevelNr, activeLevel.CurrentBonusNr, true);
                     Manager<LevelManager>.Instance.EndLevel(ResultLevelEnded.Quit);
-                    Manager<LevelManager>.Instance.StartLevel(ActiveLevel.LevelPlayMode.Hint, Manager<LevelManager>.Instance.GetCompletedBonusLevel(key), tempLevel.LevelName, true);
+                    Manager<LevelManager>.Instance.StartLevel(ActiveLevel.LevelPlayMode.Hint, Manager<LevelManager>.Instance.GetCompletedBonusLevel(key), activeLevel.LevelName, true);
                 }
 
                 string levelName = Manager<LevelManager>.Instance.CurrentActiveLevel.LevelName;
@@ -358,7 +358,7 @@ namespace MazeGame.UI
             }
             else
             {
-                Manager<LevelManager>.Instance.RestartLevel(ResultLevelEnded.Restart, ActiveLevel.LevelPlayMode.Normal);
+                Manager<LevelManager>.Instance.RestartLevel(ResultLevelEnded.Restart, Manager<LevelManager>.Instance.CurrentActiveLevel.CurrentBonusNr > 0 ? ActiveLevel.LevelPlayMode.Bonus : ActiveLevel.LevelPlayMode.Normal);
             }
         }
 

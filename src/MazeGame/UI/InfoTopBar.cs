@@ -275,11 +275,16 @@ namespace MazeGame.UI
                     break;
             }
 
-            // An empty title hides the whole title holder; nothing here turns it back on, so
-            // showing a title again relies on the holder being enabled elsewhere.
+            // An empty title hides the whole title holder; any other title is written into it
+            // and the holder is turned back on.
             if (title == "")
             {
                 _txtTitle.transform.parent.gameObject.SetActive(false);
+            }
+            else
+            {
+                _txtTitle.text = title;
+                _txtTitle.transform.parent.gameObject.SetActive(true);
             }
         }
 
@@ -333,12 +338,12 @@ namespace MazeGame.UI
             tempCoin.transform.position = pos;
             // The random value is passed as the jump height, so each coin arcs differently on its
             // way to the counter icon.
-            float xEndPos = Random.Range(-100, 100);
+            float jumpPower = Random.Range(-100, 100);
             tempCoin.transform.DOScale(1.5f, rndTime / 2).OnComplete(() =>
             {
                 tempCoin.transform.DOScale(1f, rndTime / 2);
             });
-            tempCoin.transform.DOJump(_imgCoin.transform.position, xEndPos, 1, rndTime).OnComplete(() =>
+            tempCoin.transform.DOJump(_imgCoin.transform.position, jumpPower, 1, rndTime).OnComplete(() =>
             {
                 Destroy(tempCoin);
             });

@@ -153,6 +153,7 @@ namespace MazeGame.UI
         private void FailLevel()
         {
             Manager<MenuManager>.Instance.CloseAllPopupsInSequence();
+            Manager<LevelManager>.Instance.ResumeLevel();
             Manager<LevelManager>.Instance.PlayerNoMoreEnergy();
         }
 
@@ -241,7 +242,7 @@ namespace MazeGame.UI
             }
             else
             {
-                Manager<LevelManager>.Instance.RestartLevel(Extensions.ResultLevelEnded.Restart);
+                Manager<LevelManager>.Instance.RestartLevel(Extensions.ResultLevelEnded.Restart, Manager<LevelManager>.Instance.CurrentActiveLevel.CurrentBonusNr > 0 ? LevelPlayMode.Bonus : LevelPlayMode.Normal);
             }
         }
 

@@ -4,7 +4,6 @@ using DG.Tweening;
 using MazeGame.Util;
 using UnityEngine;
 using UnityEngine.UI;
-using User = MazeGame.Managers.UserDataManager;
 using Extensions = MazeGame.Util.Extensions;
 
 namespace MazeGame.UI
@@ -125,7 +124,7 @@ namespace MazeGame.UI
             {
                 Managers.Manager<Managers.LevelManager>.Instance.RestartTestLevel();
             } else {
-                Managers.Manager<Managers.LevelManager>.Instance.RestartLevel(Extensions.ResultLevelEnded.Failed, Core.ActiveLevel.LevelPlayMode.Normal);
+                Managers.Manager<Managers.LevelManager>.Instance.RestartLevel(Extensions.ResultLevelEnded.Failed, Managers.Manager<Managers.LevelManager>.Instance.CurrentActiveLevel.CurrentBonusNr > 0 ? Core.ActiveLevel.LevelPlayMode.Bonus : Core.ActiveLevel.LevelPlayMode.Normal);
             }
             Managers.Manager<Managers.MenuManager>.Instance.CloseAllPopupsInSequence();
         }

@@ -97,18 +97,18 @@ namespace MazeGame.UI.Shop
             int iCounterCoin = 0;
 
             // These amounts match what the ad reward handlers grant: 150 coins and 1 battery.
-            _rewardVideoCoin.text = "+ " + 150;
-            _rewardVideoBattery.text = "+ " + 1;
+            _rewardVideoCoin.text = "+ " + EconomyManager.RECEIVE_ROCOIN_REWARDEDVIDEO;
+            _rewardVideoBattery.text = "+ " + EconomyManager.RECEIVE_BATTERY_REWARDEDVIDEO;
 
             foreach (EconomyManager.IAPItemData item in dataItems)
             {
                 if (item.itemType == ShopItemType.RoCoins)
                 {
-                    GameObject CoinCo = GetChildWithTag(_coinObjects[iCounterCoin].transform, TAG_COST_AMOUNT);
-                    GameObject CoinRe =
+                    GameObject coinCostText = GetChildWithTag(_coinObjects[iCounterCoin].transform, TAG_COST_AMOUNT);
+                    GameObject coinReceiveText =
                         GetChildWithTag(_coinObjects[iCounterCoin].transform, TAG_RECEIVE_AMOUNT);
-                    CoinCo.GetComponent<TextMeshProUGUI>().text = Manager<IAPurchaseManager>.Instance.GetStoreItemPrice(item.consumableProduct);
-                    CoinRe.GetComponent<TextMeshProUGUI>().text = "+" + item.amountRocoin;
+                    coinCostText.GetComponent<TextMeshProUGUI>().text = Manager<IAPurchaseManager>.Instance.GetStoreItemPrice(item.consumableProduct);
+                    coinReceiveText.GetComponent<TextMeshProUGUI>().text = "+" + item.amountRocoin;
                     // Listeners are cleared first because this runs on every enable and would
                     // otherwise stack purchases per click.
                     _coinObjects[iCounterCoin].GetComponent<Button>().onClick.RemoveAllListeners();
@@ -118,12 +118,12 @@ namespace MazeGame.UI.Shop
                 }
                 else if (item.itemType == ShopItemType.Batteries)
                 {
-                    GameObject BatteryCo =
+                    GameObject batteryCostText =
                         GetChildWithTag(_batterieObjects[iCounterBattery].transform, TAG_COST_AMOUNT);
-                    GameObject BatteryRe = GetChildWithTag(_batterieObjects[iCounterBattery].transform,
+                    GameObject batteryReceiveText = GetChildWithTag(_batterieObjects[iCounterBattery].transform,
                         TAG_RECEIVE_AMOUNT);
-                    BatteryCo.GetComponent<TextMeshProUGUI>().text = Manager<IAPurchaseManager>.Instance.GetStoreItemPrice(item.consumableProduct);
-                    BatteryRe.GetComponent<TextMeshProUGUI>().text = "+" + item.amountBatteries;
+                    batteryCostText.GetComponent<TextMeshProUGUI>().text = Manager<IAPurchaseManager>.Instance.GetStoreItemPrice(item.consumableProduct);
+                    batteryReceiveText.GetComponent<TextMeshProUGUI>().text = "+" + item.amountBatteries;
                     _batterieObjects[iCounterBattery].GetComponent<Button>().onClick.RemoveAllListeners();
                     _batterieObjects[iCounterBattery].GetComponent<Button>().onClick
                         .AddListener(() => BtnBuyItem(item));
@@ -133,15 +133,15 @@ namespace MazeGame.UI.Shop
                 {
                     // Only one bundle button exists; each bundle item overwrites it, so the last
                     // bundle in the data wins.
-                    GameObject ComboCo = GetChildWithTag(_comboObjects[0].transform, TAG_COST_AMOUNT);
-                    GameObject[] ComboRe = GetAllChildrenWithTag(_comboObjects[0].transform, TAG_RECEIVE_AMOUNT)
+                    GameObject comboCostText = GetChildWithTag(_comboObjects[0].transform, TAG_COST_AMOUNT);
+                    GameObject[] comboReceiveText = GetAllChildrenWithTag(_comboObjects[0].transform, TAG_RECEIVE_AMOUNT)
                         .ToArray();
-                    ComboCo.GetComponent<TextMeshProUGUI>().text = Manager<IAPurchaseManager>.Instance.GetStoreItemPrice(item.consumableProduct);
+                    comboCostText.GetComponent<TextMeshProUGUI>().text = Manager<IAPurchaseManager>.Instance.GetStoreItemPrice(item.consumableProduct);
                     // The bundle button needs at least two receive-tagged children: the first for
                     // batteries, the second for coins, in hierarchy order.
-                    ComboRe[0].GetComponent<TextMeshProUGUI>().text =
+                    comboReceiveText[0].GetComponent<TextMeshProUGUI>().text =
                         item.amountBatteries + " BATTERIES";
-                    ComboRe[1].GetComponent<TextMeshProUGUI>().text = item.amountRocoin + " COINS";
+                    comboReceiveText[1].GetComponent<TextMeshProUGUI>().text = item.amountRocoin + " COINS";
 
                     _comboObjects[0].GetComponent<Button>().onClick.RemoveAllListeners();
                     _comboObjects[0].GetComponent<Button>().onClick
@@ -193,15 +193,13 @@ namespace MazeGame.UI.Shop
 
                 if (child.childCount > 0)
                 {
-                    List<GameObject> childList = new List<GameObject>();
+                    List<GameObject> childList = GetAllChildrenWithTag(child, tagChild);
 
-                    childList = GetAllChildrenWithTag(child, tagChild);
-
-                    foreach (var gameObject in childList)
+                    foreach (var descendant in childList)
                     {
-                        if (!children.Contains(gameObject))
+                        if (!children.Contains(descendant))
                         {
-                            children.Add(gameObject);
+                            children.Add(descendant);
                         }
                     }
                 }
@@ -287,9 +285,9 @@ namespace MazeGame.UI.Shop
         private void WatchAdBatteriesCompleted()
         {
             Manager<AdvertisingManager>.Instance.OnRewardedVideoCompleted -= WatchAdBatteriesCompleted;
-            BuyItemAnalytics(UserDataManager.RocoinAmount, UserDataManager.BatteryAmount, 0, 1, 0, true);
+            BuyItemAnalytics(UserDataManager.RocoinAmount, UserDataManager.BatteryAmount, 0, EconomyManager.RECEIVE_BATTERY_REWARDEDVIDEO, 0, true);
 
-            Manager<EconomyManager>.Instance.IncreaseBatteries(1);
+            Manager<EconomyManager>.Instance.IncreaseBatteries(EconomyManager.RECEIVE_BATTERY_REWARDEDVIDEO);
 
             _isBatteryRewardWatchedComplete = true;
         }
@@ -305,8 +303,8 @@ namespace MazeGame.UI.Shop
         private void WatchAdCoinCompleted()
         {
             Manager<AdvertisingManager>.Instance.OnRewardedVideoCompleted -= WatchAdCoinCompleted;
-            BuyItemAnalytics(UserDataManager.RocoinAmount, UserDataManager.BatteryAmount, 150, 0, 0, true);
-            Manager<EconomyManager>.Instance.IncreaseRoboCoins(150, "Video", "RewardedVideo");
+            BuyItemAnalytics(UserDataManager.RocoinAmount, UserDataManager.BatteryAmount, EconomyManager.RECEIVE_ROCOIN_REWARDEDVIDEO, 0, 0, true);
+            Manager<EconomyManager>.Instance.IncreaseRoboCoins(EconomyManager.RECEIVE_ROCOIN_REWARDEDVIDEO, "Video", "RewardedVideo");
 
             _isCoinRewardWatchedComplete = true;
         }
@@ -330,7 +328,7 @@ namespace MazeGame.UI.Shop
             if (_isCoinRewardWatchedComplete)
             {
                 UiAnimations.instance.AnimateReceiveItemVertical(new Vector2(Screen.width / 2, Screen.height / 2),
-                    20, UiAnimations.RewardItem.Coins, 150);
+                    20, UiAnimations.RewardItem.Coins, EconomyManager.RECEIVE_ROCOIN_REWARDEDVIDEO);
             }
         }
 
