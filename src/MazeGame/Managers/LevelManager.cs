@@ -275,10 +275,19 @@ namespace MazeGame.Managers
        
 
         /// <summary>
+        /// Restarts the current level as what it is: a bonus number above 0 restarts it in Bonus
+        /// mode, any other level in Normal mode.
+        /// </summary>
+        public void RestartLevel(ResultLevelEnded result)
+        {
+            RestartLevel(result, CurrentActiveLevel.CurrentBonusNr > 0 ? ActiveLevel.LevelPlayMode.Bonus : ActiveLevel.LevelPlayMode.Normal);
+        }
+
+        /// <summary>
         /// Restarts by ending the current level and loading it again by name. This works because
         /// EndLevel keeps CurrentActiveLevel, so LevelName is still available.
         /// </summary>
-        public void RestartLevel(ResultLevelEnded result, ActiveLevel.LevelPlayMode levelPlayMode = ActiveLevel.LevelPlayMode.Normal)
+        public void RestartLevel(ResultLevelEnded result, ActiveLevel.LevelPlayMode levelPlayMode)
         {
             
             CurrentActiveLevel.CurrentPlayMode = ActiveLevel.LevelPlayMode.Normal;

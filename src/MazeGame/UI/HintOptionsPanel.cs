@@ -83,16 +83,8 @@ namespace MazeGame.UI
 
         private void PlayLevel()
         {
-            // A bonus number above 0 means the real play restarts in Bonus mode rather than
-            // Normal.
-            if (Manager<LevelManager>.Instance.CurrentActiveLevel.CurrentBonusNr > 0)
-            {
-                Manager<LevelManager>.Instance.RestartLevel(Extensions.ResultLevelEnded.Restart, ActiveLevel.LevelPlayMode.Bonus);
-            }
-            else
-            {
-                Manager<LevelManager>.Instance.RestartLevel(Extensions.ResultLevelEnded.Restart, ActiveLevel.LevelPlayMode.Normal);
-            }
+            // The real play restarts in Bonus mode for a bonus level, else in Normal mode.
+            Manager<LevelManager>.Instance.RestartLevel(Extensions.ResultLevelEnded.Restart);
         }
 
         private void ReplayHint()

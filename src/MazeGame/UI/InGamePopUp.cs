@@ -358,7 +358,7 @@ namespace MazeGame.UI
             }
             else
             {
-                Manager<LevelManager>.Instance.RestartLevel(ResultLevelEnded.Restart, Manager<LevelManager>.Instance.CurrentActiveLevel.CurrentBonusNr > 0 ? ActiveLevel.LevelPlayMode.Bonus : ActiveLevel.LevelPlayMode.Normal);
+                Manager<LevelManager>.Instance.RestartLevel(ResultLevelEnded.Restart);
             }
         }
 

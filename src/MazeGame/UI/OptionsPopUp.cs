@@ -242,7 +242,7 @@ namespace MazeGame.UI
             }
             else
             {
-                Manager<LevelManager>.Instance.RestartLevel(Extensions.ResultLevelEnded.Restart, Manager<LevelManager>.Instance.CurrentActiveLevel.CurrentBonusNr > 0 ? LevelPlayMode.Bonus : LevelPlayMode.Normal);
+                Manager<LevelManager>.Instance.RestartLevel(Extensions.ResultLevelEnded.Restart);
             }
         }
 

@@ -124,7 +124,7 @@ namespace MazeGame.UI
             {
                 Managers.Manager<Managers.LevelManager>.Instance.RestartTestLevel();
             } else {
-                Managers.Manager<Managers.LevelManager>.Instance.RestartLevel(Extensions.ResultLevelEnded.Failed, Managers.Manager<Managers.LevelManager>.Instance.CurrentActiveLevel.CurrentBonusNr > 0 ? Core.ActiveLevel.LevelPlayMode.Bonus : Core.ActiveLevel.LevelPlayMode.Normal);
+                Managers.Manager<Managers.LevelManager>.Instance.RestartLevel(Extensions.ResultLevelEnded.Failed);
             }
             Managers.Manager<Managers.MenuManager>.Instance.CloseAllPopupsInSequence();
         }
