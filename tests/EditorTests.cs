@@ -111,6 +111,19 @@ namespace Tests
         }
 
         [Fact]
+        public void ANewPressurePlateBoxTakesNoTileOrLinksFromTheOneEditedBefore()
+        {
+            OpenEditor();
+            Type("type NewRows 5", "tap NewCreate", "key T", "click 540 856", "select DdWallElement 3", "tap DoorConfirm",
+                "click 540 960", "select DdFloorElement 11", "tap PressurePlateLink", "click 540 856", "tap PressurePlateLink", "tap PressurePlateConfirm",
+                "hold LeftControl", "rclick 540 960", "release LeftControl", "tap PressurePlateConfirm",
+                "click 332 960", "select DdFloorElement 11", "tap PressurePlateConfirm");
+
+            string[] boxes = All<PressurePlateBoxSettings>().Select(b => b.Data.TId + ":" + b.Data.R.Count).OrderBy(x => x).ToArray();
+            Assert.Equal(new[] { "1,2:0", "2,2:1" }, boxes);
+        }
+
+        [Fact]
         public void ASwitchConfirmedWithoutLinkedObjectsIsPlaced()
         {
             OpenEditor();

@@ -128,9 +128,6 @@ namespace MazeGame.Core
         {
             if (fromPlayer)
             {
-                // Player use calls SpawnBadge here and again inside InteractWithObject, so in hint
-                // mode the badge number goes up by two.
-                SpawnBadge();
                 InteractWithObject(fromPlayer);
             }
             else

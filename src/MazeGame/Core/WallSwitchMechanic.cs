@@ -115,9 +115,6 @@ namespace MazeGame.Core
         {
             if (fromPlayer)
             {
-                // Player use calls SpawnBadge twice, once here and once in InteractWithObject, so
-                // in hint mode the badge number goes up by two.
-                SpawnBadge();
                 InteractWithObject(fromPlayer);
             }
             else

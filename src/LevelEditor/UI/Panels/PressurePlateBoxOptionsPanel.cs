@@ -40,6 +40,10 @@ namespace LevelEditor.UI.Panels
 		public void SetTileId(string Id)
 		{
 			TileIdText.text = Id;
+			// Fresh data and links for every new box, so an edited box's tile and links never
+			// pass to this one.
+			Data             = new PressurePlateBoxData();
+			LinkedObjectsIds = new List<string>();
 			
 			ConfirmButton.onClick.RemoveAllListeners();
 			ConfirmButton.onClick.AddListener(() => Confirm());
