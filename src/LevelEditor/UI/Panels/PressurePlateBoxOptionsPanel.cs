@@ -40,10 +40,8 @@ namespace LevelEditor.UI.Panels
 		public void SetTileId(string Id)
 		{
 			TileIdText.text = Id;
-			// Fresh data and links for every new box, so an edited box's tile and links never
-			// pass to this one.
-			Data             = new PressurePlateBoxData();
-			LinkedObjectsIds = new List<string>();
+			// Fresh data for every new box, so an edited box's tile never passes to this one.
+			Data = new PressurePlateBoxData();
 			
 			ConfirmButton.onClick.RemoveAllListeners();
 			ConfirmButton.onClick.AddListener(() => Confirm());
@@ -72,6 +70,8 @@ namespace LevelEditor.UI.Panels
 				
 				Manager<LevelCreationManager>.Instance.State = State.None;
 				Manager<PanelManager>.Instance.GoToPanel(PanelType.MazeOptions);
+				// As after Confirm and Cancel, so the next box starts without this box's links.
+				ResetLinkedObjects();
 			}
 		}
 
